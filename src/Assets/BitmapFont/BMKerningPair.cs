@@ -1,0 +1,7 @@
+using System;
+
+public class BMKerningPair {
+    public uint first;
+    public uint second;
+    public Int16 amount;
+}

@@ -1,0 +1,56 @@
+/// <summary>
+/// 細かい巨大なギアのGearPart
+/// </summary>
+public class GearPart_FineHuge : GearPart
+{
+	#region 初期化
+	public GearPart_FineHuge (Gear parentGear, int depth)
+	: base (parentGear, depth)
+	{
+		//共通パラメータ代入
+		_kind = StaticKind; _radiusInner = StaticRadiusInner;
+		_radiusOuter = StaticRadiusOuter; _radiusTolerance = StaticRadiusTolerance; _numberOfTeeth = StaticNumberofTeeth;
+	}
+	#endregion
+
+	#region プロパティ
+	public static GearPartKind StaticKind {
+		get{ return GearPartKind.FineHuge; }
+	}
+	public static float StaticRadiusInner {
+		get{ return 23.995364f / 3.0f; }
+	}
+	public static float StaticRadiusOuter {
+		get{ return 24.596415f / 3.0f; }
+	}
+	public static float StaticRadiusTolerance {
+		get{ return 0.06f;}
+	}
+	public static int StaticNumberofTeeth {
+		get{ return 144;}
+	}
+	#endregion
+
+	/// <param name="part">GearPart excuding GearPart_Pin</param>
+	public override bool IsFamily (GearPart part)
+	{
+		switch (part.Kind) {
+		case GearPartKind.NormalSmall:
+		case GearPartKind.NormalMedium:
+		case GearPartKind.NormalLarge:
+		case GearPartKind.NormalHuge:
+		case GearPartKind.NormalSmallHalf:
+		case GearPartKind.NormalMediumHalf:
+			return false;
+		case GearPartKind.FineSmall:
+		case GearPartKind.FineMedium:
+		case GearPartKind.FineLarge:
+		case GearPartKind.FineHuge:
+		case GearPartKind.FineSmallHalf:
+		case GearPartKind.FineMediumHalf:
+			return true;
+		default:
+			return false;
+		}
+	}
+}

@@ -1,0 +1,160 @@
+using UnityEngine;
+using System.Collections;
+
+public class Lamp : Part, IAnimation {
+
+  public Lamp() {
+  }
+
+  private Light _light {
+    get {
+      return gameObject.GetComponent<Light>();
+    }
+  }
+
+  bool _isPausedAnimation = false;
+
+  public void PauseAnimation() {
+    _isPausedAnimation = true;
+  }
+
+  public void ResumeAnimation() {
+    _isPausedAnimation = false;
+  }
+
+  private bool _isMoved;
+  private Vector3 _startPosition = Vector3.zero;
+  private Vector3 _endPosition = Vector3.zero;
+  private float _duration = 1.0f;
+
+  public bool IsMoved {
+    get {
+      return _isMoved;
+    }
+
+    set {
+      _isMoved = value;
+    }
+  }
+
+  public Vector3 StartPosition {
+    get {
+      return _startPosition;
+    }
+
+    set {
+      _startPosition = value;
+      __startPosition = new Vector3(_startPosition.x, _startPosition.z* Part.DepthGap, _startPosition.y);
+    }
+  }
+
+  public Vector3 EndPosition {
+    get {
+      return _endPosition;
+    }
+
+    set {
+      _endPosition = value;
+      __endPosition = new Vector3(_endPosition.x, _endPosition.z * Part.DepthGap, _endPosition.y);
+    }
+  }
+
+  public float Duration {
+    get {
+      return _duration;
+    }
+
+    set {
+      _duration = value;
+    }
+  }
+
+  private Vector3 __startPosition = Vector3.zero;
+  private Vector3 __endPosition = Vector3.zero;
+
+  private float _deltaTime;
+  private int _tick;
+
+  public bool IsClient {
+    get {
+      GameObject noShadow= transform.Find("noshadow").gameObject;
+      return !noShadow.active;
+    }
+    set {
+      GameObject noShadow = transform.Find("noshadow").gameObject;
+      noShadow.SetActiveRecursively(!value);
+    }
+  }
+
+  public Color Color {
+    get {
+      return _light.color;
+    }
+    set {
+      _light.color = value;
+    }
+  }
+
+  public float Range {
+    get {
+      return _light.range;
+    }
+    set {
+      _light.range = value;
+    }
+  }
+
+  public float Intensity {
+    get {
+      return _light.intensity;
+    }
+    set {
+      _light.intensity = value;
+    }
+  }
+
+  public override bool IsIncluded(Vector2 v, int depth) {
+    return false;
+  }
+
+  public override void DecodeFrom(Hashtable ht) {
+    base.DecodeFrom(ht);
+    string s = System.Convert.ToString(ht["Color"]);
+    string[] l = s.Split(',');
+    Color = new Color(System.Convert.ToSingle(l[0]), System.Convert.ToSingle(l[1]), System.Convert.ToSingle(l[2]));
+    Range = System.Convert.ToSingle(ht["Range"]);
+    Intensity = System.Convert.ToSingle(ht["Intensity"]);
+    _isMoved = ht.ContainsKey("IsMoved") ? System.Convert.ToBoolean(ht["IsMoved"]) : false;
+    StartPosition = ht.ContainsKey("StartPosition") ? Utilities.ToVector3(ht["StartPosition"].ToString()) : Vector3.zero;
+    EndPosition = ht.ContainsKey("EndPosition") ? Utilities.ToVector3(ht["EndPosition"].ToString()) : Vector3.zero;
+    _duration = ht.ContainsKey("Duration") ? System.Convert.ToSingle(ht["Duration"]) : 1.0f;
+  }
+
+  public override void EncodeTo(Hashtable ht) {
+    base.EncodeTo(ht);
+    Color c = Color;
+    string color = System.Convert.ToString(c.r) + "," + System.Convert.ToString(c.g) + "," + System.Convert.ToString(c.b);
+    ht.Add("Color", color);
+    ht.Add("Range", Range);
+    ht.Add("Intensity", Intensity);
+    ht.Add("IsMoved", _isMoved);
+    ht.Add("StartPosition", Utilities.FromVector3(StartPosition));
+    ht.Add("EndPosition", Utilities.FromVector3(EndPosition));
+    ht.Add("Duration", _duration);
+  }
+
+  protected override void Update() {
+    if (_isMoved && 0 < _duration && !_isPausedAnimation) {
+      if (_duration <= _deltaTime) {
+        _deltaTime = 0;
+        _tick++;
+      }
+      if (_tick % 2 == 0) {
+        transform.position = EaseVector3.InOut(__startPosition, __endPosition, _duration, _deltaTime);
+      } else {
+        transform.position = EaseVector3.InOut(__endPosition, __startPosition, _duration, _deltaTime);
+      }
+      _deltaTime += Time.deltaTime;
+    }
+  }
+}
