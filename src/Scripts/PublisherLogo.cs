@@ -107,7 +107,7 @@ public class PublisherLogo : BaseMenu
 
 		PuzzleModel.Singleton.LoadFromFileForMenu();
 
-	    if(UseARM && PuzzleModel.TypeOfMarket == TypeOfMarket.TStore)
+	    if(UseARM && PuzzleModel.TypeOfMarket == TypeOfMarket.Tstore)
         {
             IAPTstore.ApplyARM();
         }

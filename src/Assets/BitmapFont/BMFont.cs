@@ -462,11 +462,11 @@ public class BMFont {
         _typingToLastPosition = _typingToPosition;
     }
 
-    public void DrawStringOnGUIAtRatioPosition(float left, float top, float width, float height, string sentence, int offsetTypingToPosition, bool isAutoReturn = true) {
+    public void DrawStringOnGUIAtRatioPosition(float left, float top, float width, float height, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
         DrawStringOnGUI(new Rect(left * PuzzleModel.GUIResolution.x, top * PuzzleModel.GUIResolution.y, width * PuzzleModel.GUIResolution.x, height * PuzzleModel.GUIResolution.y), sentence, offsetTypingToPosition, isAutoReturn);
     }
 
-    public void DrawCenterStringOnGUI(float x, float y, string sentence, int offsetTypingToPosition, bool isAutoReturn = true) {
+    public void DrawCenterStringOnGUI(float x, float y, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
         float width = 0;
         for (int i = 0; i < sentence.Length; i++) {
             char c = sentence[i];
@@ -485,7 +485,7 @@ public class BMFont {
         DrawStringOnGUI(new Rect(guiRatio.x * x - (width / 2), guiRatio.y * y - (_common.lineHeight / 1.6f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
 
-    public void DrawCenterStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition, bool isAutoReturn = true) {
+    public void DrawCenterStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
         float width = 0;
         for (int i = 0; i < sentence.Length; i++) {
             char c = sentence[i];
@@ -503,7 +503,7 @@ public class BMFont {
         DrawStringOnGUI(new Rect(position.x - (width / 2), position.y - (_common.lineHeight / 1.6f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
     
-    public void DrawRightStringOnGUI(float x, float y, string sentence, int offsetTypingToPosition, bool isAutoReturn = true) {
+    public void DrawRightStringOnGUI(float x, float y, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
         float width = 0;
         for (int i = 0; i < sentence.Length; i++) {
             char c = sentence[i];
@@ -522,7 +522,7 @@ public class BMFont {
         DrawStringOnGUI(new Rect(guiRatio.x * x - width, guiRatio.y * y - (_common.lineHeight / 1.6f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
 
-    public void DrawRightStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition, bool isAutoReturn = true) {
+    public void DrawRightStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
         float width = 0;
         for (int i = 0; i < sentence.Length; i++) {
             char c = sentence[i];
@@ -540,7 +540,7 @@ public class BMFont {
         DrawStringOnGUI(new Rect(position.x - width, position.y - (_common.lineHeight / 2f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
     
-    public void DrawLeftStringOnGUI(float x, float y, string sentence, int offsetTypingToPosition, bool isAutoReturn = true) {
+    public void DrawLeftStringOnGUI(float x, float y, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
         float width = 0;
         for (int i = 0; i < sentence.Length; i++) {
             char c = sentence[i];
@@ -559,7 +559,7 @@ public class BMFont {
         DrawStringOnGUI(new Rect(guiRatio.x * x, guiRatio.y * y - (_common.lineHeight / 1.6f), width + 6f * Screen.width / PuzzleModel.GUIResolution.x, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
 
-    public void DrawLeftStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition, bool isAutoReturn = true) {
+    public void DrawLeftStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
         float width = 0;
         for (int i = 0; i < sentence.Length; i++) {
             char c = sentence[i];

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using mygame;
 
 public class SelectStageMenu2 : BaseMenu
 {
