@@ -93,6 +93,7 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			string root = Path.Combine(Application.dataPath, "Resources");
+			if (path.IndexOf('\0') >= 0) path = path.Substring(0, path.IndexOf('\0'));   // a native path ends at NUL
 			foreach (string[] k in kinds)
 			{
 				Type made = typeof(Object).Assembly.GetType("UnityEngine." + k[1]);
@@ -103,7 +104,7 @@ namespace UnityEngine
 				string name = Path.GetFileNameWithoutExtension(file);
 				Object o = k[0] == ".prefab" ? Prefab(name, File.ReadAllLines(file)) : Read(file, k[0]);
 				if (!(o is GameObject)) o.name = name;
-				return cache[file] = o;
+				return k[1] == "TextAsset" ? o : cache[file] = o;   // text is read anew: the editor rewrites it
 			}
 			return null;
 		}
@@ -209,6 +210,13 @@ namespace UnityEngine
 		{
 			var inv = CultureInfo.InvariantCulture;
 			if (type == typeof(string)) return s;
+			if (type.IsArray)  // items split by commas, e.g. Slots=true,true,false
+			{
+				string[] items = s.Length == 0 ? new string[0] : s.Split(',');
+				Array a = Array.CreateInstance(type.GetElementType(), items.Length);
+				for (int i = 0; i < items.Length; i++) a.SetValue(Parse(type.GetElementType(), items[i].Trim()), i);
+				return a;
+			}
 			if (type == typeof(Vector3) || type == typeof(Vector2) || type == typeof(Color))
 			{
 				float[] v = Array.ConvertAll(s.Split(','), x => float.Parse(x.Trim(), inv));

@@ -382,8 +382,17 @@ namespace UnityEngine
 				}
 				catch (Exception e) { error = e.InnerException?.Message ?? e.Message; bytes = new byte[0]; }
 			});
+			inFlight.Add(task);
 		}
 		public bool isDone { get { return task.IsCompleted; } }
+
+		// While a request is in flight a frame lasts at least its real time, as on the device.
+		static readonly List<Task> inFlight = new List<Task>();
+		internal static void Pace(float seconds)
+		{
+			inFlight.RemoveAll(t => t.IsCompleted);
+			if (inFlight.Count > 0) Task.WaitAny(inFlight.ToArray(), (int)(seconds * 1000));
+		}
 		public float progress { get { return isDone ? 1 : 0; } }
 		public string text { get { return isDone && bytes != null ? Encoding.UTF8.GetString(bytes) : ""; } }
 		public void Dispose() { }

@@ -242,7 +242,8 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text) { return DoButton("Button", position, text, null); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return DoButton("Button", position, text, null); }
 		public static bool Button(Rect position, Texture image) { return DoButton("Button", position, null, image); }
-		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return DoButton("Button", position, content.text, content.image); }
+		// an image button records its tooltip as its text when it has none (the editor's part palette)
+		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return DoButton("Button", position, content.text != "" ? content.text : content.tooltip, content.image); }
 
 		public static bool Toggle(Rect position, bool value, string text) { return DoButton("Toggle", position, text, null) ? !value : value; }
 
@@ -300,11 +301,7 @@ namespace UnityEngine
 		public static void Box(Rect position, string text) { Record("Box", position, text, null); }
 		public static void Box(Rect position, string text, GUIStyle style) { Record("Box", position, text, null); }
 
-		public static void DrawTexture(Rect position, Texture image)
-		{
-			if (image == null) Debug.Log("GUI.DrawTexture: texture is null");
-			else Record("Texture", position, null, image);
-		}
+		public static void DrawTexture(Rect position, Texture image) { if (image != null) Record("Texture", position, null, image); }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { DrawTexture(position, image); }
 
 		// The view's content is at viewRect coordinates, shifted by the scroll position and clipped to position (less the scrollbars).

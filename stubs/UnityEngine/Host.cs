@@ -29,6 +29,7 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			WWW.Pace(FrameTime);
 			Time.time += FrameTime;
 			Time.frameCount++;
 			Debug.Lines.Clear();

@@ -15,7 +15,8 @@ public abstract class ClientObject : PuzzleObject
     /// </summary>
     public static string JsonClientURL
     {
-        get { return "http://score-server.example/watchmender/commercial/ScoreServer.php"; }
+        get { string server = Environment.GetEnvironmentVariable("WATCHMENDER_SERVER"); // 서버 대역(stubs/GameServer)을 가리키는 설정
+            return string.IsNullOrEmpty(server) ? "http://score-server.example/watchmender/commercial/ScoreServer.php" : server.TrimEnd('/') + "/ScoreServer.php"; }
     }
 
     /// <summary>

@@ -1,0 +1,107 @@
+// The example host: does what the Unity player does for these scripts. It builds the first scene from
+// the scene table, runs frames, follows Application.LoadLevel, and reads a script of user actions:
+//   wait SECONDS | click NAME | mouse X Y | down B | up B | hold KEY | release KEY | press KEY
+//   type TEXT | answer Yes|No | screen
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        if (args.Length < 1 || !Scenes.Has(args[0]))
+        {
+            Console.Error.WriteLine("usage: dotnet run --project example -- SCENE [SCRIPT]");
+            return 2;
+        }
+        string data = Environment.GetEnvironmentVariable("WATCHMENDER_DATA");
+        Application.persistentDataPath = string.IsNullOrEmpty(data) ? Path.Combine(Path.GetTempPath(), "watchmender-data") : data;
+        Directory.CreateDirectory(Application.persistentDataPath);
+        Application.isEditor = args[0] == "PuzzleLogin" || args[0] == "PuzzleManager";
+
+        Host.SceneBuilder = Scenes.Build;
+        Host.LoadScene(args[0]);
+        if (args.Length < 2)
+        {
+            Host.Run(8f);
+            Screen();
+            return 0;
+        }
+        foreach (string raw in File.ReadAllLines(args[1]))
+        {
+            string line = raw.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            Run(line);
+            if (OS.TerminateRequested) { Console.WriteLine("(terminated)"); break; }
+        }
+        return 0;
+    }
+
+    static void Run(string line)
+    {
+        string[] w = line.Split(new[] { ' ' }, 2);
+        string arg = w.Length > 1 ? w[1] : string.Empty;
+        switch (w[0])
+        {
+        case "wait": Host.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+        case "click": Click(arg); break;
+        case "mouse":
+            string[] xy = arg.Split(' ');
+            Input.mousePosition = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), UnityEngine.Screen.height - float.Parse(xy[1], CultureInfo.InvariantCulture), 0);
+            Host.Frame();
+            break;
+        case "down": Input.SetMouseButton(int.Parse(arg), true); Host.Frame(); break;
+        case "up": Input.SetMouseButton(int.Parse(arg), false); Host.Frame(); break;
+        case "hold": Input.SetKey(Key(arg), true); Host.Frame(); break;
+        case "release": Input.SetKey(Key(arg), false); Host.Frame(); break;
+        case "press": Input.SetKey(Key(arg), true); Host.Frame(); Input.SetKey(Key(arg), false); Host.Frame(); break;
+        case "type": Input.TypeText(arg); Host.Frame(); break;
+        case "answer": OS.AnswerDialog(arg); Host.Frame(); break;
+        case "screen": Screen(); break;
+        default: throw new ArgumentException("unknown command: " + line);
+        }
+    }
+
+    static KeyCode Key(string name)
+    {
+        return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    // A click on the control drawn last frame with that text or texture name: a tap at its centre.
+    static void Click(string name)
+    {
+        GUIRecord target = GUI.LastFrame.LastOrDefault(r => r.Text == name || r.Texture == name);
+        if (target == null)
+            throw new ArgumentException("nothing named '" + name + "' on the screen");
+        Input.mousePosition = new Vector3(target.Rect.center.x, UnityEngine.Screen.height - target.Rect.center.y, 0);
+        Input.SetMouseButton(0, true);
+        Host.Frame();
+        Input.SetMouseButton(0, false);
+        Host.Frame();
+    }
+
+    static void Screen()
+    {
+        Console.WriteLine("== scene " + Application.loadedLevelName);
+        foreach (GUIRecord r in GUI.LastFrame)
+        {
+            string what = !string.IsNullOrEmpty(r.Text) ? "\"" + r.Text + "\"" : "";
+            if (!string.IsNullOrEmpty(r.Texture)) what += " [" + r.Texture + "]";
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0,-13} {1,6:0} {2,6:0} {3,6:0} {4,6:0}  {5}", r.Kind, r.Rect.x, r.Rect.y, r.Rect.width, r.Rect.height, what));
+        }
+        if (OS.OpenDialog != null)
+            Console.WriteLine("  dialog: " + OS.OpenDialog.Title + " / " + OS.OpenDialog.Message + " [" + string.Join("|", OS.OpenDialog.Buttons) + "]");
+        Camera cam = Camera.main;
+        foreach (Part p in UnityEngine.Object.FindObjectsOfType(typeof(Part)).Cast<Part>())
+        {
+            Vector3 s = cam ? cam.WorldToScreenPoint(p.transform.position) : Vector3.zero;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  part {0} at ({1:0}, {2:0}) depth {3}", p.gameObject.name, s.x, UnityEngine.Screen.height - s.y, p.Depth));
+        }
+    }
+}
