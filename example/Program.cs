@@ -6,30 +6,24 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 
 public static class Program
 {
     public static int Main(string[] args)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         if (args.Length < 1 || !Scenes.Has(args[0]))
         {
             Console.Error.WriteLine("usage: dotnet run --project example -- SCENE [SCRIPT]");
             return 2;
         }
         string data = Environment.GetEnvironmentVariable("WATCHMENDER_DATA");
-        Application.persistentDataPath = string.IsNullOrEmpty(data) ? Path.Combine(Path.GetTempPath(), "watchmender-data") : data;
-        Directory.CreateDirectory(Application.persistentDataPath);
-        Application.isEditor = args[0] == "PuzzleLogin" || args[0] == "PuzzleManager";
-
-        Host.SceneBuilder = Scenes.Build;
-        Host.LoadScene(args[0]);
+        Start(args[0], string.IsNullOrEmpty(data) ? Path.Combine(Path.GetTempPath(), "watchmender-data") : data);
         if (args.Length < 2)
         {
             Host.Run(8f);
-            Screen();
+            Console.Write(Screen());
             return 0;
         }
         foreach (string raw in File.ReadAllLines(args[1]))
@@ -37,13 +31,27 @@ public static class Program
             string line = raw.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
             Console.WriteLine("> " + line);
-            Run(line);
+            if (line == "screen") Console.Write(Screen()); else Do(line);
             if (OS.TerminateRequested) { Console.WriteLine("(terminated)"); break; }
         }
         return 0;
     }
 
-    static void Run(string line)
+    // The player's start: its data folder, then the first scene.
+    public static void Start(string scene, string dataFolder)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Application.persistentDataPath = dataFolder;
+        Directory.CreateDirectory(dataFolder);
+        Application.isEditor = scene.StartsWith("PuzzleLogin") || scene.StartsWith("PuzzleManager");
+        if (Application.isEditor) { UnityEngine.Screen.width = 1280; UnityEngine.Screen.height = 800; }   // the editor runs on a PC
+        Host.SceneBuilder = Scenes.Build;
+        Host.LoadScene(scene);
+    }
+
+    // One command of a script.
+    public static void Do(string line)
     {
         string[] w = line.Split(new[] { ' ' }, 2);
         string arg = w.Length > 1 ? w[1] : string.Empty;
@@ -63,7 +71,6 @@ public static class Program
         case "press": Input.SetKey(Key(arg), true); Host.Frame(); Input.SetKey(Key(arg), false); Host.Frame(); break;
         case "type": Input.TypeText(arg); Host.Frame(); break;
         case "answer": OS.AnswerDialog(arg); Host.Frame(); break;
-        case "screen": Screen(); break;
         default: throw new ArgumentException("unknown command: " + line);
         }
     }
@@ -86,22 +93,25 @@ public static class Program
         Host.Frame();
     }
 
-    static void Screen()
+    // The scene, the controls of the last frame, the open device dialog and each part on the screen.
+    public static string Screen()
     {
-        Console.WriteLine("== scene " + Application.loadedLevelName);
+        var sb = new StringBuilder();
+        sb.AppendLine("== scene " + Application.loadedLevelName);
         foreach (GUIRecord r in GUI.LastFrame)
         {
             string what = !string.IsNullOrEmpty(r.Text) ? "\"" + r.Text + "\"" : "";
             if (!string.IsNullOrEmpty(r.Texture)) what += " [" + r.Texture + "]";
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0,-13} {1,6:0} {2,6:0} {3,6:0} {4,6:0}  {5}", r.Kind, r.Rect.x, r.Rect.y, r.Rect.width, r.Rect.height, what));
+            sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  {0,-13} {1,6:0} {2,6:0} {3,6:0} {4,6:0}  {5}", r.Kind, r.Rect.x, r.Rect.y, r.Rect.width, r.Rect.height, what));
         }
         if (OS.OpenDialog != null)
-            Console.WriteLine("  dialog: " + OS.OpenDialog.Title + " / " + OS.OpenDialog.Message + " [" + string.Join("|", OS.OpenDialog.Buttons) + "]");
+            sb.AppendLine("  dialog: " + OS.OpenDialog.Title + " / " + OS.OpenDialog.Message + " [" + string.Join("|", OS.OpenDialog.Buttons) + "]");
         Camera cam = Camera.main;
         foreach (Part p in UnityEngine.Object.FindObjectsOfType(typeof(Part)).Cast<Part>())
         {
             Vector3 s = cam ? cam.WorldToScreenPoint(p.transform.position) : Vector3.zero;
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  part {0} at ({1:0}, {2:0}) depth {3}", p.gameObject.name, s.x, UnityEngine.Screen.height - s.y, p.Depth));
+            sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  part {0} at ({1:0}, {2:0}) depth {3}", p.gameObject.name, s.x, UnityEngine.Screen.height - s.y, p.Depth));
         }
+        return sb.ToString();
     }
 }

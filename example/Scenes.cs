@@ -4,9 +4,22 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
-    static readonly Dictionary<string, Action> Table = new Dictionary<string, Action>
+    // made on first use: the parts' tables are initialised in no set order across the partial files
+    static Dictionary<string, Action> _table;
+    static Dictionary<string, Action> Table { get { return _table ?? (_table = Join(StartScenes, MenuScenes, PlayerScenes, EditorScenes)); } }
+
+    static Dictionary<string, Action> Join(params Dictionary<string, Action>[] parts)
+    {
+        var all = new Dictionary<string, Action>();
+        foreach (var part in parts)
+            foreach (var scene in part) all.Add(scene.Key, scene.Value);
+        return all;
+    }
+
+    // The game's first scenes (G1).
+    static readonly Dictionary<string, Action> StartScenes = new Dictionary<string, Action>
     {
         { "PublisherLogo", () => Menu<PublisherLogo>(m => { m.TypeOfStore = TypeOfMarket.GooglePlay; m.Currency = TypeOfCurrency.Won; m.UseKakaoTalk = true; m.AppType = "Full"; }) },
         { "DeveloperLogo", () => Menu<DeveloperLogo>() },
@@ -25,14 +38,14 @@ public static class Scenes
 
     // The menu scenes: a main camera with an audio source carrying the scene's script, and the
     // full-screen background plate (a GUITexture) that BaseMenu sizes and the menus paint.
-    static T Menu<T>(Action<T> set = null) where T : BaseMenu
+    internal static T Menu<T>(Action<T> set = null, GameObject camera = null) where T : BaseMenu
     {
         var background = new GameObject("Background");
         background.AddComponent<GUITexture>();
-        return AddScript<T>(MainCamera(), m => { m.Background = background; if (set != null) set(m); });
+        return AddScript<T>(camera ?? MainCamera(), m => { m.Background = background; if (set != null) set(m); });
     }
 
-    static GameObject MainCamera()
+    internal static GameObject MainCamera()
     {
         var go = new GameObject("Main Camera");
         go.AddComponent<Camera>();
@@ -41,7 +54,7 @@ public static class Scenes
     }
 
     // Fields are set before Awake runs, as the inspector's values are.
-    static T AddScript<T>(GameObject go, Action<T> set) where T : MonoBehaviour
+    internal static T AddScript<T>(GameObject go, Action<T> set) where T : MonoBehaviour
     {
         go.SetActive(false);
         var script = go.AddComponent<T>();
@@ -50,8 +63,28 @@ public static class Scenes
         return script;
     }
 
-    static GUISkin Skin()
+    // The scene's GUISkin, with the custom styles the editor indexes (customStyles[0..7]).
+    internal static GUISkin Skin()
     {
-        return new GUISkin();
+        var skin = new GUISkin();
+        skin.customStyles = new GUIStyle[8];
+        for (int i = 0; i < skin.customStyles.Length; i++) skin.customStyles[i] = new GUIStyle();
+        return skin;
+    }
+
+    // The puzzle scenes (player and editor): the camera box carrying the main camera with the
+    // scene's script, the audio listener, the main and reflected lights and the background plate.
+    internal static T Puzzle<T>(Action<T> set = null) where T : PuzzleBase
+    {
+        var cameraBox = new GameObject("CameraBox");
+        var camera = MainCamera();
+        camera.transform.parent = cameraBox.transform;
+        var listener = new GameObject("AudioListener");
+        var main = new GameObject("MainLight");
+        main.AddComponent<Light>();
+        var reflected = new GameObject("ReflectedLight");
+        reflected.AddComponent<Light>();
+        return Menu<T>(m => { m.SkinCustom = Skin(); m.AudioListenerObject = listener; m.MainLightObject = main; m.ReflectedLightObject = reflected;
+            m.AlertAudioSource = camera.GetComponent<AudioSource>(); if (set != null) set(m); }, camera);
     }
 }

@@ -1,0 +1,53 @@
+extern alias server;
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+
+// Runs the example host as the user runs it, against one server stand-in started for the whole test run.
+public static class TestHost
+{
+    public static readonly server::GameServer Server = StartServer();
+
+    static server::GameServer StartServer()
+    {
+        var s = new server::GameServer(0, new[] { new System.Collections.Generic.KeyValuePair<string, string>("admin", "secret") }, new[] { "Lobby", "Floor1" });
+        s.Start();
+        Environment.SetEnvironmentVariable("WATCHMENDER_SERVER", s.BaseUrl);
+        return s;
+    }
+
+    public static string NewDataFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "wm-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    // `dotnet Example.dll SCENE SCRIPT` with the given data folder; returns what it printed.
+    public static string Run(string dataFolder, string scene, params string[] script)
+    {
+        string file = Path.Combine(dataFolder, "script.txt");
+        File.WriteAllLines(file, script);
+        var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+        psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Example.dll"));
+        psi.ArgumentList.Add(scene);
+        psi.ArgumentList.Add(file);
+        psi.Environment["WATCHMENDER_SERVER"] = Server.BaseUrl;
+        psi.Environment["WATCHMENDER_DATA"] = dataFolder;
+        using (Process p = Process.Start(psi))
+        {
+            var err = p.StandardError.ReadToEndAsync();
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            if (p.ExitCode != 0) throw new Exception("example host failed:\n" + output + err.Result);
+            return output + err.Result;
+        }
+    }
+
+    // A save file of the game, read back the way PuzzleModel writes it.
+    public static Hashtable ReadSave(string dataFolder, string name)
+    {
+        return PuzzleModel.BinaryToHashtable(Crypto3DES.Decrypt3DES(File.ReadAllBytes(Path.Combine(dataFolder, name))));
+    }
+}
