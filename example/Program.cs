@@ -1,7 +1,7 @@
 // The example host: does what the Unity player does for these scripts. It builds the first scene from
 // the scene table, runs frames, follows Application.LoadLevel, and reads a script of user actions:
 //   wait SECONDS | click NAME | mouse X Y | down B | up B | hold KEY | release KEY | press KEY
-//   type TEXT | answer Yes|No | screen
+//   type TEXT | answer Yes|No | scroll DELTA (mouse wheel) | screen
 using System;
 using System.Globalization;
 using System.IO;
@@ -62,17 +62,25 @@ public static class Program
         case "mouse":
             string[] xy = arg.Split(' ');
             Input.mousePosition = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), UnityEngine.Screen.height - float.Parse(xy[1], CultureInfo.InvariantCulture), 0);
+            Finger();
             Host.Frame();
             break;
-        case "down": Input.SetMouseButton(int.Parse(arg), true); Host.Frame(); break;
-        case "up": Input.SetMouseButton(int.Parse(arg), false); Host.Frame(); break;
+        case "down": Input.SetMouseButton(int.Parse(arg), true); Finger(); Host.Frame(); break;
+        case "up": Input.SetMouseButton(int.Parse(arg), false); Finger(); Host.Frame(); break;
         case "hold": Input.SetKey(Key(arg), true); Host.Frame(); break;
         case "release": Input.SetKey(Key(arg), false); Host.Frame(); break;
         case "press": Input.SetKey(Key(arg), true); Host.Frame(); Input.SetKey(Key(arg), false); Host.Frame(); break;
         case "type": Input.TypeText(arg); Host.Frame(); break;
         case "answer": OS.AnswerDialog(arg); Host.Frame(); break;
+        case "scroll": Input.SetAxis("Mouse ScrollWheel", float.Parse(arg, CultureInfo.InvariantCulture)); Host.Frame(); break;
         default: throw new ArgumentException("unknown command: " + line);
         }
+    }
+
+    // On the phone (the game, not the editor) the finger pressed with down 0 is also a touch where the mouse is.
+    static void Finger()
+    {
+        if (!Application.isEditor) Input.SetTouches(Input.GetMouseButton(0) ? new[] { new Touch { position = Input.mousePosition } } : null);
     }
 
     static KeyCode Key(string name)
@@ -106,6 +114,8 @@ public static class Program
         }
         if (OS.OpenDialog != null)
             sb.AppendLine("  dialog: " + OS.OpenDialog.Title + " / " + OS.OpenDialog.Message + " [" + string.Join("|", OS.OpenDialog.Buttons) + "]");
+        if (Debug.Lines.Count > 0)   // the last frame's 3D lines (grid, relationships, marks), counted by colour
+            sb.AppendLine("  lines " + string.Join(", ", Debug.LineColors.GroupBy(ColorName).Select(g => g.Key + " " + g.Count())));
         Camera cam = Camera.main;
         foreach (Part p in UnityEngine.Object.FindObjectsOfType(typeof(Part)).Cast<Part>())
         {
@@ -113,5 +123,14 @@ public static class Program
             sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  part {0} at ({1:0}, {2:0}) depth {3}", p.gameObject.name, s.x, UnityEngine.Screen.height - s.y, p.Depth));
         }
         return sb.ToString();
+    }
+
+    static string ColorName(Color c)
+    {
+        string[] names = { "red", "green", "magenta", "cyan", "gray", "white" };
+        Color[] colors = { Color.red, Color.green, Color.magenta, Color.cyan, Color.gray, Color.white };
+        for (int i = 0; i < names.Length; i++)
+            if (Mathf.Abs(colors[i].r - c.r) + Mathf.Abs(colors[i].g - c.g) + Mathf.Abs(colors[i].b - c.b) < 0.01f) return names[i];
+        return string.Format("#{0:X2}{1:X2}{2:X2}", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255));
     }
 }

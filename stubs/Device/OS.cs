@@ -18,7 +18,7 @@ public static class OS
     public static string LastKakaoLink;
     public static bool TerminateRequested;
     public static bool KakaoLinkAvailable = true;
-    public static string Clipboard = string.Empty;
+    public static string Clipboard = System.Environment.GetEnvironmentVariable("WATCHMENDER_CLIPBOARD") ?? string.Empty;   // what the device holds at start
     public static bool AppMintVisible;
     public static bool PushNotificationOn;
     public static string BundleIdentifier { get { return "com.example.watchmender"; } }

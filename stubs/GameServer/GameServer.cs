@@ -48,6 +48,8 @@ public sealed class GameServer : IDisposable
 	public int StageCount { get { lock (_gate) return _stages.Count; } }
 	public int ResultCount { get { lock (_gate) return _results.Count; } }
 	public int ScoreCount { get { lock (_gate) return _scores.Count; } }
+	/// <summary>The best score a client user sent for a stage (0 when none).</summary>
+	public uint BestScore(uint clientUserNo, string serialNo) { lock (_gate) { Hashtable s; return _scores.TryGetValue(clientUserNo + "/" + serialNo, out s) ? U(s, "Score") : 0; } }
 
 	/// <summary>Port 0 picks a free port.</summary>
 	public GameServer(int port, IEnumerable<KeyValuePair<string, string>> accounts, IEnumerable<string> groups)
@@ -176,7 +178,6 @@ public sealed class GameServer : IDisposable
 				{
 					stage["PuzzleStageNo"] = stageNo = ++_lastStageNo;
 					stage["CreatedTime"] = Time(DateTime.Now);
-					if (Convert.ToString(stage["SerialNo"]).Trim().Length == 0) stage["SerialNo"] = "S" + stageNo.ToString("D4");
 					stage["OrderNo"] = order;
 					_stages.Add(stage);
 				}

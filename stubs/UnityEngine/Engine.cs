@@ -62,11 +62,12 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static List<KeyValuePair<Vector3, Vector3>> Lines = new List<KeyValuePair<Vector3, Vector3>>();  // this frame's lines
+		public static List<Color> LineColors = new List<Color>();                                                // and their colours
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine(e); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { Lines.Add(new KeyValuePair<Vector3, Vector3>(start, end)); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { Lines.Add(new KeyValuePair<Vector3, Vector3>(start, end)); LineColors.Add(color); }
 		public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white); }
 	}
 

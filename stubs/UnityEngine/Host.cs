@@ -32,7 +32,7 @@ namespace UnityEngine
 			WWW.Pace(FrameTime);
 			Time.time += FrameTime;
 			Time.frameCount++;
-			Debug.Lines.Clear();
+			Debug.Lines.Clear(); Debug.LineColors.Clear();
 			Input.BeginFrame();
 			foreach (MonoBehaviour mb in MonoBehaviour.live.ToArray())
 				if (mb.Runs && mb.awoken && !mb.started) { mb.started = true; mb.Callback("Start"); }
@@ -46,6 +46,8 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in MonoBehaviour.live.ToArray())
 					if (mb.Runs && mb.awoken) mb.Callback("OnGUI");
 			});
+			foreach (MonoBehaviour mb in MonoBehaviour.live.ToArray())   // scripts on a camera draw after it renders (the next one, after this OnGUI)
+				if (mb.Runs && mb.started && mb.GetComponent<Camera>() != null) mb.Callback("OnPostRender");
 			Input.EndFrame();
 			if (Application.pendingLevel != null) LoadScene(Application.pendingLevel);
 		}
@@ -65,7 +67,7 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			Application.pendingLevel = null;
 			Application.loadedLevelName = "";
-			Debug.Lines.Clear();
+			Debug.Lines.Clear(); Debug.LineColors.Clear();
 			Resources.Clear();
 			QuitRequested = false;
 			Input.ResetState();

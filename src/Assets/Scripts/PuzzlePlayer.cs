@@ -190,6 +190,10 @@ public sealed class PuzzlePlayer : PuzzleBase {
             _stage = new PuzzleStage();
             _stage.AssignFrom(model.CurrentStage);
         }
+        if (ReturnLevel.Equals("PuzzleManager")) { // 에디터의 Play: 스테이지 정보는 일련번호로 찾는다
+            SI = new StageInfo(0, _stage.SerialNo, 1, false, false, true, 0, 0, 0);
+            foreach (StageInfo[] infos in StageInfo.StageInfos) foreach (StageInfo info in infos) if (info.SerialNo == _stage.SerialNo) SI = info;
+        }
 
         _isFirstCompleted = false;
         _isSecondCompleted = false;
@@ -1550,7 +1554,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 
 	private void ExitOnClearBoard() {
 		_isExitingOnBoard = true;
-		PopSceneHistory();
+		if (!ReturnLevel.Equals("PuzzleManager")) PopSceneHistory(); // 에디터에서는 장면 기록이 없다
 		StartCoroutine(ExitToScene(0f));
 	}
 

@@ -53,12 +53,12 @@ public class _GenerateResources
 			int resolutionIndex = 0;
 			foreach (string res in _resolutions)
 			{
-				string resourcesAnotherPath = Path.Combine(RealDataPath, "..\\Resources_" + res);
+				string resourcesAnotherPath = Path.Combine(RealDataPath, ".." + Path.DirectorySeparatorChar + "Resources_" + res);
 				Directory.CreateDirectory(resourcesAnotherPath);
 
 				foreach (DirectoryInfo subDI in resourcesDI.GetDirectories("*", SearchOption.AllDirectories))
 				{
-					string newSubDirectory = Path.Combine(resourcesAnotherPath, subDI.FullName.Replace(resourcesDI.FullName + "\\", string.Empty));
+					string newSubDirectory = Path.Combine(resourcesAnotherPath, subDI.FullName.Replace(resourcesDI.FullName + Path.DirectorySeparatorChar, string.Empty));
 					if (!Directory.Exists(newSubDirectory))
 						Directory.CreateDirectory(newSubDirectory);
 				}

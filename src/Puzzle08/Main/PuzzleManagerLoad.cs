@@ -133,7 +133,6 @@ public class _Load {
 	int	id							= GUIUtility.GetControlID(FocusType.Passive);
 	switch (Event.current.GetTypeForControl(id)) {
 		case EventType.MouseDown:
-		case EventType.Repaint:
 		Inactivate();
 		break;
 	}
@@ -194,7 +193,6 @@ public class _Load {
 	int	id							= GUIUtility.GetControlID(FocusType.Passive);
 	switch (Event.current.GetTypeForControl(id)) {
 		case EventType.MouseDown:
-		case EventType.Repaint:
 		Inactivate();
 		break;
 	}

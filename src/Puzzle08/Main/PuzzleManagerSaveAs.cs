@@ -142,7 +142,6 @@ public class _SaveAs {
 	int	id							= GUIUtility.GetControlID(FocusType.Passive);
 	switch (Event.current.GetTypeForControl(id)) {
 		case EventType.MouseDown:
-		case EventType.Repaint:
 		Inactivate();
 		break;
 	}

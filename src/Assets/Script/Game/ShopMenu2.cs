@@ -33,6 +33,7 @@ public class ShopMenu2 : BaseMenu {
         _isLoading = false;
         if(Products != null && _priceTextures == null)
             Products = null;
+        StartCoroutine(IAPBase.FetchPIDsFromElvitec());
 
         OS.LogEvent("ShopMenu");
     }

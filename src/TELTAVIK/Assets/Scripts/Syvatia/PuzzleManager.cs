@@ -1196,6 +1196,11 @@ public sealed class PuzzleManager : PuzzleBase
 				_MANAGER.SaveToBytesFiles(_TEXT_FILES);
 				this.LoadDialogs();
 			}
+			if (GUI.Button(new Rect(_LBL_X - 105, _LBL_Y, 100, 20), "Gen. Resources") && !_generateResources.IsActivated()) {
+				this.HideAllDialog();
+				_generateResources.IsShowL0 = true;
+			}
+			_generateResources.DrawL0();
 			_LBL_Y += 25;
 		}
 
