@@ -1,6 +1,6 @@
-using UnityEngine;
 // Stand-in for the market billing SDKs (T store, olleh market, OZ store, Google Play, N store; not shipped):
 // each gold pack is asked of IAPBase.Purchase, which answers unpaid.
+using UnityEngine;
 public class IAPMarket<T> : IAPBase
 {
     static readonly string _market = typeof(T).Name.Substring(3);
