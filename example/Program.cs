@@ -45,7 +45,7 @@ public static class Program
         Application.persistentDataPath = dataFolder;
         Directory.CreateDirectory(dataFolder);
         Application.isEditor = scene.StartsWith("PuzzleLogin") || scene.StartsWith("PuzzleManager");
-        if (Application.isEditor) { UnityEngine.Screen.width = 1280; UnityEngine.Screen.height = 800; }   // the editor runs on a PC
+        if (Application.isEditor) { UnityEngine.Screen.width = 1280; UnityEngine.Screen.height = 960; }   // the editor runs on a PC
         Host.SceneBuilder = Scenes.Build;
         Host.LoadScene(scene);
     }

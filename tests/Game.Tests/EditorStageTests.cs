@@ -11,27 +11,27 @@ public class EditorStageTests
 {
     // a spring and a gear fitted into mesh (F) with Serial No. and Time Limit set, the gear left selected
     static readonly string[] Build = {
-        "mouse 60 410", "down 0", "up 0", "click Special Gear", "click Spring_NormalMedium_00_Brass", "hold LeftAlt", "mouse 640 400", "down 0", "up 0", "release LeftAlt",
-        "mouse 60 410", "down 0", "up 0", "click Gear", "click Gear_NormalMedium_00_Brass", "hold LeftAlt", "mouse 770 400", "down 0", "up 0", "release LeftAlt",
-        "mouse 770 421", "down 0", "up 0", "press F", "mouse 1220 342", "down 0", "up 0", "type SERIAL", "mouse 1220 387", "down 0", "up 0", "type 45",
-        "mouse 640 300", "down 0", "up 0", "mouse 789 421", "down 0", "up 0", "wait 1", "screen" };
-    static readonly string[] Select = { "mouse 789 421", "down 0", "up 0", "wait 1", "screen" };
+        "mouse 60 410", "down 0", "up 0", "click Special Gear", "click Spring_NormalMedium_00_Brass", "hold LeftAlt", "mouse 640 480", "down 0", "up 0", "release LeftAlt",
+        "mouse 60 410", "down 0", "up 0", "click Gear", "click Gear_NormalMedium_00_Brass", "hold LeftAlt", "mouse 796 480", "down 0", "up 0", "release LeftAlt",
+        "mouse 796 505", "down 0", "up 0", "press F", "mouse 1220 342", "down 0", "up 0", "type SERIAL", "mouse 1220 387", "down 0", "up 0", "type 45",
+        "mouse 640 360", "down 0", "up 0", "mouse 819 505", "down 0", "up 0", "wait 1", "screen" };
+    static readonly string[] Select = { "mouse 819 505", "down 0", "up 0", "wait 1", "screen" };
 
     static string[] SaveAs(string title) { return new[] { "click Save As", "wait 0.5", "click Lobby", "wait 0.5", "mouse 300 119", "down 0", "up 0", "type " + title, "click OK", "wait 0.5" }; }
 
-    // the editor's settings as an earlier session left them (ID kept, so the password has focus); sync to HD is the toggle's value
+    // the editor's settings as an earlier session left them (ID kept, so the password has focus); sync to HD switched on with its toggle
     static string Editor(string serial, bool syncToHD, params object[] steps)
     {
         string data = TestHost.NewDataFolder();
-        File.WriteAllText(Path.Combine(data, "PuzzleManager.json"), "{\"ID\":\"admin\",\"ShowDepth\":63,\"UseSnap\":true,\"UseGrid\":true,\"IsShowMessage\":true,\"IsShowRelationship\":true,\"IsSyncToHD\":" + (syncToHD ? "true" : "false") + "}");
-        string[] script = new object[] { "wait 0.5", "type secret", "click Login", "wait 2" }.Concat(steps).SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
+        File.WriteAllText(Path.Combine(data, "PuzzleManager.json"), "{\"ID\":\"admin\",\"ShowDepth\":63,\"UseSnap\":true,\"UseGrid\":true,\"IsShowMessage\":true,\"IsShowRelationship\":true}");
+        string[] script = new object[] { "wait 0.5", "type secret", "click Login", "wait 2", syncToHD ? new[] { "click Sync. to HD" } : new string[0] }.Concat(steps).SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
         return TestHost.Run(data, "PuzzleLogin", script.Select(l => l.Replace("SERIAL", serial)).ToArray());
     }
 
     static string[] Screens(string output) { return output.Split("> screen").Skip(1).ToArray(); }
     static string Lines(string screen, string start) { return string.Join("\n", screen.Split('\n').Where(l => l.TrimStart().StartsWith(start))); }
     // the parts where they are, the relationship lines and the selected gear's turning: what shows the train meshing
-    static string Train(string screen) { return Lines(screen, "part ") + Lines(screen, "lines ") + Lines(screen, "Label            117    758"); }
+    static string Train(string screen) { return Lines(screen, "part ") + Lines(screen, "lines ") + Lines(screen, "Label            117    918"); }
 
     // a copy of src/Assets to run the host in (its data path is the src/Assets nearest the working directory)
     static string Project()
@@ -104,7 +104,7 @@ public class EditorStageTests
     {
         string assets = Project(), txt = Path.Combine(assets, "Dialogs", "English.txt");
         File.WriteAllText(txt, File.ReadAllText(txt).Replace("Master: So you are the new apprentice.", "Master: Mind the new spring, apprentice.").Replace("{PROLOGUE}", "{PROLOGUE}\n: Ticktock.\n{OLD-PROLOGUE}"));
-        string output = In(assets, () => Editor("00-00", false, "mouse 1220 342", "down 0", "up 0", "type 00-00", "mouse 640 300", "down 0", "up 0",
+        string output = In(assets, () => Editor("00-00", false, "mouse 1220 342", "down 0", "up 0", "type 00-00", "mouse 640 360", "down 0", "up 0",
             "click Regen. Dialog", "screen"));
         Assert.Contains("TextArea           0     43   1166    110  \"Master: Mind the new spring, apprentice.", output);
         // the game's story scene then types the new prologue, one glyph a letter
@@ -134,7 +134,7 @@ public class EditorStageTests
         try
         {
             Application.dataPath = Path.Combine(root, "Assets");
-            Screen.width = 1280; Screen.height = 800;
+            Screen.width = 1280; Screen.height = 960;
             var gen = new _GenerateResources { IsShowL0 = true };
             new GameObject("Editor").AddComponent<Driver>().Draw = gen.DrawL0;
             Host.Frame();

@@ -8,7 +8,7 @@ using Xunit;
 // The stage editor (E1-E5, E12, E13) as its user runs it, and the model rules under it.
 public class EditorTests
 {
-    static readonly string[] Login = { "wait 1", "type admin", "mouse 638 445", "down 0", "up 0", "type secret", "click Login", "wait 2" };
+    static readonly string[] Login = { "wait 1", "type admin", "mouse 638 525", "down 0", "up 0", "type secret", "click Login", "wait 2" };
 
     static string[] At(int x, int y) { return new[] { "mouse " + x + " " + y, "down 0", "up 0" }; }
 
@@ -33,7 +33,7 @@ public class EditorTests
     public void LoginRefusesAWrongPasswordThenOpensTheEditorAndKeepsTheId()
     {
         string data = TestHost.NewDataFolder();
-        string output = TestHost.Run(data, "PuzzleLogin", "wait 1", "type admin", "mouse 638 445", "down 0", "up 0", "type wrong", "click Login", "wait 2", "screen",
+        string output = TestHost.Run(data, "PuzzleLogin", "wait 1", "type admin", "mouse 638 525", "down 0", "up 0", "type wrong", "click Login", "wait 2", "screen",
             "press Backspace", "press Backspace", "press Backspace", "press Backspace", "press Backspace", "type secret", "click Login", "wait 2", "screen");
         string[] s = Screens(output);
         Assert.Contains("== scene PuzzleLogin", s[0]);
@@ -43,16 +43,16 @@ public class EditorTests
         Assert.Contains("\"ID\":\"admin\"", File.ReadAllText(Path.Combine(data, "PuzzleManager.json")));
 
         string again = TestHost.Run(data, "PuzzleLogin", "wait 1", "screen");
-        Assert.Equal("admin", Field(again, 563, 388));
+        Assert.Equal("admin", Field(again, 563, 468));
     }
 
     [Fact]
     public void SpringAndTwoGearsPlacedFromThePaletteMeshAndAPivotTakesTheGearsCentre()
     {
-        string output = Run(Place("Special Gear", "Spring_NormalSmall_00_Brass", 640, 400), Place("Gear", "Gear_NormalMedium_00_Brass", 750, 400),
-            Place("Gear", "Gear_NormalSmall_00_Brass", 860, 400), "screen",
-            At(750, 420), "press F", At(860, 420), "press F", "screen",
-            Place("Pivot", "Pivot_1_Brass", 765, 410), "screen");
+        string output = Run(Place("Special Gear", "Spring_NormalSmall_00_Brass", 640, 480), Place("Gear", "Gear_NormalMedium_00_Brass", 772, 480),
+            Place("Gear", "Gear_NormalSmall_00_Brass", 904, 480), "screen",
+            At(772, 504), "press F", At(904, 504), "press F", "screen",
+            Place("Pivot", "Pivot_1_Brass", 790, 492), "screen");
         string[] s = Screens(output);
         Assert.Contains("object 3p, all_gear 3p, normal_gear 2p, static_gear 1p", s[0]);
         Assert.Contains("red 28", s[0]);          // two links, each drawn from both ends, teeth not yet in mesh
@@ -67,7 +67,7 @@ public class EditorTests
     public void SelectedGearMovesRotatesAndSnapsThenUndoAndRedoRestoreIt()
     {
         string ctrlZ = "press Z";
-        string output = Run(Place("Gear", "Gear_NormalMedium_00_Brass", 750, 400), At(750, 420), "screen",
+        string output = Run(Place("Gear", "Gear_NormalMedium_00_Brass", 772, 480), At(772, 504), "screen",
             "hold LeftShift", "press RightArrow", "press PageUp", "release LeftShift", "press RightArrow", "press UpArrow", "screen",
             "press S", "screen",
             "hold LeftControl", ctrlZ, ctrlZ, ctrlZ, ctrlZ, ctrlZ, "screen",
@@ -112,19 +112,19 @@ public class EditorTests
     [Fact]
     public void ViewTogglesHideWhatTheyNameAndTheCameraPansTiltsAndZooms()
     {
-        string output = Run(Place("Special Gear", "Spring_NormalSmall_00_Brass", 640, 400), Place("Gear", "Gear_NormalMedium_00_Brass", 750, 400), "screen",
+        string output = Run(Place("Special Gear", "Spring_NormalSmall_00_Brass", 640, 480), Place("Gear", "Gear_NormalMedium_00_Brass", 772, 480), "screen",
             "click Relationship", "click Info. Mark", "screen", "click Grid", "click Message", "screen",
-            "mouse 640 600", "down 2", "mouse 540 500", "up 2", "screen",
+            "mouse 640 680", "down 2", "mouse 540 580", "up 2", "screen",
             "press Minus", "screen", "scroll 1", "scroll 1", "screen",
             At(1185, 517), "screen");
         string[] s = Screens(output);
         Assert.Contains("lines magenta 6, #595959 922, red 14", s[0]);   // info mark of the spring, grid, one link
         Assert.Contains("lines #595959 922\n", s[1]);
         Assert.DoesNotContain("lines", s[2]);
-        Assert.Contains("TextArea           0    685", s[1]);
+        Assert.Contains("TextArea           0    845", s[1]);
         Assert.DoesNotContain("TextArea", s[2]);
-        Assert.Equal("(640, 421)", PartAt(s[2], "Spring_NormalSmall_00_Brass"));
-        Assert.Equal("(564, 347)", PartAt(s[3], "Spring_NormalSmall_00_Brass"));   // panned with the middle button
+        Assert.Equal("(640, 506)", PartAt(s[2], "Spring_NormalSmall_00_Brass"));
+        Assert.Equal("(549, 416)", PartAt(s[3], "Spring_NormalSmall_00_Brass"));   // panned with the middle button
         string tilted = PartAt(s[4], "Spring_NormalSmall_00_Brass"), zoomed = PartAt(s[5], "Spring_NormalSmall_00_Brass");
         Assert.NotEqual(PartAt(s[3], "Spring_NormalSmall_00_Brass"), tilted);
         Assert.NotEqual(tilted, zoomed);
@@ -135,11 +135,11 @@ public class EditorTests
     public void DeveloperCameraPansTiltsAndZooms()
     {
         string output = TestHost.Run(TestHost.NewDataFolder(), "PuzzleManagerForDeveloper", "wait 1", "screen",
-            "mouse 640 400", "down 2", "mouse 540 300", "screen", "up 2", "hold LeftControl", "down 2", "mouse 540 200", "screen",
+            "mouse 640 480", "down 2", "mouse 540 380", "screen", "up 2", "hold LeftControl", "down 2", "mouse 540 280", "screen",
             "up 2", "release LeftControl", "scroll 1", "scroll 1", "screen");
         string[] s = Screens(output).Select(x => PartAt(x, "Pivot_3_Steel")).ToArray();
-        Assert.Equal("(809, 522)", s[0]);
-        Assert.Equal("(727, 442)", s[1]);
+        Assert.Equal("(843, 627)", s[0]);
+        Assert.Equal("(744, 531)", s[1]);
         Assert.Equal(4, s.Distinct().Count());
     }
 

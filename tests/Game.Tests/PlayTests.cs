@@ -23,15 +23,16 @@ public class PlayTests
     }
 
     // Drags 00-00's two scroll gears onto its pivot and its destination. A gripped gear is held half a unit
-    // beyond the finger: 56 px above it on this camera. The gear left in the scroll moves to its middle.
+    // beyond the finger: 56 px above it 800 px high, where the two lie 75 px apart. The gear left in the scroll moves to its middle.
     static string[] PutScrollGears(string look, params string[] between)
     {
         var p = Parts(look);
         Vector2[] scroll = p.Where(kv => kv.Key.Contains("@scroll")).Select(kv => kv.Value).OrderBy(v => v.x).ToArray();
         Vector2 pivot = p["Pivot_1_Brass"], dest = p["DestinationPivot_1_Brass"], middle = (scroll[0] + scroll[1]) / 2;
-        return new[] { "mouse " + scroll[0].x + " " + scroll[0].y, "down 0", "mouse " + pivot.x + " " + (pivot.y + 56), "wait 0.2", "up 0", "wait 0.5" }
+        int grip = Mathf.RoundToInt(56 * (dest.x - pivot.x) / 75);
+        return new[] { "mouse " + scroll[0].x + " " + scroll[0].y, "down 0", "mouse " + pivot.x + " " + (pivot.y + grip), "wait 0.2", "up 0", "wait 0.5" }
             .Concat(between)
-            .Concat(new[] { "mouse " + middle.x + " " + middle.y, "down 0", "mouse " + dest.x + " " + (dest.y + 56), "wait 0.2", "up 0" }).ToArray();
+            .Concat(new[] { "mouse " + middle.x + " " + middle.y, "down 0", "mouse " + dest.x + " " + (dest.y + grip), "wait 0.2", "up 0" }).ToArray();
     }
 
     static string[] Script(params IEnumerable<string>[] parts) { return parts.SelectMany(p => p).ToArray(); }
@@ -126,7 +127,7 @@ public class PlayTests
     }
 
     // The editor: logged in, 00-00 loaded from the hard disk; Play at full screen, its conversation read.
-    static readonly string[] Login = { "wait 1", "mouse 600 400", "down 0", "up 0", "type admin", "mouse 600 445", "down 0", "up 0", "type secret",
+    static readonly string[] Login = { "wait 1", "mouse 600 480", "down 0", "up 0", "type admin", "mouse 600 525", "down 0", "up 0", "type secret",
         "click Login", "wait 3", "click Harddisk", "wait 0.5", "click 00-00", "wait 0.5" };
     static readonly string[] EditorPlay = Script(new[] { "click Play", "wait 0.2", "click Full Screen", "wait 2" }, Conversation, new[] { "wait 1" });
 
