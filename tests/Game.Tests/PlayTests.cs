@@ -134,7 +134,8 @@ public class PlayTests
     [Fact]
     public void TheEditorPlaysTheStageAndReplaysTheResultItSaved()
     {
-        string data = TestHost.NewDataFolder();
+        // the editor's client data has the Lobby nearly passed: the clear opens the next floor, and Play still returns to the editor
+        string data = Menus.Client(c => { foreach (string serial in new[] { "00-01", "00-02", "00-03", "00-04", "00-05" }) c.SetStageScore(serial, 1); });
         string[] put = PutScrollGears(TestHost.Run(TestHost.NewDataFolder(), "PuzzleLogin", Script(Login, EditorPlay, new[] { "screen" })));
         int results = TestHost.Server.ResultCount;
 
@@ -146,6 +147,7 @@ public class PlayTests
         Assert.Contains("[StageClear_ClearText]", screens[1]);
         Assert.Equal(results + 1, TestHost.Server.ResultCount);          // the play sent its result
         Assert.StartsWith(" PuzzleManager", screens[2]);                 // back in the editor, the result listed
+        Assert.Contains(1, ((ArrayList)Menus.Data(data)["FloorPermissions"]).Cast<int>());
         Assert.Matches(@"SelectionGrid +112 +182 .* - admin, 1\d\.\d\ds""", screens[2]);
         Assert.StartsWith(" PuzzlePlayer", screens[3]);                  // the replay: the gears where they were put, the stage cleared
         var replay = Parts(screens[3]);

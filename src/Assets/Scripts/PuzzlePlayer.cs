@@ -652,7 +652,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                             !model.ClientData.GetFloorPermission(i + 1) && model.ClientData.IsCompletedFloor(i)) {
                             PuzzleModel.Singleton.ClientData.SetFloorPermission(i + 1, true);
                             PuzzleModel.Singleton.ClientData.SetPaidStage(StageInfo.StageInfos[i + 1 + 1][0].SerialNo);
-                            ReturnLevel = "SelectStageMenu"; // openNewFloor!!
+                            if (!ReturnLevel.Equals("PuzzleManager")) ReturnLevel = "SelectStageMenu"; // openNewFloor!! (에디터의 Play는 에디터로 돌아간다)
                             _openNewFloorNumber = i + 1;
                         }
                         #endregion
