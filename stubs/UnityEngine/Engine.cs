@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
+	public enum SystemLanguage { Chinese, English, Japanese, Korean, Unknown }
+
 	public static class Application
 	{
 		static string data, persistent;
@@ -18,6 +20,13 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		public static string loadedLevelName = "";
 		public static bool isPlaying { get { return true; } }
+		// the device's language: the machine's UI culture, settable by the host
+		public static SystemLanguage systemLanguage = Language(System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
+		static SystemLanguage Language(string iso)
+		{
+			switch (iso) { case "ko": return SystemLanguage.Korean; case "ja": return SystemLanguage.Japanese; case "zh": return SystemLanguage.Chinese; case "en": return SystemLanguage.English; }
+			return SystemLanguage.Unknown;
+		}
 
 		// the nearest src/Assets going up from the working directory or from the program's folder
 		public static string dataPath

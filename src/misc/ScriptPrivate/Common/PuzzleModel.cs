@@ -34,7 +34,7 @@ public partial class PuzzleModel
 	public static string Currency = "Won";							// "Won" / "Dollar"
 	public static string PhoneNumberNow = string.Empty;				// 지금 기기의 전화번호
 	public static string PMIDNow = string.Empty;						// 지금 기기의 PMID
-	public static string DefaultLanguage = "English";				// 엔진에 시스템 언어가 없으므로 설정값
+	public static string DefaultLanguage = "English";				// 한국어, 일본어, 중국어가 아닌 기기의 언어
 
 	public static string GUIResolutionString
 	{
@@ -64,7 +64,15 @@ public partial class PuzzleModel
 	/// <summary> 게임에서 쓰는 언어 ("Korean", "English", "Japanese", "Chinese") </summary>
 	public static string Language()
 	{
-		return IsOnlyKorean ? "Korean" : DefaultLanguage;
+		if (IsOnlyKorean)
+			return "Korean";
+		switch (Application.systemLanguage)
+		{
+			case SystemLanguage.Korean: return "Korean";
+			case SystemLanguage.Japanese: return "Japanese";
+			case SystemLanguage.Chinese: return "Chinese";
+			default: return DefaultLanguage;
+		}
 	}
 
 	/// <summary> 단어 단위 줄바꿈: 띄어쓰기가 없는 중국어, 일본어는 글자 단위 </summary>
