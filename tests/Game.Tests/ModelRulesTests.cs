@@ -36,6 +36,7 @@ public class ModelRulesTests
     {
         try
         {
+            UnityEngine.Application.systemLanguage = UnityEngine.SystemLanguage.English;
             Assert.Equal("Yes", DialogManager.GetSentence("DIA-YES"));
             Assert.Equal("NO-SUCH-KEY", DialogManager.GetSentence("NO-SUCH-KEY"));
             Assert.Null(DialogManager.GetConversation("NO-SUCH-KEY"));
@@ -44,13 +45,21 @@ public class ModelRulesTests
             Assert.False(string.IsNullOrEmpty(opening[0].Text));
             string english = DialogManager.GetSentence("DIA-DIFF-PHONE");
 
-            PuzzleModel.IsOnlyKorean = true;
+            UnityEngine.Application.systemLanguage = UnityEngine.SystemLanguage.Korean;   // the device's language
             Assert.NotEqual("Yes", DialogManager.GetSentence("DIA-YES"));        // Korean has its own
             Assert.Equal(english, DialogManager.GetSentence("DIA-DIFF-PHONE"));  // missing in Korean: English
+            Assert.True(PuzzleModel.WordWrap());
+            UnityEngine.Application.systemLanguage = UnityEngine.SystemLanguage.Japanese;
+            Assert.Equal("Japanese", PuzzleModel.Language());
+            Assert.False(PuzzleModel.WordWrap());
+            Assert.Equal("Yes", DialogManager.GetSentence("DIA-YES"));           // no Japanese sentences: English
+            PuzzleModel.IsOnlyKorean = true;                                      // a Korean-only build ignores the device
+            Assert.Equal("Korean", PuzzleModel.Language());
         }
         finally
         {
             PuzzleModel.IsOnlyKorean = false;
+            UnityEngine.Application.systemLanguage = UnityEngine.SystemLanguage.English;
         }
     }
 }
