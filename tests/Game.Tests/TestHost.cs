@@ -35,6 +35,7 @@ public static class TestHost
         psi.ArgumentList.Add(file);
         psi.Environment["WATCHMENDER_SERVER"] = Server.BaseUrl;
         psi.Environment["WATCHMENDER_DATA"] = dataFolder;
+        psi.Environment["LC_ALL"] = "en_US.UTF-8";     // the device's language: the tests read English
         using (Process p = Process.Start(psi))
         {
             var err = p.StandardError.ReadToEndAsync();
