@@ -12,8 +12,8 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		internal int w, h;
-		public virtual int width { get { return w; } set { w = value; } }
-		public virtual int height { get { return h; } set { h = value; } }
+		public virtual int width { get { return w; } }
+		public virtual int height { get { return h; } }
 	}
 
 	public class Texture2D : Texture
@@ -25,9 +25,6 @@ namespace UnityEngine
 			if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be width*height");
 			colors.CopyTo(pixels, 0);
 		}
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
 		public void Apply() { }  // the pixels are kept as set; there is no GPU copy to upload
 	}
 
@@ -43,8 +40,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; internal set; }  // seconds; 0 when unknown
-		public int frequency { get; internal set; }
-		public int channels { get; internal set; }
 
 		// RIFF/WAVE header: the format chunk gives the rate, the data chunk the size
 		internal static AudioClip FromFile(string file)
@@ -59,8 +54,6 @@ namespace UnityEngine
 				int size = BitConverter.ToInt32(b, p + 4);
 				if (id == "fmt " && p + 20 <= b.Length)
 				{
-					clip.channels = BitConverter.ToInt16(b, p + 10);
-					clip.frequency = BitConverter.ToInt32(b, p + 12);
 					byteRate = BitConverter.ToInt32(b, p + 16);
 				}
 				else if (id == "data" && byteRate > 0) clip.length = (float)Math.Min(size, b.Length - p - 8) / byteRate;
@@ -73,9 +66,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Color color = Color.white;
-		public Texture mainTexture;
 		public Material() { }
-		public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
 	}
 
 	public static class Resources

@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static bool isEditor;
 		public static int targetFrameRate = -1;
 		public static string loadedLevelName = "";
-		public static bool isPlaying { get { return true; } }
 		// the device's language: the machine's UI culture, settable by the host
 		public static SystemLanguage systemLanguage = Language(System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
 		static SystemLanguage Language(string iso)
@@ -64,8 +63,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float deltaTime { get { return Host.FrameTime; } }
-		public static float realtimeSinceStartup { get { return (float)(DateTime.Now - Process.start).TotalSeconds; } }
-		static class Process { internal static readonly DateTime start = DateTime.Now; }
 	}
 
 	public static class Debug
@@ -73,11 +70,9 @@ namespace UnityEngine
 		public static List<KeyValuePair<Vector3, Vector3>> Lines = new List<KeyValuePair<Vector3, Vector3>>();  // this frame's lines
 		public static List<Color> LineColors = new List<Color>();                                                // and their colours
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine(e); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { Lines.Add(new KeyValuePair<Vector3, Vector3>(start, end)); LineColors.Add(color); }
-		public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white); }
 	}
 
 	public static class Screen
@@ -107,7 +102,7 @@ namespace UnityEngine
 	// A perspective camera looking along its transform's forward (+z), over the whole screen.
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
+		public float fieldOfView = 60, nearClipPlane = 0.3f;
 		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		public static Camera main
 		{
@@ -119,8 +114,6 @@ namespace UnityEngine
 			}
 		}
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		float TanHalf { get { return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -157,14 +150,13 @@ namespace UnityEngine
 	public class AudioListener : Behaviour
 	{
 		public static float volume = 1;
-		public static bool pause;
 	}
 
 	// Plays "virtually": isPlaying stays true for the clip's length (until Stop when the length is unknown or it loops).
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, mute;
+		public bool loop;
 		public float volume = 1, pitch = 1;
 		bool playing, paused;
 		float started, pausedAt;
@@ -184,15 +176,14 @@ namespace UnityEngine
 		}
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public class AnimationState : TrackedReference
 	{
 		public string name;
-		public float speed = 1, time, length = 1, weight = 1;
+		public float speed = 1, time, length = 1;
 		public bool enabled;
 		public WrapMode wrapMode;
-		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 	}
 
 	// Named states that run for their length (seconds, default 1) at their speed; a prefab names them:
@@ -202,7 +193,6 @@ namespace UnityEngine
 		List<AnimationState> states = new List<AnimationState>();
 		List<AnimationState> queued = new List<AnimationState>();
 		public WrapMode wrapMode;
-		public bool playAutomatically = true;
 		internal string clips
 		{
 			set
@@ -220,7 +210,6 @@ namespace UnityEngine
 			states.Add(new AnimationState { name = name, length = length });
 		}
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
-		public int GetClipCount() { return states.Count; }
 		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 		public bool Play() { return states.Count > 0 && Play(states[0].name); }
@@ -234,7 +223,6 @@ namespace UnityEngine
 			return true;
 		}
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void CrossFade(string name) { Play(name); }
 		// plays when the ones playing now have finished
 		public AnimationState CrossFadeQueued(string name, float fadeLength)
 		{
@@ -276,15 +264,13 @@ namespace UnityEngine
 	{
 		public Texture texture;
 		public Rect pixelInset;
-		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled = true, castShadows = true, receiveShadows = true;
+		public bool castShadows = true, receiveShadows = true;
 		public Material[] materials = new Material[0];
 		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { materials = new[] { value }; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 	public class MeshRenderer : Renderer { }
 
@@ -348,7 +334,6 @@ namespace UnityEngine
 			return hit.collider != null;
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity); }
-		public static bool Raycast(Ray ray, float distance) { return Raycast(ray, out RaycastHit hit, distance); }
 	}
 
 	// A real HTTP request: POST when there is post data (headers applied), else GET.
@@ -356,15 +341,10 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient();
 		readonly Task task;
-		public string url { get; private set; }
 		public byte[] bytes { get; private set; }
-		public string error { get; private set; }
 
-		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
-			this.url = url;
 			var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
 			if (postData != null)
 			{
@@ -387,10 +367,9 @@ namespace UnityEngine
 					using (HttpResponseMessage res = await client.SendAsync(req))
 					{
 						bytes = await res.Content.ReadAsByteArrayAsync();
-						if (!res.IsSuccessStatusCode) error = (int)res.StatusCode + " " + res.ReasonPhrase;
 					}
 				}
-				catch (Exception e) { error = e.InnerException?.Message ?? e.Message; bytes = new byte[0]; }
+				catch (Exception) { bytes = new byte[0]; }
 			});
 			inFlight.Add(task);
 		}
@@ -403,10 +382,8 @@ namespace UnityEngine
 			inFlight.RemoveAll(t => t.IsCompleted);
 			if (inFlight.Count > 0) Task.WaitAny(inFlight.ToArray(), (int)(seconds * 1000));
 		}
-		public float progress { get { return isDone ? 1 : 0; } }
 		public string text { get { return isDone && bytes != null ? Encoding.UTF8.GetString(bytes) : ""; } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return System.Net.WebUtility.UrlDecode(s); }
 	}
 }

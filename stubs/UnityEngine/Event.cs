@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public static Event current;
 
-		public Event() { }
 		internal Event(EventType type, Vector2 mousePosition) { this.type = type; this.mousePosition = mousePosition; }
 
 		public void Use() { type = EventType.Used; }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FocusType { Native, Keyboard, Passive }
+	public enum FocusType { Passive }
 
 	// One thing the last Repaint pass drew; Rect in screen (GUI) pixels, Texture = the texture's name.
 	public class GUIRecord
@@ -21,7 +21,6 @@ namespace UnityEngine
 		public string text = string.Empty;
 		public Texture image;
 		public string tooltip = string.Empty;
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text ?? string.Empty; }
 		public GUIContent(Texture image, string tooltip) { this.image = image; this.tooltip = tooltip ?? string.Empty; }
 	}
@@ -160,9 +159,6 @@ namespace UnityEngine
 		}
 
 		// --- groups: offset and clip ---
-		public static void BeginGroup(Rect position) { PushGroup(position, position.position); }
-		public static void EndGroup() { PopGroup(); }
-
 		internal static void PushGroup(Rect clip, Vector2 origin)
 		{
 			s_groups.Push(new KeyValuePair<Vector2, Rect>(s_offset, s_clip));

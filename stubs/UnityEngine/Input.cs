@@ -20,7 +20,7 @@ namespace UnityEngine
 		public Vector2 position; // screen coordinates (origin bottom-left)
 	}
 
-	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+	public enum TouchScreenKeyboardType { Default, ASCIICapable }
 
 	// The on-screen keyboard: Input.TypeText types into the open one, Return closes it (done).
 	public class TouchScreenKeyboard

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public int GetInstanceID() { return id; }
 
 		static bool Dead(Object o) { return (object)o == null || o.destroyed; }
 		public static implicit operator bool(Object o) { return !Dead(o); }
@@ -61,7 +60,6 @@ namespace UnityEngine
 			else obj.destroyed = true;
 		}
 		public static void DestroyObject(Object obj) { Destroy(obj); }
-		public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
 		public static Object FindObjectOfType(Type type)
 		{
@@ -90,12 +88,7 @@ namespace UnityEngine
 		internal bool inScene;
 		bool self = true;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] types) : this(name, true)
-		{
-			foreach (Type t in types) AddComponent(t);
-		}
 		GameObject(string name, bool withTransform)
 		{
 			this.name = name;
@@ -105,13 +98,11 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return self; } }
 		public bool activeInHierarchy
 		{
 			get { Transform p = transform.parent; return self && !destroyed && ((object)p == null || p.gameObject.activeInHierarchy); }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public bool active { get { return activeInHierarchy; } }
 		public void SetActive(bool value)
 		{
 			self = value;
@@ -130,25 +121,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-			return null;
-		}
-		public T[] GetComponents<T>() where T : Component { return components.FindAll(c => c is T).ConvertAll(c => (T)c).ToArray(); }
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : null;
-		}
-		public T[] GetComponentsInChildren<T>() where T : Component
-		{
-			var list = new List<T>();
-			if (!activeInHierarchy) return list.ToArray();
-			list.AddRange(GetComponents<T>());
-			foreach (Transform c in transform.children) list.AddRange(c.gameObject.GetComponentsInChildren<T>());
-			return list.ToArray();
-		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
@@ -170,8 +142,6 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 
 		// Calls methodName with value (or with no argument) on every behaviour of this object that has it.
 		public void SendMessage(string methodName, object value)
@@ -182,21 +152,6 @@ namespace UnityEngine
 				MethodInfo m = MonoBehaviour.FindMethod(c.GetType(), methodName, 1) ?? MonoBehaviour.FindMethod(c.GetType(), methodName, 0);
 				if (m != null) MonoBehaviour.Call(c, m, m.GetParameters().Length == 1 ? new[] { value } : null);
 			}
-		}
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
-		public static GameObject Find(string name)
-		{
-			string[] path = name.Split(new[] { '/' }, 2);
-			foreach (GameObject go in scene)
-			{
-				if (go.name != path[0] || !go.activeInHierarchy) continue;
-				if (path.Length == 1) return go;
-				if ((object)go.transform.parent != null) continue;
-				Transform t = go.transform.Find(path[1]);
-				if (t != null) return t.gameObject;
-			}
-			return null;
 		}
 
 		// Awake on every not-yet-awoken behaviour of this active tree, once all of its components exist.
@@ -245,17 +200,7 @@ namespace UnityEngine
 		public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }
 		public AudioSource audio { get { return go.audio; } }
 		public Camera camera { get { return go.camera; } }
-		public Collider collider { get { return go.collider; } }
-		public Animation animation { get { return go.animation; } }
-		public GUITexture guiTexture { get { return go.guiTexture; } }
-		public Renderer renderer { get { return go.renderer; } }
-		public Light light { get { return go.light; } }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName) { go.SendMessage(methodName, null); }
 
 		internal virtual void DoAwake() { }
 		internal virtual void Kill() { destroyed = true; }
@@ -317,11 +262,7 @@ namespace UnityEngine
 			get { return (object)parentT == null ? lr : parentT.rotation * lr; }
 			set { lr = (object)parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return (object)parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		// setting the parent keeps the world position, rotation and scale
 		public Transform parent
@@ -341,12 +282,9 @@ namespace UnityEngine
 			Vector3 ps = (object)p == null ? Vector3.one : p.lossyScale;
 			ls = new Vector3(ps.x == 0 ? s.x : s.x / ps.x, ps.y == 0 ? s.y : s.y / ps.y, ps.z == 0 ? s.z : s.z / ps.z);
 		}
-		public Transform root { get { return (object)parentT == null ? this : parentT.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; (object)t != null; t = t.parentT) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
 
 		// a child by name, or a path "a/b" of child names
 		public Transform Find(string name)
@@ -364,14 +302,6 @@ namespace UnityEngine
 		public Transform FindChild(string name) { return Find(name); }
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { lr = lr * Quaternion.Euler(xAngle, yAngle, zAngle); }
-		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
-		public void Rotate(Vector3 axis, float angle) { lr = lr * Quaternion.AngleAxis(angle, axis); }
-		public void Translate(Vector3 translation) { position += rotation * translation; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		internal override Component Clone()
 		{
@@ -411,7 +341,6 @@ namespace UnityEngine
 		internal bool awoken, started;
 
 		public bool useGUILayout = true;
-		public static void print(object message) { Debug.Log(message); }
 
 		// a method of that name and parameter count, any visibility, declared here or in a base class
 		internal static MethodInfo FindMethod(Type type, string name, int args)
@@ -483,11 +412,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine c in coroutines.FindAll(c => c.owner == this && c.methodName == methodName)) c.done = true;
-			coroutines.RemoveAll(c => c.done);
-		}
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in coroutines.FindAll(c => c.owner == this)) c.done = true;
 			coroutines.RemoveAll(c => c.done);
 		}
 
