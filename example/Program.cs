@@ -88,7 +88,7 @@ public static class Program
         return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
     }
 
-    // A click on the control drawn last frame with that text or texture name: a tap at its centre.
+    // A click on the control drawn last frame with that text or texture name: a tap at its centre (on the phone also a touch).
     static void Click(string name)
     {
         GUIRecord target = GUI.LastFrame.LastOrDefault(r => r.Text == name || r.Texture == name);
@@ -96,8 +96,10 @@ public static class Program
             throw new ArgumentException("nothing named '" + name + "' on the screen");
         Input.mousePosition = new Vector3(target.Rect.center.x, UnityEngine.Screen.height - target.Rect.center.y, 0);
         Input.SetMouseButton(0, true);
+        Finger();
         Host.Frame();
         Input.SetMouseButton(0, false);
+        Finger();
         Host.Frame();
     }
 

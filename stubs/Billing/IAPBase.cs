@@ -21,11 +21,6 @@ public class IAPBase
     public delegate void QueryMarketProcess();
 
     public static string SeqNo = string.Empty;
-    // Only a test sets this: then a market purchase is paid and its gold added. Nothing else does.
-    public static bool TestPurchasesSucceed;
-    // "<market> <gold>" of the last purchase asked of a market, and whether it was paid.
-    public static string LastPurchase;
-    public static bool LastPurchasePaid;
     static int _seq;
 
     public static IEnumerator FetchPIDsFromElvitec()
@@ -50,13 +45,6 @@ public class IAPBase
 
     protected static void Purchase(string market, uint gold)
     {
-        LastPurchase = market + " " + gold;
-        LastPurchasePaid = TestPurchasesSucceed;
-        if (!TestPurchasesSucceed) {
-            Debug.Log(market + ": purchase of " + gold + " gold cancelled, unpaid (SeqNo " + SeqNo + ")");
-            return;
-        }
-        PuzzleModel.Singleton.ClientData.Gold += gold;
-        PuzzleModel.Singleton.SaveToFileForClientData();
+        Debug.Log(market + ": purchase of " + gold + " gold cancelled, unpaid (SeqNo " + SeqNo + ")");
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the native device bridge OS (Android/iOS plugin, not shipped): dialogs, browser,
-// Kakao link, ads and device values kept as plain static state that the host and tests read and set.
+// Kakao link, ads and device values kept as plain static state that the host reads and sets.
 using UnityEngine;
 
 public static class OS
@@ -14,13 +14,9 @@ public static class OS
 
     // The dialog on screen (null when none); AnswerDialog closes it.
     public static DeviceDialog OpenDialog { get; private set; }
-    public static string LastWebUrl;
-    public static string LastKakaoLink;
     public static bool TerminateRequested;
     public static bool KakaoLinkAvailable = true;
     public static string Clipboard = System.Environment.GetEnvironmentVariable("WATCHMENDER_CLIPBOARD") ?? string.Empty;   // what the device holds at start
-    public static bool AppMintVisible;
-    public static bool PushNotificationOn;
     public static string BundleIdentifier { get { return "com.example.watchmender"; } }
 
     public static void ShowDialog(string title, string msg, string yes, GameObject target, string callback)
@@ -48,7 +44,7 @@ public static class OS
     public static void LogEvent(string name, string key, string value) { Debug.Log("LogEvent " + name + " " + key + "=" + value); }
 
     public static bool IsConnectedNetwork() { return true; }
-    public static void ShowWebBrowser(string url) { LastWebUrl = url; Debug.Log("ShowWebBrowser " + url); }
+    public static void ShowWebBrowser(string url) { Debug.Log("ShowWebBrowser " + url); }
     public static void TerminatePuzzle() { TerminateRequested = true; Debug.Log("TerminatePuzzle"); }
 
     // The ad offer wall stand-in gives nothing: the callback is told 0 gold.
@@ -57,7 +53,7 @@ public static class OS
     public static void UpdateFreeGold() { }
 
     public static bool CanOpenKakaoLink() { return KakaoLinkAvailable; }
-    public static void SendKakaoLink(string message) { LastKakaoLink = message; }
+    public static void SendKakaoLink(string message) { Debug.Log("SendKakaoLink " + message); }
     public static string GetClieboardText() { return Clipboard; }
 
     public static string GetPhoneNumber() { return "01000000000"; }
@@ -69,9 +65,11 @@ public static class OS
     public static string GetVersionOfElvitecType() { return "1.0.0"; }
     public static int GetNumericVersion() { return 100; }
 
-    public static void ShowAppMint() { AppMintVisible = true; }
-    public static void HideAppMint() { AppMintVisible = false; }
+    // The stand-in device shows no ad banner.
+    public static void ShowAppMint() { }
+    public static void HideAppMint() { }
     // No notices are published to the stand-in device.
     public static void ShowNotice() { }
-    public static void SetPushNotification() { PushNotificationOn = true; }
+    // The stand-in device receives no push messages.
+    public static void SetPushNotification() { }
 }

@@ -33,8 +33,9 @@ public class MenuTests
     {
         string data = Menus.Client(c => c.Gold = 2500);
         string run = TestHost.Run(data, "PublisherLogo", Menus.Lines("wait 8", "click MainMenu_StartButton0", "wait 2", Menus.Tap(450, 460), "wait 1",
-            Menus.Tap(240, 460), "screen", "answer Yes", "wait 1", Menus.Tap(240, 460), "wait 2", "screen"));
+            "click SelectFloorMenu_Floor_1st_Locked", "screen", "answer Yes", "wait 1", "screen", "click SelectFloorMenu_Floor_1st", "wait 2", "screen"));
         Assert.Contains("dialog: Open floor / Open this floor for 2000 gold? [Yes|No]", run);
+        Assert.Equal(3, Regex.Matches(run.Split("== scene")[2], @"Texture +2\d\d +85 ").Count);   // the top bar's gold: 2,500 less 2000 is "500"
         Assert.Contains("== scene SelectStageMenu", run);
         Assert.Contains("[MenuTitle_Floor1st]", run);
         Hashtable saved = Menus.Data(data);

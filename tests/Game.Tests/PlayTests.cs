@@ -10,7 +10,9 @@ using Xunit;
 public class PlayTests
 {
     static readonly string[] Conversation = Enumerable.Repeat("click Common_TalkBox", 8).ToArray();   // 4 dialogs: finish typing, next
-    static readonly string[] Start = Script(new[] { "wait 2" }, Conversation, new[] { "wait 1" });          // the player started, 00-00's opening read
+    // From PublisherLogo through the menus to the Lobby's first stage without cards, its opening read.
+    static readonly string[] Start = Script(new[] { "wait 8", "click MainMenu_StartButton0", "wait 2", "click SelectFloorMenu_Floor_Lobby",
+        "wait 2", "mouse 85 200", "down 0", "up 0", "wait 2", "click SelectCardMenu_Go1", "wait 3" }, Conversation, new[] { "wait 1" });
 
     // Where `screen` last printed each part.
     static Dictionary<string, Vector2> Parts(string output)
@@ -49,12 +51,11 @@ public class PlayTests
     [Fact]
     public void Stage0000IsCompletedByPuttingTheScrollGearsOnItsPivots()
     {
-        string look = TestHost.Run(TestHost.NewDataFolder(), "PuzzlePlayer", Script(Start, new[] { "screen" }));   // the player as SelectCardMenu starts it
+        string look = TestHost.Run(TestHost.NewDataFolder(), "PublisherLogo", Script(Start, new[] { "screen" }));
         Assert.Equal(2, Parts(look).Keys.Count(k => k.Contains("@scroll")));
 
-        string data = TestHost.NewDataFolder();   // the Lobby's first stage from the main menu, no cards
-        string play = TestHost.Run(data, "PublisherLogo", Script(new[] { "wait 8", "click MainMenu_StartButton0", "wait 2", "mouse 240 460", "down 0", "up 0",
-            "wait 2", "mouse 85 200", "down 0", "up 0", "wait 2", "click SelectCardMenu_Go1" }, Start, PutScrollGears(look),
+        string data = TestHost.NewDataFolder();
+        string play = TestHost.Run(data, "PublisherLogo", Script(Start, PutScrollGears(look),
             new[] { "wait 3", "screen", "wait 10", "screen", "click StageClear_PrizeBox", "wait 2", "screen" }));
         string[] screens = play.Split("== scene");
         var placed = Parts(screens[1]);                                // on the pivots, the train turning the meter ...
@@ -85,11 +86,11 @@ public class PlayTests
     public void ASecondResultKeepsTheBestRecordAndPaysOnlyTheGoldNotYetEarned()
     {
         string data = TestHost.NewDataFolder();
-        string[] put = PutScrollGears(TestHost.Run(data, "PuzzlePlayer", Script(Start, new[] { "screen" })));
+        string[] put = PutScrollGears(TestHost.Run(data, "PublisherLogo", Script(Start, new[] { "screen" })));
         uint user = Convert.ToUInt32(TestHost.ReadSave(data, "ClientUser.save")["ClientUserNo"]);
         Func<string[], uint> play = (slow) =>
         {
-            string output = TestHost.Run(data, "PuzzlePlayer", Script(Start, slow, put, new[] { "wait 13", "screen" }));
+            string output = TestHost.Run(data, "PublisherLogo", Script(Start, slow, put, new[] { "wait 13", "screen" }));
             Assert.Contains("[StageClear_ClearText]", output);
             return Convert.ToUInt32(TestHost.ReadSave(data, "00-00_0.save")["Score"]);
         };
@@ -114,8 +115,8 @@ public class PlayTests
     public void PauseHoldsTheTrainAndTheMeterTillResumed()
     {
         string data = TestHost.NewDataFolder();
-        string[] put = PutScrollGears(TestHost.Run(data, "PuzzlePlayer", Script(Start, new[] { "screen" })));
-        string output = TestHost.Run(data, "PuzzlePlayer", Script(Start, put, new[] { "wait 3", "mouse 20 20", "down 0", "up 0", "wait 1", "screen",
+        string[] put = PutScrollGears(TestHost.Run(data, "PublisherLogo", Script(Start, new[] { "screen" })));
+        string output = TestHost.Run(data, "PublisherLogo", Script(Start, put, new[] { "wait 3", "mouse 20 20", "down 0", "up 0", "wait 1", "screen",
             "wait 20", "screen", "click TextMenu_Resume", "wait 1", "screen", "wait 12", "screen" }));
         string[] screens = output.Split("== scene");
         Assert.Contains("[TextMenu_Resume]", screens[1]);           // the doors close with resume and give up
