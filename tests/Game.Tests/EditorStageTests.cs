@@ -119,15 +119,14 @@ public class EditorStageTests
     [Fact]
     public void GenerateResourcesWritesAMobileCopyPerResolutionBesideAssets()
     {
-        string root = TestHost.NewDataFolder(), res = Path.Combine(root, "Assets", "Resources");
-        string[] resolutions = { "320x480", "480x800", "480x854", "540x960", "600x1024", "640x960", "720x1280", "768x1024", "768x1280", "800x1280" };
-        foreach (string f in new[] { "Background/Tower.png", "Captions/Gear.png", "Dialogs/English.bytes", "Dialogs/English.bytes.meta", "Fonts/20_English.fnt", "Fonts/30_English.fnt",
-            "Gradations/Sky.png", "GUI/black.psd", "Materials/Mobile/Brass.mat", "Materials/PC/Brass.mat", "Prefabs/Pivot_1_Brass.prefab", "Sounds/Effect/alert_1.wav", "Stages/00-00.bytes" }
-            .Concat(resolutions.Select(r => "GUI/" + r + "/Icon.png")))
+        string root = TestHost.NewDataFolder();   // a copy of the project's own Assets, so that nothing is written beside src/
+        foreach (string f in Directory.GetFiles(Application.dataPath, "*", SearchOption.AllDirectories))
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(res, f)));
-            File.WriteAllText(Path.Combine(res, f), f);
+            string to = Path.Combine(root, "Assets", Path.GetRelativePath(Application.dataPath, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
         }
+        string[] resolutions = { "320x480", "480x800", "480x854", "540x960", "600x1024", "640x960", "720x1280", "768x1024", "768x1280", "800x1280" };
         string data = Application.dataPath;
         int width = Screen.width, height = Screen.height;
         Host.Reset();
@@ -147,9 +146,19 @@ public class EditorStageTests
 
         Assert.Equal(new[] { "Assets" }.Concat(resolutions.Select(r => "Resources_" + r)).OrderBy(n => n), Directory.GetDirectories(root).Select(Path.GetFileName).OrderBy(n => n));
         string Files(string r) { string dir = Path.Combine(root, "Resources_" + r); return string.Join(" ", Directory.GetFileSystemEntries(dir, "*", SearchOption.AllDirectories).Select(p => Path.GetRelativePath(dir, p).Replace('\\', '/')).OrderBy(p => p, StringComparer.Ordinal)); }
-        Assert.Equal("Background Background/Tower.png Dialogs Dialogs/English.bytes Fonts Fonts/30_English.fnt GUI GUI/480x800 GUI/480x800/Icon.png GUI/black.psd Gradations Gradations/Sky.png " +
-            "Materials Materials/Mobile Materials/Mobile/Brass.mat Prefabs Prefabs/Pivot_1_Brass.prefab Sounds Sounds/Effect Sounds/Effect/alert_1.wav Stages Stages/00-00.bytes _480x800", Files("480x800"));
-        Assert.Contains("Fonts/20_English.fnt GUI GUI/320x480 GUI/320x480/Icon.png", Files("320x480"));
+        foreach (string r in resolutions)   // each copy keeps its own GUI and its font height, mobile materials only
+        {
+            string files = Files(r);
+            Assert.Contains("GUI/" + r + "/ButtonSkip.png", files);
+            Assert.Single(resolutions, o => files.Contains("GUI/" + o + "/"));
+            Assert.Contains(" _" + r, " " + files);
+            Assert.Contains("Stages/00-00.bytes", files);
+            Assert.Contains("Materials/Mobile/Steel.mat", files);
+            Assert.DoesNotContain("Materials/PC", files);
+            Assert.DoesNotContain("Captions", files);
+        }
+        Assert.Contains("Fonts/20.ttf", Files("320x480"));
+        Assert.DoesNotContain("Fonts/30.ttf", Files("320x480"));
     }
 
     // a stage with every property off its default and objects of each value kind the editor writes
