@@ -28,6 +28,13 @@ public class EditorStageTests
         return TestHost.Run(data, "PuzzleLogin", script.Select(l => l.Replace("SERIAL", serial)).ToArray());
     }
 
+    // Load from disk as its user does it: the list, in the folder's own order, scrolled with the wheel till the stage shows, then the stage.
+    public static string[] FromDisk(string assets, string serial)
+    {
+        int row = Array.IndexOf(Directory.GetFiles(Path.Combine(assets, "Resources", "Stages"), "*.bytes").Select(Path.GetFileNameWithoutExtension).ToArray(), serial);
+        return new[] { "click Harddisk", "wait 0.5", "mouse 130 500", "scroll " + (-row / 25f).ToString(System.Globalization.CultureInfo.InvariantCulture), "click " + serial, "wait 0.5" };
+    }
+
     static string[] Screens(string output) { return output.Split("> screen").Skip(1).ToArray(); }
     static string Lines(string screen, string start) { return string.Join("\n", screen.Split('\n').Where(l => l.TrimStart().StartsWith(start))); }
     // the parts where they are, the relationship lines and the selected gear's turning: what shows the train meshing
@@ -89,14 +96,13 @@ public class EditorStageTests
     public void WithSyncToHDTheStageFileAppearsAndLoadFromDiskOpensIt()
     {
         string assets = Project(), file = Path.Combine(assets, "Resources", "Stages", "91-03.bytes");
-        string[] s = Screens(In(assets, () => Editor("91-03", true, Build, SaveAs("Disk 91-03"), "click Save", "wait 0.5", "click New", "click OK",
-            "click Harddisk", "screen", "click 91-03", "wait 0.5", Select)));
+        string[] s = Screens(In(assets, () => Editor("91-03", true, Build, SaveAs("Disk 91-03"), "click Save", "wait 0.5")));
         Assert.True(File.Exists(file));
         Assert.False(File.Exists(Path.Combine(Application.dataPath, "Resources", "Stages", "91-03.bytes")));
         Assert.DoesNotContain("Disk 91-03", Encoding.UTF8.GetString(File.ReadAllBytes(file)));
-        Assert.Contains("\"91-03\"", Lines(s[1], "SelectionGrid"));
-        Assert.Contains("\"[ HARDDISK ] - Disk 91-03\"", s[2]);
-        Assert.Equal(Train(s[0]), Train(s[2]));
+        string[] d = Screens(In(assets, () => Editor("91-03", false, FromDisk(assets, "91-03"), Select)));   // the next start, among the shipped stages
+        Assert.Contains("\"[ HARDDISK ] - Disk 91-03\"", d[0]);
+        Assert.Equal(Train(s[0]), Train(d[0]));
     }
 
     [Fact]
@@ -119,20 +125,14 @@ public class EditorStageTests
     [Fact]
     public void GenerateResourcesWritesAMobileCopyPerResolutionBesideAssets()
     {
-        string root = TestHost.NewDataFolder();   // a copy of the project's own Assets, so that nothing is written beside src/
-        foreach (string f in Directory.GetFiles(Application.dataPath, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(root, "Assets", Path.GetRelativePath(Application.dataPath, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
+        string assets = Project(), root = Path.GetDirectoryName(assets);   // the project's own Resources, copied so that nothing is written beside src/
         string[] resolutions = { "320x480", "480x800", "480x854", "540x960", "600x1024", "640x960", "720x1280", "768x1024", "768x1280", "800x1280" };
         string data = Application.dataPath;
         int width = Screen.width, height = Screen.height;
         Host.Reset();
         try
         {
-            Application.dataPath = Path.Combine(root, "Assets");
+            Application.dataPath = assets;
             Screen.width = 1280; Screen.height = 960;
             var gen = new _GenerateResources { IsShowL0 = true };
             new GameObject("Editor").AddComponent<Driver>().Draw = gen.DrawL0;

@@ -128,8 +128,8 @@ public class PlayTests
     }
 
     // The editor: logged in, 00-00 loaded from the hard disk; Play at full screen, its conversation read.
-    static readonly string[] Login = { "wait 1", "mouse 600 480", "down 0", "up 0", "type admin", "mouse 600 525", "down 0", "up 0", "type secret",
-        "click Login", "wait 3", "click Harddisk", "wait 0.5", "click 00-00", "wait 0.5" };
+    static readonly string[] Login = Script(new[] { "wait 1", "mouse 600 480", "down 0", "up 0", "type admin", "mouse 600 525", "down 0", "up 0", "type secret",
+        "click Login", "wait 3" }, EditorStageTests.FromDisk(Application.dataPath, "00-00"));
     static readonly string[] EditorPlay = Script(new[] { "click Play", "wait 0.2", "click Full Screen", "wait 2" }, Conversation, new[] { "wait 1" });
 
     [Fact]
@@ -172,6 +172,23 @@ public class PlayTests
         Assert.Contains("[TextMenu_TimeOut]", screens[4]);               // then the doors close
         Assert.DoesNotContain("TextMenu_Resume", screens[4]);
         Assert.StartsWith(" PuzzleManager", screens[5]);
+    }
+
+    // Every stage the menus list ships its file, marked as the menus mark it, with a gold medal in reach of a clear inside a minute.
+    [Fact]
+    public void EveryListedStageLoadsWithItsTimeLimitBeatAndLevel()
+    {
+        foreach (StageInfo si in StageInfo.StageInfos.SelectMany(floor => floor))
+        {
+            var stage = new PuzzleStage();
+            stage.LoadFromFileBySerialNo(si.SerialNo, out Hashtable objects);
+            Assert.True(objects != null, si.SerialNo);
+            Assert.Equal(si.SerialNo, stage.SerialNo);
+            Assert.NotEqual("Untitled", stage.Title);
+            Assert.Equal(si.IsTimeAttack, stage.TimeLimit > 0);
+            Assert.Equal(si.IsBeatBox, stage.IsBeatStage());
+            Assert.True((1200f - 60f) / 1200f * 500f * (stage.Level * 2.5f + 1f) >= si.GoldMedalScores, si.SerialNo);
+        }
     }
 
     // Each referee kind on little trains as the editor places them: turned by a spring, or not (or the wrong way).
