@@ -341,6 +341,7 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient();
 		readonly Task task;
+		readonly System.Threading.CancellationTokenSource cancel = new System.Threading.CancellationTokenSource();
 		public byte[] bytes { get; private set; }
 
 		public WWW(string url, byte[] postData, Hashtable headers)
@@ -364,9 +365,9 @@ namespace UnityEngine
 			{
 				try
 				{
-					using (HttpResponseMessage res = await client.SendAsync(req))
+					using (HttpResponseMessage res = await client.SendAsync(req, cancel.Token))
 					{
-						bytes = await res.Content.ReadAsByteArrayAsync();
+						bytes = await res.Content.ReadAsByteArrayAsync(cancel.Token);
 					}
 				}
 				catch (Exception) { bytes = new byte[0]; }
@@ -383,7 +384,7 @@ namespace UnityEngine
 			if (inFlight.Count > 0) Task.WaitAny(inFlight.ToArray(), (int)(seconds * 1000));
 		}
 		public string text { get { return isDone && bytes != null ? Encoding.UTF8.GetString(bytes) : ""; } }
-		public void Dispose() { }
+		public void Dispose() { cancel.Cancel(); }
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Xunit;
 
-// The rules under the start-up: the game's binary and encrypted save format, and the sentence lookups.
+// The rules under the start-up: the game's binary and encrypted save format, the server queries' failures, and the sentence lookups.
 public class ModelRulesTests
 {
     [Fact]
@@ -29,6 +29,23 @@ public class ModelRulesTests
 
         string text = Crypto3DES.Encrypt3DES("{\"Action\":\"SaveClientUser\"}");
         Assert.Equal("{\"Action\":\"SaveClientUser\"}", Crypto3DES.Decrypt3DES(text));
+    }
+
+    [Fact]
+    public void QueriesTheServerRefusesReachTheErrorCallback()
+    {
+        string error = null;
+        Environment.SetEnvironmentVariable("WATCHMENDER_SERVER", TestHost.Server.BaseUrl);
+        IEnumerator step = new ClientTotalScore { ClientUserNo = 999999 }.QueryToServer("LoadClientTotalRanking", null, null, (o, message) => error = message);
+        while (step.MoveNext()) System.Threading.Thread.Sleep(2);
+        Assert.Equal("Unknown client user 999999.", error);
+
+        error = null;
+        PuzzleModel.Singleton.User.ID = "admin";
+        PuzzleModel.Singleton.User.Password = "not the password";
+        step = new PuzzleGroupList().QueryToServer("LoadPuzzleGroupList", null, null, (o, message) => error = message);
+        while (step.MoveNext()) System.Threading.Thread.Sleep(2);
+        Assert.Equal("Wrong user.", error);
     }
 
     [Fact]

@@ -67,6 +67,7 @@ public abstract class PuzzleObject
 		if (!www.isDone)
 		{
 			PuzzleModel.Singleton.Message = "서버와의 연결이 실패되었습니다.";
+			www.Dispose();
 			if (errorProcess != null) errorProcess(this, "Connection timeout.");
 
 			yield break;
@@ -98,11 +99,14 @@ public abstract class PuzzleObject
 			else if (ht != null && ReturnCode.WRONG_USER == Convert.ToInt32(ht["Result"]))
 			{
 				PuzzleModel.Singleton.Message = "잘못된 사용자 입니다.";
+				if (errorProcess != null) errorProcess(this, "Wrong user.");
 			}
 			else if (ht != null && ReturnCode.ERROR_MESSAGE == Convert.ToInt32(ht["Result"]))
 			{
 				PuzzleModel.Singleton.Message = ht["Message"].ToString();
+				if (errorProcess != null) errorProcess(this, PuzzleModel.Singleton.Message);
 			}
+			else if (errorProcess != null) errorProcess(this, "Wrong packets.");
 		}
 		catch (Exception e)
 		{

@@ -58,6 +58,7 @@ public class LoginUser
         if (!www.isDone)
         {
             _message = "Connection failed";
+            www.Dispose();
             yield break;
         }
 
@@ -88,6 +89,8 @@ public class LoginUser
         catch
         {
             PuzzleModel.Singleton.Message = "Wrong Packets Received.";
+            _message = PuzzleModel.Singleton.Message;
+            PuzzleModel.Singleton.User.IsLogined = false;
         }
     }
 

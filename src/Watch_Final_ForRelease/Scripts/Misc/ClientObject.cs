@@ -92,6 +92,7 @@ public abstract class ClientObject : PuzzleObject
         if (!www.isDone)
         {
             PuzzleModel.Singleton.Message = "서버와의 연결이 실패되었습니다.";
+            www.Dispose();
             if (errorProcess != null)
                 errorProcess(this, "Connection timeout.");
             yield break;
@@ -113,6 +114,8 @@ public abstract class ClientObject : PuzzleObject
                 if (postProcess != null)
                     postProcess(this);                       // 성공시 처리
             }
+            else if (errorProcess != null)
+                errorProcess(this, ht != null && ht.ContainsKey("Message") ? ht["Message"].ToString() : "Wrong result.");
         }
         catch (Exception e)
         {
