@@ -177,6 +177,34 @@ public class EditorStageTests
         return s;
     }
 
+    [Fact]
+    public void LampColourReadsBackUnderACommaCultureAndAMissingWorkAreaIsTheDefault()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        try
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // writes 0,5
+            var go = new GameObject("Lamp");
+            go.AddComponent<Light>();
+            Lamp lamp = go.AddComponent<Lamp>();
+            lamp.Color = new Color(0.5f, 0.25f, 1f);
+            var ht = new Hashtable();
+            lamp.EncodeTo(ht);
+            var again = new GameObject("Lamp");
+            again.AddComponent<Light>();
+            again.AddComponent<Lamp>().DecodeFrom(ht);
+            Assert.Equal(lamp.Color, again.GetComponent<Lamp>().Color);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+
+        var stage = new Hashtable();
+        new PuzzleStage().EncodeTo(stage);
+        stage.Remove("WorkArea");              // a stage written before the work area was kept
+        var read = new PuzzleStage();
+        read.DecodeFrom(stage);
+        Assert.Equal(new PuzzleStage().WorkArea, read.WorkArea);
+    }
+
     static string Canon(object o)
     {
         if (o is PuzzleObject p) { var ht = new Hashtable(); p.EncodeTo(ht); o = ht; }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -106,5 +107,16 @@ public class GearRulesTests
         Assert.Equal(e1Teeth, e1.AccumulatedTeeth);   // an each-gear turns only the part that was driven
         Assert.Equal(cRotation, c.Rotation);
         Assert.True(r0.IsCirculationTo(null, pa));
+    }
+
+    [Fact]
+    public void CirculationSearchEndsOnAClosedLoopOfParts()
+    {
+        var p = new[] { 0f, 1, 2, 10 }.Select(x => Make<Gear>("Gear_NormalSmall_0_0", x * SmallPitch, 0).GearParts[0]).ToArray();
+        p[0].AddNext(p[1]);
+        p[1].AddNext(p[2]);
+        p[2].AddNext(p[0]);                    // a loop of three; p[3] stands apart
+        Assert.False(p[0].IsCirculationTo(null, p[3]));
+        Assert.True(p[0].IsCirculationTo(null, p[2]));
     }
 }

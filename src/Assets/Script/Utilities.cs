@@ -51,13 +51,15 @@ public static class Utilities
     public static Vector3 ToVector3(string s)
     {
         string[] l = s.Split(',');
-        return new Vector3(Convert.ToSingle(l[0].Trim()), Convert.ToSingle(l[1].Trim()), Convert.ToSingle(l[2].Trim()));
+        IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+        return new Vector3(Convert.ToSingle(l[0].Trim(), f), Convert.ToSingle(l[1].Trim(), f), Convert.ToSingle(l[2].Trim(), f));
     }
 
     /// <summary>
     /// Vector3를 "x,y,z" 형식의 문자열로 변환</summary>
     public static string FromVector3(Vector3 v)
     {
-        return Convert.ToString(v.x) + "," + Convert.ToString(v.y) + "," + Convert.ToString(v.z);
+        IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+        return Convert.ToString(v.x, f) + "," + Convert.ToString(v.y, f) + "," + Convert.ToString(v.z, f);
     }
 }

@@ -472,19 +472,23 @@ public abstract class GearPart
 	/// <summary>
 	/// 指定したギアのパーツと繋がっているかどうか
 	/// </summary>
-	public bool IsCirculationTo (GearPart fromPart, GearPart targetPart)
+	public bool IsCirculationTo (GearPart fromPart, GearPart targetPart, List<GearPart> visited = null)
 	{
 		if (this == targetPart) {
 			return true;
 		}
+		if (visited == null) {
+			visited = new List<GearPart> ();
+		}
+		visited.Add (this);
 		foreach (GearPart part in _nexts) {
-			if (part == fromPart) {
+			if (part == fromPart || visited.Contains (part)) {
 				continue;
 			}
 			if (part == targetPart) {
 				return true;
 			}
-			if (part.IsCirculationTo (this, targetPart)) {
+			if (part.IsCirculationTo (this, targetPart, visited)) {
 				return true;
 			}
 		}

@@ -121,7 +121,8 @@ public class Lamp : Part, IAnimation {
     base.DecodeFrom(ht);
     string s = System.Convert.ToString(ht["Color"]);
     string[] l = s.Split(',');
-    Color = new Color(System.Convert.ToSingle(l[0]), System.Convert.ToSingle(l[1]), System.Convert.ToSingle(l[2]));
+    System.IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+    Color = new Color(System.Convert.ToSingle(l[0], f), System.Convert.ToSingle(l[1], f), System.Convert.ToSingle(l[2], f));
     Range = System.Convert.ToSingle(ht["Range"]);
     Intensity = System.Convert.ToSingle(ht["Intensity"]);
     _isMoved = ht.ContainsKey("IsMoved") ? System.Convert.ToBoolean(ht["IsMoved"]) : false;
@@ -133,7 +134,8 @@ public class Lamp : Part, IAnimation {
   public override void EncodeTo(Hashtable ht) {
     base.EncodeTo(ht);
     Color c = Color;
-    string color = System.Convert.ToString(c.r) + "," + System.Convert.ToString(c.g) + "," + System.Convert.ToString(c.b);
+    System.IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+    string color = System.Convert.ToString(c.r, f) + "," + System.Convert.ToString(c.g, f) + "," + System.Convert.ToString(c.b, f);
     ht.Add("Color", color);
     ht.Add("Range", Range);
     ht.Add("Intensity", Intensity);

@@ -40,7 +40,8 @@ public class PuzzleStage : PuzzleObject
 	public string StringOfWorkArea
 	{
 		get {
-			return WorkArea.xMin.ToString() + "," + WorkArea.yMin.ToString() + "," + WorkArea.xMax.ToString() + "," + WorkArea.yMax.ToString(); 
+			IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+			return WorkArea.xMin.ToString(f) + "," + WorkArea.yMin.ToString(f) + "," + WorkArea.xMax.ToString(f) + "," + WorkArea.yMax.ToString(f); 
 		}
 
 		set {
@@ -48,10 +49,11 @@ public class PuzzleStage : PuzzleObject
 			string[] strings = value.Split(new char[] { ',' } );
 			if (strings.Length == 4)
 			{
-				WorkArea.xMin = Convert.ToSingle(strings[0]);
-				WorkArea.yMin = Convert.ToSingle(strings[1]);
-				WorkArea.xMax = Convert.ToSingle(strings[2]);
-				WorkArea.yMax = Convert.ToSingle(strings[3]);
+				IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+				WorkArea.xMin = Convert.ToSingle(strings[0], f);
+				WorkArea.yMin = Convert.ToSingle(strings[1], f);
+				WorkArea.xMax = Convert.ToSingle(strings[2], f);
+				WorkArea.yMax = Convert.ToSingle(strings[3], f);
 			}
 			else
 			{
@@ -119,7 +121,8 @@ public class PuzzleStage : PuzzleObject
 	public string StringOfInitCameraPosition
 	{
 		get {
-			return Convert.ToString(InitCameraPosition.x) + "," + Convert.ToString(InitCameraPosition.y) + "," + Convert.ToString(InitCameraPosition.z);
+			IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+			return Convert.ToString(InitCameraPosition.x, f) + "," + Convert.ToString(InitCameraPosition.y, f) + "," + Convert.ToString(InitCameraPosition.z, f);
 		}
 
 		set {
@@ -129,9 +132,10 @@ public class PuzzleStage : PuzzleObject
 				string[] strings = value.Split(new char[] { ',' });
 				if (strings.Length == 3)
 				{
-					InitCameraPosition.x = Convert.ToSingle(strings[0]);
-					InitCameraPosition.y = Convert.ToSingle(strings[1]);
-					InitCameraPosition.z = Convert.ToSingle(strings[2]);
+					IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
+					InitCameraPosition.x = Convert.ToSingle(strings[0], f);
+					InitCameraPosition.y = Convert.ToSingle(strings[1], f);
+					InitCameraPosition.z = Convert.ToSingle(strings[2], f);
 				}
 				else
 				{
@@ -211,7 +215,7 @@ public class PuzzleStage : PuzzleObject
 		Title = Convert.ToString(ht["Title"]);
 		Contents = ht.ContainsKey("Contents") ? Convert.ToString(ht["Contents"]) : string.Empty;
 		Background = ht.ContainsKey("Background") ? Convert.ToString(ht["Background"]) : "CubicWorld";
-		StringOfWorkArea = ht.ContainsKey("WorkArea") ? Convert.ToString(ht["WorkArea"]) : "-19,-20,38,40";
+		StringOfWorkArea = ht.ContainsKey("WorkArea") ? Convert.ToString(ht["WorkArea"]) : "-19,-20,19,20";
 		StringOfInitCameraPosition = ht.ContainsKey("InitCameraPosition") ? Convert.ToString(ht["InitCameraPosition"]) : "0,0,0";
 		StringOfAmbientLight = ht.ContainsKey("AmbientLight") ? Convert.ToString(ht["AmbientLight"]) : "111,113,122";
 		StringOfMainLightColor = ht.ContainsKey("MainLightColor") ? Convert.ToString(ht["MainLightColor"]) : "225,218,218";
