@@ -1,11 +1,14 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 // The rules under the menus: what gold buys and what too little gold refuses, the floors' pass marks and medals,
-// the ranking's pages and the install coupon that gives gold once.
+// the ranking's pages, the install coupon that gives gold once and the menus' bitmap font.
 public class MenuRulesTests
 {
     [Fact]
@@ -73,6 +76,42 @@ public class MenuRulesTests
         Assert.DoesNotContain("[RankingMenu_Button_PreviousBoard]", screens[1]);
         Assert.Contains("[RankingMenu_Button_NextBoard]", screens[1]);
         Assert.Contains("[RankingMenu_Button_PreviousBoard]", screens[2]);
+    }
+
+    class Driver : MonoBehaviour { public Action Draw; void OnGUI() { if (Draw != null) Draw(); } }
+
+    // A font of two pages as the bitmap font tool writes it: each glyph takes its own page's texture, a word's glyphs stand side by side.
+    [Fact]
+    public void ABitmapFontNamesEachGlyphsPageAndSetsAWordsGlyphsSideBySide()
+    {
+        string data = Application.dataPath, root = TestHost.NewDataFolder(), gui = Path.Combine(root, "Resources", "GUI2", "480x800");
+        Directory.CreateDirectory(gui);
+        foreach (string page in new[] { "Wide_0", "P_1" }) File.Copy(Path.Combine(data, "Resources", "GUI2", "480x800", "English_0.png"), Path.Combine(gui, page + ".png"));
+        var bytes = new MemoryStream();
+        using (var w = new BinaryWriter(bytes))
+        {
+            w.Write(Encoding.ASCII.GetBytes("BMF\u0003"));
+            w.Write((byte)2); w.Write(15u); w.Write(new ushort[] { 24, 19, 256, 128, 2 }.SelectMany(BitConverter.GetBytes).ToArray()); w.Write(new byte[5]);   // common: 2 pages
+            w.Write((byte)3); w.Write(19u); w.Write(Encoding.ASCII.GetBytes("Wide_0.png\0P_1.png\0"));
+            w.Write((byte)4); w.Write(60u);
+            foreach (char c in "ABC")   // id, x, y, width, height, xoffset, yoffset, xadvance, page, channel
+            {
+                w.Write((uint)c); w.Write(new short[] { (short)(16 * (c - 'A')), 0, 10, 18, 0, 0, 12 }.SelectMany(BitConverter.GetBytes).ToArray());
+                w.Write((byte)(c == 'C' ? 0 : 1)); w.Write((byte)15);
+            }
+        }
+        File.WriteAllBytes(Path.Combine(gui, "Two.bytes"), bytes.ToArray());
+        Host.Reset();
+        try
+        {
+            Application.dataPath = root;
+            var font = new BMFont(new GameObject("Font"), "Two", "480x800");
+            Assert.Equal(new[] { "P_1", "P_1", "Wide_0" }, "ABC".Select(c => font.DrawCharOnGUI(Vector2.zero, c).textureName));
+            new GameObject("Word").AddComponent<Driver>().Draw = () => font._DrawWordOnGUI(100, 50, "ABC");
+            Host.Frame();
+            Assert.Equal(new[] { 100f, 112f, 124f }, GUI.LastFrame.Select(r => r.Rect.x / PuzzleModel.GUIScaleX));
+        }
+        finally { Application.dataPath = data; Host.Reset(); }
     }
 
     [Fact]

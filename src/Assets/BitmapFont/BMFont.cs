@@ -104,7 +104,7 @@ public class BMFont {
                         bytes[offset++] = byteValue;
                     }
                     bytes[offset] = 0;
-                    _info.fontName = System.Text.Encoding.ASCII.GetString(bytes);
+                    _info.fontName = System.Text.Encoding.ASCII.GetString(bytes, 0, offset);
                      #endregion
                     break;
                  case 2: // common
@@ -132,7 +132,7 @@ public class BMFont {
                             bytes[offset++] = byteValue;
                         }
                         bytes[offset] = 0;
-                        _pages.pageNames[_] = System.Text.Encoding.ASCII.GetString(bytes).Replace(".png", string.Empty);
+                        _pages.pageNames[_] = System.Text.Encoding.ASCII.GetString(bytes, 0, offset).Replace(".png", string.Empty);
                     }
                      #endregion
                     break;
@@ -239,6 +239,7 @@ public class BMFont {
             BMChar bmc = _letters[(uint)ch] as BMChar;
             if (null != bmc) {
                 DrawCharOnGUI(new Vector2(xoffset, yoffset), bmc);
+                xoffset += bmc.xadvance + Spacing;
             } else {
                 xoffset += _info.fontSize;
             }
