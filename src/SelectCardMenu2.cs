@@ -280,6 +280,8 @@ public class SelectCardMenu2 : BaseMenu {
 		   
 			if(0 < PuzzlePlayer.EasyCardLevel) OS.LogEvent("UseEasyCard", "StageNo", SI.FloorName() + "-" + SI.Number.ToString());
 			if(PuzzlePlayer.QuickCard) OS.LogEvent("UseQuickCard", "StageNo", SI.FloorName() + "-" + SI.Number.ToString());
+		} else {
+			_isLoading = false;
 		}
 	}
 	

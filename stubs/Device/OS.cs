@@ -43,7 +43,8 @@ public static class OS
     public static void LogEvent(string name) { Debug.Log("LogEvent " + name); }
     public static void LogEvent(string name, string key, string value) { Debug.Log("LogEvent " + name + " " + key + "=" + value); }
 
-    public static bool IsConnectedNetwork() { return true; }
+    public static bool NetworkConnected = true;   // the device's network, settable by the host
+    public static bool IsConnectedNetwork() { return NetworkConnected; }
     public static void ShowWebBrowser(string url) { Debug.Log("ShowWebBrowser " + url); }
     public static void TerminatePuzzle() { TerminateRequested = true; Debug.Log("TerminatePuzzle"); }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -71,6 +72,51 @@ public class MenuTests
         Assert.Contains("== scene PuzzlePlayer", run);
         Assert.Contains("part DestinationPivot_1_Brass", run);
         Assert.Equal(20u, Menus.Data(data)["Gold"]);
+    }
+
+    [Fact]
+    public void PlayOnAStageWithoutItsFileLeavesTheCardsAndPlayToUse()
+    {
+        string root = TestHost.NewDataFolder(), cwd = Directory.GetCurrentDirectory(), resources = Path.Combine(Application.dataPath, "Resources");
+        foreach (string file in Directory.GetFiles(resources, "*", SearchOption.AllDirectories).Where(f => Path.GetFileName(f) != "00-00.bytes"))
+        {
+            string to = Path.Combine(root, "src", "Assets", "Resources", Path.GetRelativePath(resources, file));   // a copy of the game without 00-00's file
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to);
+        }
+        string run;
+        Directory.SetCurrentDirectory(root);   // the host's data path: the src/Assets nearest its working directory
+        try
+        {
+            run = TestHost.Run(TestHost.NewDataFolder(), "PublisherLogo", Menus.Lines("wait 8", "click MainMenu_StartButton0", "wait 2", Menus.Tap(240, 460), "wait 2",
+                Menus.Tap(85, 200), "wait 2", "click SelectCardMenu_Go1", "wait 2", "click SelectCardMenu_EasyCard0", "screen"));
+        }
+        finally { Directory.SetCurrentDirectory(cwd); }
+        Assert.Contains("NOT FOUND STAGE = 00-00", run);
+        Assert.Contains("== scene SelectCardMenu", run);
+        Assert.Contains("[SelectCardMenu_EasyCard1]", run);   // the cards answer again
+    }
+
+    // The device offline when the main menu first draws: its buttons come once the network does.
+    [Fact]
+    public void TheMainMenuDrawsItsButtonsOnceTheNetworkIsBack()
+    {
+        Action<string> builder = Host.SceneBuilder;
+        Host.Reset();
+        try
+        {
+            Application.persistentDataPath = TestHost.NewDataFolder();
+            Host.SceneBuilder = Scenes.Build;
+            MainMenu2.IsShowTermsOfUse = false;    // as a new start of the game
+            OS.NetworkConnected = false;
+            Host.LoadScene("MainMenu");
+            Host.Run(1f);
+            Assert.DoesNotContain(GUI.LastFrame, r => r.Texture == "MainMenu_StartButton0");
+            OS.NetworkConnected = true;
+            Host.Run(1f);
+            Assert.Contains(GUI.LastFrame, r => r.Texture == "MainMenu_StartButton0");
+        }
+        finally { OS.NetworkConnected = true; Host.SceneBuilder = builder; Host.Reset(); }
     }
 
     [Fact]

@@ -165,9 +165,9 @@ public class MainMenu2 : BaseMenu {
             } else {
               IsShowTermsOfUse = true;
             }
+            _enterIsShowTermsOfUse = true;
           }
         }
-        _enterIsShowTermsOfUse = true;
       }
     }
     else {
