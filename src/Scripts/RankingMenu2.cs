@@ -161,7 +161,7 @@ public class RankingMenu2 : BaseMenu
     {
         int i;
 
-        _playTime += Time.deltaTime;
+        if (Event.current.type == EventType.Repaint) _playTime += Time.deltaTime;
 
         GUI.skin = SkinCustom;
         GUILayout.BeginArea(new Rect(0, 0, Screen.width, Screen.height));
@@ -362,7 +362,7 @@ public class RankingMenu2 : BaseMenu
                 c = typingID[k];
                 if (('a' <= c && c <= 'z') || ('A' <= c && c <= 'Z') || ('0' <= c && c <= '9') || c == '_')
                 {
-                    if (changeID.Length <= 16)
+                    if (changeID.Length < 16)
                     {
                         changeID.Append(c);
                     }

@@ -187,11 +187,11 @@ public class MenuTests
     public void StoryScenesTypeTheirConversationsAndEndInTheirNextScene()
     {
         string data = TestHost.NewDataFolder();
-        string run = TestHost.Run(data, "LongSentence", "wait 2", "screen", "click TextboxFull", "click TextboxFull", "wait 1", "screen",
+        string run = TestHost.Run(data, "LongSentence", "wait 2", "screen", "click TextboxFull", "click TextboxFull", "wait 2", "screen",
             "click ButtonSkip", "wait 3", "screen", "wait 45", "screen");
         string[] screens = run.Split("== scene ");
         Assert.StartsWith("LongSentence", screens[1]);
-        Assert.Contains("[Continue]", screens[2]);                          // the next dialog of the prologue
+        Assert.Contains("[Continue]", screens[2]);                          // the next dialog of the prologue (the icon shows in even seconds)
         Assert.StartsWith("AnimationEvent", screens[3]);
         Assert.Contains("[TextboxTalk]", screens[3]);
         Assert.Contains("[English_0]", screens[3]);

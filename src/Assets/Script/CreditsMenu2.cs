@@ -63,11 +63,14 @@ public class CreditsMenu2 : BaseMenu
             {
                 _dialogFont.DrawStringOnGUIAtRatioPosition(0.075f, 0.32f + 0.55f * i - _offset, 0.85f, 0.55f, _conversation[i].Text);
             }
-            _offset += Time.deltaTime * 0.02f;
-            _offset = Mathf.Min(_offset, 0.55f * _conversation.Count);
+            if (Event.current.type == EventType.Repaint)
+            {
+                _offset += Time.deltaTime * 0.02f;
+                _offset = Mathf.Min(_offset, 0.55f * _conversation.Count);
+            }
 
             _rectCredit8thFloor = StratchRect.Center(0.5f, 0.32f + 0.55f * _conversation.Count - _offset + 0.22f, _texCredit8thFloor);
-            if (AutoReturnToMainMenu && _offset == _lastOffset)
+            if (AutoReturnToMainMenu && _offset == _lastOffset && Event.current.type == EventType.Repaint)
             {
                 AutoReturnToMainMenu = false;
                 StartCoroutine(ExitToMainMenu(3f));

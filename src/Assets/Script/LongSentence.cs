@@ -50,7 +50,7 @@ public class LongSentence : BaseMenu
 
     protected override void OnGUI()
     {
-        _playTime += Time.deltaTime;
+        if (Event.current.type == EventType.Repaint) _playTime += Time.deltaTime;
         GUI.skin = SkinCustom;
         GUILayout.BeginArea(new Rect(0.0f, 0.0f, Screen.width, Screen.height));
 

@@ -528,7 +528,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
         default: {
             if (Input.GetKeyDown(KeyCode.Escape)) {
                 if (_isThirdCompleted) { // Exit On Clear Board
-                    ExitOnClearBoard();
+                    if (!_isExitingOnBoard) ExitOnClearBoard();
                 }
         		else {
         			if (_isFirstCompleted || _isSecondCompleted) return;
@@ -676,8 +676,8 @@ public sealed class PuzzlePlayer : PuzzleBase {
                         string[] luckyStages = new string[] { "01-03", "02-00", "03-00" };
                         bool luckyFlag = true;
                         foreach (string luckyStage in luckyStages) {
-                            if (PuzzleModel.Singleton.ClientData.HasUsedRateStage(SI.SerialNo)) {
-                                if (PuzzleModel.Singleton.ClientData.GetUsedRateStage(SI.SerialNo) || luckyStage == SI.SerialNo) {
+                            if (PuzzleModel.Singleton.ClientData.HasUsedRateStage(luckyStage)) {
+                                if (PuzzleModel.Singleton.ClientData.GetUsedRateStage(luckyStage) || luckyStage == SI.SerialNo) {
                                     luckyFlag = false;
                                     break;
                                 }
@@ -1559,8 +1559,9 @@ public sealed class PuzzlePlayer : PuzzleBase {
 	}
 
     private string EnglishRankingSurfix(uint rank) {
-        switch (rank) {
-        case 0: return string.Empty;
+        if (0 == rank) return string.Empty;
+        if (1 == rank / 10 % 10) return "th"; // 11th, 12th, 13th
+        switch (rank % 10) {
         case 1: return "st";
         case 2: return "nd";
         case 3: return "rd";

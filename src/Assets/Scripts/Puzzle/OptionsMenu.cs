@@ -205,7 +205,9 @@ public class OptionsMenu : BaseMenu {
 
       if (_keyboard != null && _keyboard.done) {
         _couponSerial = ExtractCouponSerial (_keyboard.text);
-        FetchRegisgerInstallCouponFromServer ();
+        if (_couponSerial != null) {
+          FetchRegisgerInstallCouponFromServer ();
+        }
         _keyboard = null;
       }
     }
@@ -285,6 +287,13 @@ public class OptionsMenu : BaseMenu {
     // Error!
     PuzzleObject.ErrorProcess failureProcess = delegate(PuzzleObject thisObj, string errorMessage) {
       Debug.Log("ERROR FETCH REGISTER COUPON.");
+      OS.ShowDialog (
+        DialogManager.GetSentence ("KAKAOLINK_COUPON_REGISTER_ERROR"),
+        DialogManager.GetSentence ("CHECK_CONNECTION"),
+        "Ok",
+        gameObject,
+        "DummyMethod"
+      );
     };
 
     // Query to Server

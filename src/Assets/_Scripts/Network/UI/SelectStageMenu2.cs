@@ -391,7 +391,7 @@ public class SelectStageMenu2 : BaseMenu
 	{
 		GUI.skin = SkinCustom;
 
-		_playTime += Time.deltaTime;
+		if (Event.current.type == EventType.Repaint) _playTime += Time.deltaTime;
 
 		GUILayout.BeginArea(new Rect(0, 0, (float)Screen.width, (float)Screen.height));
 
