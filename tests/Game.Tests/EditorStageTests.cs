@@ -80,6 +80,17 @@ public class EditorStageTests
     }
 
     [Fact]
+    public void OverwritingAStageWithSaveAsKeepsTheTiltedCamera()
+    {
+        string[] s = Screens(Editor("91-07", false, Build, SaveAs("Tilt 91-07"), "press Minus", "press Minus", "press Minus", "wait 0.5", "screen",
+            "click Save As", "wait 0.5", "click Lobby", "wait 0.5", "click Tilt 91-07", "wait 0.5", "click OK", "wait 0.5", "click New", "click OK",
+            "click Load", "wait 0.5", "mouse 130 44", "down 0", "up 0", "wait 0.5", "click [91-07] 0.0 Tilt 91-07", "wait 0.5", "screen"));
+        Assert.Contains("\"[ Lobby ] - Tilt 91-07\"", s[2]);
+        Assert.NotEqual(Lines(s[0], "part "), Lines(s[1], "part "));   // tilted
+        Assert.Equal(Lines(s[1], "part "), Lines(s[2], "part "));
+    }
+
+    [Fact]
     public void RenameAndDeleteChangeTheServersList()
     {
         int stages = TestHost.Server.StageCount;

@@ -1,7 +1,9 @@
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +46,16 @@ public class EditorTests
 
         string again = TestHost.Run(data, "PuzzleLogin", "wait 1", "screen");
         Assert.Equal("admin", Field(again, 563, 468));
+    }
+
+    [Fact]
+    public void ReturnLogsInAgainAfterAFailedLogin()
+    {
+        string output = TestHost.Run(TestHost.NewDataFolder(), "PuzzleLogin", "wait 1", "type admin", "mouse 638 525", "down 0", "up 0", "type wrong", "press Return", "wait 2", "screen",
+            "press Backspace", "press Backspace", "press Backspace", "press Backspace", "press Backspace", "type secret", "press Return", "wait 2", "screen");
+        string[] s = Screens(output);
+        Assert.Contains("\"Connection denied\"", s[0]);
+        Assert.Contains("== scene PuzzleManager", s[1]);
     }
 
     [Fact]
@@ -129,6 +141,35 @@ public class EditorTests
         Assert.NotEqual(PartAt(s[3], "Spring_NormalSmall_00_Brass"), tilted);
         Assert.NotEqual(tilted, zoomed);
         Assert.DoesNotContain("part ", s[6]);     // depth 0 hidden
+    }
+
+    [Fact]
+    public void DeleteButtonAndClearObjDropTheRefereesTheyDelete()
+    {
+        string[] s = Screens(Run(Place("Referee, Etc", "Jewelry_Ruby_Brass", 640, 480), At(640, 490), "screen", "click Delete", "screen",
+            Place("Special Gear", "FigureGear_NormalMedium_00_Brass", 640, 480), "screen", "click Clear Obj.", "screen"));
+        Assert.Contains("\"0.0%\"", s[0]);
+        Assert.Contains("\"object 0p\"", s[1]);
+        Assert.DoesNotContain("%", s[1]);         // no referee left to count
+        Assert.Contains("\"0.0%\"", s[2]);
+        Assert.Contains("\"object 0p\"", s[3]);
+        Assert.DoesNotContain("%", s[3]);
+    }
+
+    [Fact]
+    public void GridSizeTypedThroughZeroKeepsTheTextAndTheLastGrid()
+    {
+        string data = TestHost.NewDataFolder();
+        Task<string> run = Task.Run(() => TestHost.Run(data, "PuzzleLogin", Login.Concat(At(1220, 677)).Concat(new[] { "press Backspace", "type 0", "type .", "screen", "type 5", "screen" }).ToArray()));
+        if (Task.WaitAny(new Task[] { run }, 30000) < 0)   // a grid step of 0 hangs the editor: end its host, found by its data folder
+            foreach (Process p in Process.GetProcessesByName("dotnet"))
+                try { if (File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains(data)) p.Kill(); } catch (IOException) { }
+        Assert.True(run.IsCompletedSuccessfully, "the editor hung");
+        string[] s = Screens(run.Result);
+        Assert.Equal("0.", Field(s[0], 1170, 667));
+        Assert.Contains("lines #595959 922\n", s[0]);   // the grid of 2 stays
+        Assert.Equal("0.5", Field(s[1], 1170, 667));
+        Assert.Contains("lines #595959 12952\n", s[1]);
     }
 
     [Fact]

@@ -266,6 +266,8 @@ public class _SaveAs {
 		cm.CurrentStage.PuzzleStageNo	= subStage.PuzzleStageNo;
 		cm.CurrentStage.PuzzleGroupNo	= subStage.PuzzleGroupNo;
 
+		cm.CurrentStage.CameraAngle		= PuzzleBase.Singleton.CameraBoxMoveAngle;
+
 		PuzzleBase.Singleton.StartCoroutine(cm.CurrentStage.QueryToServer("SavePuzzleStage","[" + cm.CurrentStage.Title + "] 스테이지를 서버에 저장하였습니다."));
 		Inactivate();
 

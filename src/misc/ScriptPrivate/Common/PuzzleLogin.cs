@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public sealed class PuzzleLogin : MonoBehaviour
@@ -120,7 +121,7 @@ public sealed class PuzzleLogin : MonoBehaviour
         {
             _doLogin = true;
 
-            StartCoroutine(_login.JsonLogin(PuzzleModel.Singleton.User.ID, PuzzleModel.Singleton.User.Password));
+            StartCoroutine(this.LoginByReturn());
         }
         else
         {
@@ -135,5 +136,11 @@ public sealed class PuzzleLogin : MonoBehaviour
         }
 
         return password;
+    }
+
+    IEnumerator LoginByReturn()
+    {
+        yield return StartCoroutine(_login.JsonLogin(PuzzleModel.Singleton.User.ID, PuzzleModel.Singleton.User.Password));
+        _doLogin = false;
     }
 }

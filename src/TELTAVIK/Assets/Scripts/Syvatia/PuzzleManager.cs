@@ -1159,6 +1159,8 @@ public sealed class PuzzleManager : PuzzleBase
 			if (GUI.Button(new Rect(_LBL_X, _LBL_Y, 100, 20), "Delete")) {
 				_MODEL.PushUndo();
 				_MODEL.RemoveSelectedObjects();
+				this.SetRefereesFromModelObjects();
+				_MODEL.CalcRelationShipOfGears();
 				this.CalcCountsOfObjects();
 			}
 		} else {
@@ -1183,6 +1185,8 @@ public sealed class PuzzleManager : PuzzleBase
 				_MODEL.CancelPushUndo();
 				_MODEL.Message = "사용하지 않은 기어가 없습니다.";
 			} else {
+				this.SetRefereesFromModelObjects();
+				_MODEL.CalcRelationShipOfGears();
 				this.CalcCountsOfObjects();
 				_MODEL.Message = "사용하지 않는 기어 " + _CNT + "개를 삭제했습니다.";
 			}
@@ -1533,7 +1537,7 @@ public sealed class PuzzleManager : PuzzleBase
 		if (_CONTROL_NAME == "SnapAndGrid") {
 			try {
 				var _CONVERTED = Convert.ToSingle(_strSnapAndGrid);
-				if (_CONVERTED != _MODEL.CurrentStage.GridAndSnap) {
+				if (0 < _CONVERTED && _CONVERTED != _MODEL.CurrentStage.GridAndSnap) {
 					_MODEL.CurrentStage.GridAndSnap = _CONVERTED;
 				}
 			} catch (Exception _EX) {
