@@ -70,11 +70,18 @@ public class PuzzleGroupList : PuzzleObject
 	public void RemoveAt(int index)
 	{
 		_List.RemoveAt(index);
+		if (index < _CurrentIndex)
+			_CurrentIndex--;
+		else if (index == _CurrentIndex)
+			_CurrentIndex = -1;
 	}
 
 	public bool Remove(PuzzleGroup c)
 	{
-		return _List.Remove(c);
+		int index = _List.IndexOf(c);
+		if (0 <= index)
+			RemoveAt(index);
+		return (0 <= index);
 	}
 
 	public int Count()

@@ -79,7 +79,7 @@ public class _GenerateResources
 
 				string checkCaptionDirectory = Path.Combine(resourcesAnotherPath, "Captions");
 				if (Directory.Exists(checkCaptionDirectory))
-					Directory.Delete(checkCaptionDirectory);
+					Directory.Delete(checkCaptionDirectory, true);
 
 				files = Directory.GetFiles(Path.Combine(fullPath, "Dialogs"), "*", SearchOption.AllDirectories);
 				foreach (string from in files)

@@ -283,7 +283,7 @@ public sealed class PuzzleManager : PuzzleBase
 									((_CLICKED_PART.Depth == 3) && (0 != (_MODEL.ShowDepth & _MODEL.ShowDepth3))) ||
 									((_CLICKED_PART.Depth == 4) && (0 != (_MODEL.ShowDepth & _MODEL.ShowDepth4))) ||
 									((_CLICKED_PART.Depth == 5) && (0 != (_MODEL.ShowDepth & _MODEL.ShowDepth5)))) {
-								if (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightAlt))) {
+								if (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) {
 									_MODEL.UnselectAllObjects();
 								}
 
@@ -2121,7 +2121,7 @@ public sealed class PuzzleManager : PuzzleBase
 					// 2개의 비교대상이 같은 거리에 존재하는건 두가지 방법으로 결정할 수 있다
 					GearPart _TARGET_PART = null;
 					foreach (GearPart g in _GEAR.GearParts) {
-						if (g.Depth == _NEXT_GEAR_PART[0].Depth) {
+						if (g.Depth == _NEXT_GEAR_PART[_INDEX_0].Depth) {
 							_TARGET_PART = g;
 							break;
 						}
@@ -2129,7 +2129,7 @@ public sealed class PuzzleManager : PuzzleBase
 
 					if (_TARGET_PART != null) {
 						_MODEL.PushUndo();
-						if (_MODEL.FitFromTwoGearParts(_TARGET_PART, _NEXT_GEAR_PART[0], _NEXT_GEAR_PART[1])) {
+						if (_MODEL.FitFromTwoGearParts(_TARGET_PART, _NEXT_GEAR_PART[_INDEX_0], _NEXT_GEAR_PART[_INDEX_1])) {
 							_MODEL.CalcRelationShipOfGears();
 						} else {
 							_MODEL.CancelPushUndo();
@@ -2140,7 +2140,7 @@ public sealed class PuzzleManager : PuzzleBase
 					GearPart[] _TARGET_PART = new GearPart[2];
 					for (int j = 0; j < 2; j++) {
 						foreach (GearPart g in _GEAR.GearParts) {
-							if (g.Depth == _NEXT_GEAR_PART[j].Depth) {
+							if (g.Depth == _NEXT_GEAR_PART[j == 0 ? _INDEX_0 : _INDEX_1].Depth) {
 								_TARGET_PART[j] = g;
 							}
 						}
@@ -2149,8 +2149,8 @@ public sealed class PuzzleManager : PuzzleBase
 					if (_TARGET_PART[0] != null && _TARGET_PART[1] != null) {
 						_MODEL.PushUndo();
 						for (int j = 0; j < 25; j++) {
-							_MODEL.FitFromOneGearPart(_TARGET_PART[0], _NEXT_GEAR_PART[0], true);
-							_MODEL.FitFromOneGearPart(_TARGET_PART[1], _NEXT_GEAR_PART[1], true);
+							_MODEL.FitFromOneGearPart(_TARGET_PART[0], _NEXT_GEAR_PART[_INDEX_0], true);
+							_MODEL.FitFromOneGearPart(_TARGET_PART[1], _NEXT_GEAR_PART[_INDEX_1], true);
 						}
 						_MODEL.CalcRelationShipOfGears();
 					}
