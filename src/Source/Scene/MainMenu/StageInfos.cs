@@ -79,7 +79,7 @@ public class StageInfo
 			new StageInfo(1, "01-06", 7, false, false, false, 300, 1310, 1200),
 			new StageInfo(1, "01-07", 8, false, false, false, 300, 2800, 2600),
 			new StageInfo(1, "01-04", 9, false, false, false, 300, 1810, 1700),
-			new StageInfo(1, "01-08", 10, false, false, true, 300, 2000, 2300),
+			new StageInfo(1, "01-08", 10, false, false, true, 300, 2300, 2000),
         },
 
         /* 2층, 도박 */
