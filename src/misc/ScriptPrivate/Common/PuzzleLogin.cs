@@ -117,7 +117,7 @@ public sealed class PuzzleLogin : MonoBehaviour
                 strPasswordMask += maskChar;
             }
         }
-        else if (Event.current.keyCode == KeyCode.Return && !_doLogin)
+        else if (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyDown && !_doLogin)
         {
             _doLogin = true;
 
