@@ -1,9 +1,7 @@
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -159,13 +157,8 @@ public class EditorTests
     [Fact]
     public void GridSizeTypedThroughZeroKeepsTheTextAndTheLastGrid()
     {
-        string data = TestHost.NewDataFolder();
-        Task<string> run = Task.Run(() => TestHost.Run(data, "PuzzleLogin", Login.Concat(At(1220, 677)).Concat(new[] { "press Backspace", "type 0", "type .", "screen", "type 5", "screen" }).ToArray()));
-        if (Task.WaitAny(new Task[] { run }, 30000) < 0)   // a grid step of 0 hangs the editor: end its host, found by its data folder
-            foreach (Process p in Process.GetProcessesByName("dotnet"))
-                try { if (File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains(data)) p.Kill(); } catch (IOException) { }
-        Assert.True(run.IsCompletedSuccessfully, "the editor hung");
-        string[] s = Screens(run.Result);
+        string[] s = Screens(TestHost.Run(TestHost.NewDataFolder(), "PuzzleLogin",   // a grid step of 0 hangs the editor
+            Login.Concat(At(1220, 677)).Concat(new[] { "press Backspace", "type 0", "type .", "screen", "type 5", "screen" }).ToArray()));
         Assert.Equal("0.", Field(s[0], 1170, 667));
         Assert.Contains("lines #595959 922\n", s[0]);   // the grid of 2 stays
         Assert.Equal("0.5", Field(s[1], 1170, 667));

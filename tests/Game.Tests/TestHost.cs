@@ -24,7 +24,7 @@ public static class TestHost
         return dir;
     }
 
-    // `dotnet Example.dll SCENE SCRIPT` with the given data folder; returns what it printed.
+    // `dotnet Example.dll SCENE SCRIPT` with the given data folder; returns what it printed. A host still running after a minute has hung: it is ended.
     public static string Run(string dataFolder, string scene, params string[] script)
     {
         string file = Path.Combine(dataFolder, "script.txt");
@@ -39,10 +39,10 @@ public static class TestHost
         using (Process p = Process.Start(psi))
         {
             var err = p.StandardError.ReadToEndAsync();
-            string output = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            if (p.ExitCode != 0) throw new Exception("example host failed:\n" + output + err.Result);
-            return output + err.Result;
+            var output = p.StandardOutput.ReadToEndAsync();
+            if (!p.WaitForExit(60000)) { p.Kill(true); throw new Exception("example host hung"); }
+            if (p.ExitCode != 0) throw new Exception("example host failed:\n" + output.Result + err.Result);
+            return output.Result + err.Result;
         }
     }
 
