@@ -17,7 +17,9 @@ public class EditorStageTests
         "mouse 640 360", "down 0", "up 0", "mouse 819 505", "down 0", "up 0", "wait 1", "screen" };
     static readonly string[] Select = { "mouse 819 505", "down 0", "up 0", "wait 1", "screen" };
 
-    static string[] SaveAs(string title) { return new[] { "click Save As", "wait 0.5", "click Lobby", "wait 0.5", "mouse 300 119", "down 0", "up 0", "type " + title, "click OK", "wait 0.5" }; }
+    // after a step that asks the server: long enough for its answer on a busy machine, as the login waits
+    const string Answer = "wait 2";
+    static string[] SaveAs(string title) { return new[] { "click Save As", Answer, "click Lobby", Answer, "mouse 300 119", "down 0", "up 0", "type " + title, "click OK", Answer }; }
 
     // the editor's settings as an earlier session left them (ID kept, so the password has focus); sync to HD switched on with its toggle
     static string Editor(string serial, bool syncToHD, params object[] steps)
@@ -67,7 +69,7 @@ public class EditorStageTests
     {
         int stages = TestHost.Server.StageCount;
         string[] s = Screens(Editor("91-01", false, Build, SaveAs("Train 91-01"), "screen", "click New", "click OK", "screen",
-            "click Load", "wait 0.5", "mouse 130 44", "down 0", "up 0", "wait 0.5", "click [91-01] 0.0 Train 91-01", "wait 0.5", Select));
+            "click Load", Answer, "mouse 130 44", "down 0", "up 0", Answer, "click [91-01] 0.0 Train 91-01", Answer, Select));
         Assert.Contains("green", Train(s[0]));
         Assert.Contains("r0=", Train(s[0]));
         Assert.Contains("\"[ Lobby ] - Train 91-01\"", s[1]);
@@ -83,8 +85,8 @@ public class EditorStageTests
     public void OverwritingAStageWithSaveAsKeepsTheTiltedCamera()
     {
         string[] s = Screens(Editor("91-07", false, Build, SaveAs("Tilt 91-07"), "press Minus", "press Minus", "press Minus", "wait 0.5", "screen",
-            "click Save As", "wait 0.5", "click Lobby", "wait 0.5", "click Tilt 91-07", "wait 0.5", "click OK", "wait 0.5", "click New", "click OK",
-            "click Load", "wait 0.5", "mouse 130 44", "down 0", "up 0", "wait 0.5", "click [91-07] 0.0 Tilt 91-07", "wait 0.5", "screen"));
+            "click Save As", Answer, "click Lobby", Answer, "click Tilt 91-07", "wait 0.5", "click OK", Answer, "click New", "click OK",
+            "click Load", Answer, "mouse 130 44", "down 0", "up 0", Answer, "click [91-07] 0.0 Tilt 91-07", Answer, "screen"));
         Assert.Contains("\"[ Lobby ] - Tilt 91-07\"", s[2]);
         Assert.NotEqual(Lines(s[0], "part "), Lines(s[1], "part "));   // tilted
         Assert.Equal(Lines(s[1], "part "), Lines(s[2], "part "));
@@ -94,9 +96,9 @@ public class EditorStageTests
     public void RenameAndDeleteChangeTheServersList()
     {
         int stages = TestHost.Server.StageCount;
-        string[] s = Screens(Editor("91-02", false, SaveAs("Old 91-02"), "click Rename", "mouse 212 219", "down 0", "up 0", "type  renamed", "click OK", "wait 0.5",
-            "click Delete Stage", "wait 0.5", "click Lobby", "wait 0.5", "screen", "click Old 91-02 renamed", "click OK", "wait 0.5",
-            "click Load", "wait 0.5", "mouse 130 44", "down 0", "up 0", "wait 0.5", "screen"));
+        string[] s = Screens(Editor("91-02", false, SaveAs("Old 91-02"), "click Rename", "mouse 212 219", "down 0", "up 0", "type  renamed", "click OK", Answer,
+            "click Delete Stage", Answer, "click Lobby", Answer, "screen", "click Old 91-02 renamed", "click OK", Answer,
+            "click Load", Answer, "mouse 130 44", "down 0", "up 0", Answer, "screen"));
         Assert.Contains("\"Old 91-02 renamed\"", s[0]);
         Assert.DoesNotContain("\"Old 91-02\"", s[0]);
         Assert.DoesNotContain("91-02", Lines(s[1], "SelectionGrid"));
@@ -107,7 +109,7 @@ public class EditorStageTests
     public void WithSyncToHDTheStageFileAppearsAndLoadFromDiskOpensIt()
     {
         string assets = Project(), file = Path.Combine(assets, "Resources", "Stages", "91-03.bytes");
-        string[] s = Screens(In(assets, () => Editor("91-03", true, Build, SaveAs("Disk 91-03"), "click Save", "wait 0.5")));
+        string[] s = Screens(In(assets, () => Editor("91-03", true, Build, SaveAs("Disk 91-03"), "click Save", Answer)));
         Assert.True(File.Exists(file));
         Assert.False(File.Exists(Path.Combine(Application.dataPath, "Resources", "Stages", "91-03.bytes")));
         Assert.DoesNotContain("Disk 91-03", Encoding.UTF8.GetString(File.ReadAllBytes(file)));
