@@ -107,7 +107,7 @@ public class MenuRulesTests
             Application.dataPath = root;
             var font = new BMFont(new GameObject("Font"), "Two", "480x800");
             Assert.Equal(new[] { "P_1", "P_1", "Wide_0" }, "ABC".Select(c => font.DrawCharOnGUI(Vector2.zero, c).textureName));
-            new GameObject("Word").AddComponent<Driver>().Draw = () => font._DrawWordOnGUI(100, 50, "ABC");
+            new GameObject("Word").AddComponent<Driver>().Draw = () => font.DrawWordOnGUI(100, 50, "ABC");
             Host.Frame();
             Assert.Equal(new[] { 100f, 112f, 124f }, GUI.LastFrame.Select(r => r.Rect.x / PuzzleModel.GUIScaleX));
         }

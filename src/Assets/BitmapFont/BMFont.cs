@@ -10,7 +10,7 @@ public class BMFont {
     private BMCommon _common = new BMCommon();
     private BMPages _pages = new BMPages();
     private BMChar[] _chars;
-    private BMKerningPair[] pairs;
+    private BMKerningPair[] _kerningPairs;
     
     private Hashtable _letters = new Hashtable();
     private Hashtable _textures = new Hashtable();
@@ -31,23 +31,23 @@ public class BMFont {
     public int Spacing;
     public AudioClip TypingAudioClip;
     
-    private bool IsPlayTypingAudio = true;
+    private bool _isPlayTypingAudio = true;
     
     public BMFont(GameObject parent, string language, string gui) {
         _parent = parent;
         _typingAudioSource = _parent.audio;
         WordWrap = PuzzleModel.WordWrap();
         
-        const string sizeHigh = "320x480";
+        const string sizeSmall = "320x480";
         const string sizeNormal = "480x800";
-        const string sizeLow = "640x960";
-        const string sizeHigh2 = "768x1024";
+        const string sizeLarge = "640x960";
+        const string sizeLarger = "768x1024";
         
         string size;
         switch ((int)PuzzleModel.GUIResolution.x) {
-            case 320: size = sizeHigh; break;
-            case 640: size = sizeLow; break;
-            case 768: size = sizeHigh2; break;
+            case 320: size = sizeSmall; break;
+            case 640: size = sizeLarge; break;
+            case 768: size = sizeLarger; break;
             default: size = sizeNormal; break;
         }
         
@@ -126,13 +126,13 @@ public class BMFont {
                     size = reader.ReadUInt32();
                     #region
                     _pages.pageNames = new string[_common.pages];
-                    for (int _ = 0; _ < _common.pages; _++) {
+                    for (int i = 0; i < _common.pages; i++) {
                         offset = 0;
                         while ((byteValue = reader.ReadByte()) != 0) {
                             bytes[offset++] = byteValue;
                         }
                         bytes[offset] = 0;
-                        _pages.pageNames[_] = System.Text.Encoding.ASCII.GetString(bytes, 0, offset).Replace(".png", string.Empty);
+                        _pages.pageNames[i] = System.Text.Encoding.ASCII.GetString(bytes, 0, offset).Replace(".png", string.Empty);
                     }
                      #endregion
                     break;
@@ -143,19 +143,19 @@ public class BMFont {
                     count = size / charSize;
                     _chars = new BMChar[count];
     
-                    for (int _ = 0; _ < count; _++) {
-                        _chars[_] = new BMChar();
+                    for (int i = 0; i < count; i++) {
+                        _chars[i] = new BMChar();
     
-                        _chars[_].id = reader.ReadUInt32();
-                        _chars[_].x = reader.ReadUInt16();
-                        _chars[_].y = reader.ReadUInt16();
-                        _chars[_].width = reader.ReadUInt16();
-                        _chars[_].height = reader.ReadUInt16();
-                        _chars[_].xoffset = reader.ReadInt16();
-                        _chars[_].yoffset = reader.ReadInt16();
-                        _chars[_].xadvance = reader.ReadInt16();
-                        _chars[_].page = reader.ReadByte();
-                        _chars[_].chnl = reader.ReadByte();
+                        _chars[i].id = reader.ReadUInt32();
+                        _chars[i].x = reader.ReadUInt16();
+                        _chars[i].y = reader.ReadUInt16();
+                        _chars[i].width = reader.ReadUInt16();
+                        _chars[i].height = reader.ReadUInt16();
+                        _chars[i].xoffset = reader.ReadInt16();
+                        _chars[i].yoffset = reader.ReadInt16();
+                        _chars[i].xadvance = reader.ReadInt16();
+                        _chars[i].page = reader.ReadByte();
+                        _chars[i].chnl = reader.ReadByte();
                     }
                     #endregion
                     break;
@@ -164,14 +164,14 @@ public class BMFont {
                     #region
                     const int pairSize = 10;
                     count = size / pairSize;
-                    pairs = new BMKerningPair[count];
+                    _kerningPairs = new BMKerningPair[count];
     
-                    for (int _ = 0; _ < count; _++) {
-                        pairs[_] = new BMKerningPair();
+                    for (int i = 0; i < count; i++) {
+                        _kerningPairs[i] = new BMKerningPair();
     
-                        pairs[_].first = reader.ReadUInt32();
-                        pairs[_].second = reader.ReadUInt32();
-                        pairs[_].amount = reader.ReadInt16();
+                        _kerningPairs[i].first = reader.ReadUInt32();
+                        _kerningPairs[i].second = reader.ReadUInt32();
+                        _kerningPairs[i].amount = reader.ReadInt16();
                     }
                     #endregion
                     break;
@@ -212,7 +212,7 @@ public class BMFont {
         );
         _typingCurrentPosition++;
         
-        if (IsPlayTypingAudio && null != _typingAudioSource && null != TypingAudioClip && _typingToLastPosition < _typingToPosition && _typingToPosition == _typingCurrentPosition && 32u != bmc.id) {
+        if (_isPlayTypingAudio && null != _typingAudioSource && null != TypingAudioClip && _typingToLastPosition < _typingToPosition && _typingToPosition == _typingCurrentPosition && 32u != bmc.id) {
             _typingAudioSource.clip = TypingAudioClip;
             _typingAudioSource.loop = false;
             _typingAudioSource.volume = 1.0f;
@@ -232,11 +232,9 @@ public class BMFont {
         return null;
     }
     
-    public void _DrawWordOnGUI(float xoffset, float yoffset, string word) {
-        char ch;
+    public void DrawWordOnGUI(float xoffset, float yoffset, string word) {
         foreach (char c in word) {
-            ch = (char)c;
-            BMChar bmc = _letters[(uint)ch] as BMChar;
+            BMChar bmc = _letters[(uint)c] as BMChar;
             if (null != bmc) {
                 DrawCharOnGUI(new Vector2(xoffset, yoffset), bmc);
                 xoffset += bmc.xadvance + Spacing;
@@ -250,43 +248,43 @@ public class BMFont {
    * Sentence
    **********/
     public Conversation SplitSentence(float left, float top, float width, float height, Conversation conversation) {
-        Conversation newConve = new Conversation();
-        newConve.Key = conversation.Key;
+        Conversation newConversation = new Conversation();
+        newConversation.Key = conversation.Key;
         foreach (Dialog dialog in conversation) {
             string[] sentences = SplitSentence(new Rect(left * PuzzleModel.GUIResolution.x, top * PuzzleModel.GUIResolution.y, width * PuzzleModel.GUIResolution.x, height * PuzzleModel.GUIResolution.y), dialog.Text);
             for (int k = 0; k < sentences.Length; k++) {
-                newConve.AddDialog(dialog.Person, sentences[k]);
+                newConversation.AddDialog(dialog.Person, sentences[k]);
             }
         }
         
-        int last = newConve.Count - 1;
+        int last = newConversation.Count - 1;
         for (int i = last; 0 <= i; i--) {
-            if (newConve[i].Text.Trim().Equals(string.Empty) || newConve[i].Text.Trim().Equals('\n')) {
-                newConve.RemoveAt(i);
+            if (newConversation[i].Text.Trim().Equals(string.Empty) || newConversation[i].Text.Trim().Equals('\n')) {
+                newConversation.RemoveAt(i);
             }
         }
         
-        return newConve;
+        return newConversation;
     }
     
     public Conversation SplitSentence(Rect rect, Conversation conversation) {
-        Conversation newConve = new Conversation();
-        newConve.Key = conversation.Key;
+        Conversation newConversation = new Conversation();
+        newConversation.Key = conversation.Key;
         foreach (Dialog dialog in conversation) {
             string[] sentences = SplitSentence(rect, dialog.Text);
             for (int k = 0; k < sentences.Length; k++) {
-                newConve.AddDialog(dialog.Person, sentences[k]);
+                newConversation.AddDialog(dialog.Person, sentences[k]);
             }
         }
         
-        int last = newConve.Count - 1;
+        int last = newConversation.Count - 1;
         for (int i = last; 0 <= i; i--) {
-            if (newConve[i].Text.Trim().Equals(string.Empty) || newConve[i].Text.Trim().Equals('\n')) {
-                newConve.RemoveAt(i);
+            if (newConversation[i].Text.Trim().Equals(string.Empty) || newConversation[i].Text.Trim().Equals('\n')) {
+                newConversation.RemoveAt(i);
             }
         }
         
-        return newConve;
+        return newConversation;
     }
     
     private string[] SplitSentence(Rect rect, string text) {
@@ -296,7 +294,6 @@ public class BMFont {
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
         string[] split = text.Split('\n');
         
-        char ch;
         foreach (string sentence in split) {
             if (WordWrap) {
                 string[] words = sentence.Split(new char[] {' ', '\t'});
@@ -305,8 +302,7 @@ public class BMFont {
                     int wordWidth = 0;
                     _tmpChars.Clear();
                     foreach (char c in word) {
-                        ch = (char)c;
-                        BMChar bmc = _letters[(uint)ch] as BMChar;
+                        BMChar bmc = _letters[(uint)c] as BMChar;
                         if (null == bmc) {
                             bmc = _letters[(uint)'?'] as BMChar;
                         }
@@ -344,8 +340,7 @@ public class BMFont {
                 }
             } else {
                 foreach (char c in sentence) {
-                    ch = (char)c;
-                    BMChar bmc = _letters[(uint)ch] as BMChar;
+                    BMChar bmc = _letters[(uint)c] as BMChar;
                     if (null != bmc) {
                         if (0 < xoffset && rect.width < (xoffset + Spacing + bmc.width)) {
                             xoffset = 0;
@@ -359,8 +354,8 @@ public class BMFont {
                             }
                         }
                         
-                        sb.Append(ch);
-                        if (' ' != ch || 0 != xoffset) {
+                        sb.Append(c);
+                        if (' ' != c || 0 != xoffset) {
                             xoffset += bmc.xadvance + Spacing;
                         }
                     }
@@ -397,17 +392,15 @@ public class BMFont {
         float xoffset = 0;
         float yoffset = 0;
         string[] split = sentence.Split('\n');
-        char ch;
-        foreach (string chars in split) {
+        foreach (string line in split) {
             if (WordWrap) {
-                string[] words = chars.Split(new char[] {' ', '\t'});
+                string[] words = line.Split(new char[] {' ', '\t'});
                 for (int i = 0; i < words.Length; i++) {
                     string word = words[i];
                     int wordWidth = 0;
                     _tmpChars.Clear();
                     foreach (char c in word) {
-                        ch = (char)c;
-                        BMChar bmc = _letters[(uint)ch] as BMChar;
+                        BMChar bmc = _letters[(uint)c] as BMChar;
                         if (null == bmc) {
                             bmc = _letters[(uint)'?'] as BMChar;
                         }
@@ -438,9 +431,8 @@ public class BMFont {
                     }
                 }
             } else {
-                foreach (char c in chars) {
-                    ch = (char)c;
-                    BMChar bmc = _letters[(uint)ch] as BMChar;
+                foreach (char c in line) {
+                    BMChar bmc = _letters[(uint)c] as BMChar;
                     if (null == bmc) {
                         bmc = _letters[(uint)'?'] as BMChar;
                     }
@@ -449,7 +441,7 @@ public class BMFont {
                         yoffset += _common.lineHeight + Leading;
                     }
                     
-                    if (' ' != ch || 0 != xoffset) {
+                    if (' ' != c || 0 != xoffset) {
                         DrawCharOnGUI(new Vector2(rect.xMin + xoffset, rect.yMin + yoffset), bmc);
                         _typingAll++;
                         xoffset += bmc.xadvance + Spacing;
