@@ -10,25 +10,25 @@ public class EaseBase
 
 	}
 
-	protected static float _In(float lower, float upper, float duration, float cp)
+	protected static float _In(float lower, float upper, float duration, float elapsedTime)
 	{
-		cp = Mathf.Min(duration, cp);
-		return (upper) * Mathf.Pow(cp / (duration), 3) + lower;
+		elapsedTime = Mathf.Min(duration, elapsedTime);
+		return (upper) * Mathf.Pow(elapsedTime / (duration), 3) + lower;
 	}
 
-	protected static float _Out(float lower, float upper, float duration, float cp)
+	protected static float _Out(float lower, float upper, float duration, float elapsedTime)
 	{
-		cp = Mathf.Min(duration, cp);
-		return (upper) * (Mathf.Pow(cp / (duration) - 1, 3) + 1) + lower;
+		elapsedTime = Mathf.Min(duration, elapsedTime);
+		return (upper) * (Mathf.Pow(elapsedTime / (duration) - 1, 3) + 1) + lower;
 	}
 
-	protected static float _InOut(float lower, float upper, float duration, float cp)
+	protected static float _InOut(float lower, float upper, float duration, float elapsedTime)
 	{
-		cp = Mathf.Min(duration, cp);
-		cp /= (duration / 2);
-		if (cp < 1)
-			return upper / 2 * cp * cp * cp + lower;
-		cp -= 2;
-		return upper / 2 * (cp * cp * cp + 2) + lower;
+		elapsedTime = Mathf.Min(duration, elapsedTime);
+		elapsedTime /= (duration / 2);
+		if (elapsedTime < 1)
+			return upper / 2 * elapsedTime * elapsedTime * elapsedTime + lower;
+		elapsedTime -= 2;
+		return upper / 2 * (elapsedTime * elapsedTime * elapsedTime + 2) + lower;
 	}
 }

@@ -11,11 +11,11 @@ public class EaseFloat : EaseBase
 	/// <param name="start"></param> 시작 실수
 	/// <param name="end"></param> 끝 실수
 	/// <param name="duration"></param> 전체 진행 시간
-	/// <param name="cp"></param> 진행된 시간
+	/// <param name="elapsedTime"></param> 진행된 시간
 	/// <returns></returns>
-	public static float In(float start, float end, float duration, float cp)
+	public static float In(float start, float end, float duration, float elapsedTime)
 	{
-		return start + (end - start) * _In(0f, 1f, duration, cp);
+		return start + (end - start) * _In(0f, 1f, duration, elapsedTime);
 	}
 
 	/// <summary>
@@ -24,11 +24,11 @@ public class EaseFloat : EaseBase
 	/// <param name="start"></param> 시작 실수
 	/// <param name="end"></param> 끝 실수
 	/// <param name="duration"></param> 전체 진행 시간
-	/// <param name="cp"></param> 진행된 시간
+	/// <param name="elapsedTime"></param> 진행된 시간
 	/// <returns></returns>
-	public static float Out(float start, float end, float duration, float cp)
+	public static float Out(float start, float end, float duration, float elapsedTime)
 	{
-		return start + (end - start) * _Out(0f, 1f, duration, cp);
+		return start + (end - start) * _Out(0f, 1f, duration, elapsedTime);
 	}
 
 	/// <summary>
@@ -37,10 +37,10 @@ public class EaseFloat : EaseBase
 	/// <param name="start"></param> 시작 실수
 	/// <param name="end"></param> 끝 실수
 	/// <param name="duration"></param> 전체 진행 시간
-	/// <param name="cp"></param> 진행된 시간
+	/// <param name="elapsedTime"></param> 진행된 시간
 	/// <returns></returns>
-	public static float InOut(float start, float end, float duration, float cp)
+	public static float InOut(float start, float end, float duration, float elapsedTime)
 	{
-		return start + (end - start) * _InOut(0f, 1f, duration, cp);
+		return start + (end - start) * _InOut(0f, 1f, duration, elapsedTime);
 	}
 }

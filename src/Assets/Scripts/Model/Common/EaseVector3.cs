@@ -11,11 +11,11 @@ public class EaseVector3 : EaseBase
 	/// <param name="start"></param> 시작 벡터
 	/// <param name="end"></param> 끝 벡터
 	/// <param name="duration"></param> 전체 진행 시간
-	/// <param name="cp"></param> 진행된 시간
+	/// <param name="elapsedTime"></param> 진행된 시간
 	/// <returns></returns>
-	public static Vector3 In(Vector3 start, Vector3 end, float duration, float cp)
+	public static Vector3 In(Vector3 start, Vector3 end, float duration, float elapsedTime)
 	{
-		return start + (end - start) * _In(0f, 1f, duration, cp);
+		return start + (end - start) * _In(0f, 1f, duration, elapsedTime);
 	}
 
 	/// <summary>
@@ -24,11 +24,11 @@ public class EaseVector3 : EaseBase
 	/// <param name="start"></param> 시작 벡터
 	/// <param name="end"></param> 끝 벡터
 	/// <param name="duration"></param> 전체 진행 시간
-	/// <param name="cp"></param> 진행된 시간
+	/// <param name="elapsedTime"></param> 진행된 시간
 	/// <returns></returns>
-	public static Vector3 Out(Vector3 start, Vector3 end, float duration, float cp)
+	public static Vector3 Out(Vector3 start, Vector3 end, float duration, float elapsedTime)
 	{
-		return start + (end - start) * _Out(0f, 1f, duration, cp);
+		return start + (end - start) * _Out(0f, 1f, duration, elapsedTime);
 	}
 
 	/// <summary>
@@ -37,10 +37,10 @@ public class EaseVector3 : EaseBase
 	/// <param name="start"></param> 시작 벡터
 	/// <param name="end"></param> 끝 벡터
 	/// <param name="duration"></param> 전체 진행 시간
-	/// <param name="cp"></param> 진행된 시간
+	/// <param name="elapsedTime"></param> 진행된 시간
 	/// <returns></returns>
-	public static Vector3 InOut(Vector3 start, Vector3 end, float duration, float cp)
+	public static Vector3 InOut(Vector3 start, Vector3 end, float duration, float elapsedTime)
 	{
-		return start + (end - start) * _InOut(0f, 1f, duration, cp);
+		return start + (end - start) * _InOut(0f, 1f, duration, elapsedTime);
 	}
 }
