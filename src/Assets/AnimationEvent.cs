@@ -29,11 +29,11 @@ public class AnimationEvent : BaseMenu {
     }
     
     private AnimationState _GetAnimationState(GameObject child, string aniName) {
-        AnimationState ada = child.animation[aniName];
-        if (null == ada) {
+        AnimationState state = child.animation[aniName];
+        if (null == state) {
             Debug.Log("자식 오브젝트의 애니메이션에서 애니가 없습니다. " + aniName);
         }
-        return ada;
+        return state;
     }
 
     private void _StopAnimation(string childName, string aniName) {
@@ -102,19 +102,19 @@ public class AnimationEvent : BaseMenu {
             return;
         }
         
-        float dur = 0.3f;
-        bool use = (2 < split.Length) && float.TryParse(split[split.Length - 1], out dur);
-        dur = use ? dur : 0.3f;
+        float duration = 0.3f;
+        bool hasDuration = (2 < split.Length) && float.TryParse(split[split.Length - 1], out duration);
+        duration = hasDuration ? duration : 0.3f;
         
         GameObject child = _GetChild(split[0]);
         if (child) {
-            int length = use ? (split.Length - 1) : split.Length;
+            int length = hasDuration ? (split.Length - 1) : split.Length;
             for (int i = 1; i < length; i++) {
                 if (_GetAnimationState(child, split[i])) {
                     if (i == 1) {
-                        child.animation.CrossFade(split[i], dur);
+                        child.animation.CrossFade(split[i], duration);
                     } else {
-                        child.animation.CrossFadeQueued(split[i], dur);
+                        child.animation.CrossFadeQueued(split[i], duration);
                     }
                 }
             }
@@ -129,19 +129,19 @@ public class AnimationEvent : BaseMenu {
             return;
         }
         
-        float dur = 0.3f;
-        bool use = (3 < split.Length) && float.TryParse(split[split.Length - 2], out dur);
-        dur = use ? dur : 0.3f;
+        float duration = 0.3f;
+        bool hasDuration = (3 < split.Length) && float.TryParse(split[split.Length - 2], out duration);
+        duration = hasDuration ? duration : 0.3f;
         
         GameObject child = _GetChild(split[0]);
         if (child) {
-            int length = use ? (split.Length - 2) : (split.Length - 1);
+            int length = hasDuration ? (split.Length - 2) : (split.Length - 1);
             for (int i = 1; i < length; i++) {
                 if (_GetAnimationState(child, split[i])) {
                     if (i == 1) {
-                        child.animation.CrossFade(split[i], dur);
+                        child.animation.CrossFade(split[i], duration);
                     } else {
-                        child.animation.CrossFadeQueued(split[i], dur);
+                        child.animation.CrossFadeQueued(split[i], duration);
                     }
                 }
             }
@@ -190,15 +190,15 @@ public class AnimationEvent : BaseMenu {
     }
     
     public void PlayConversation(string dialogNo) {
-        Conversation conve = DialogManager.GetConversation(dialogNo);
-        if (null != conve) {
+        Conversation conversation = DialogManager.GetConversation(dialogNo);
+        if (null != conversation) {
             if (null == _dialogFrame) {
                 string gui = PuzzleModel.GUIResolutionString;
                 _dialogFrame = Resources.Load("GUI/" + gui + "/TextboxTalk", typeof(Texture)) as Texture;
                 _dialogFrameRect = StratchRect.Bottom(0.5f, 1.0f, _dialogFrame);
             }
             
-            _conversation = _dialogFont.SplitSentence(0.065f, 0.82f, 0.87f, 0.123f, conve);
+            _conversation = _dialogFont.SplitSentence(0.065f, 0.82f, 0.87f, 0.123f, conversation);
             _dialogIndex = 0;
         } else {
             Debug.Log("대화를 찾을 수 없습니다. " + dialogNo);

@@ -223,7 +223,7 @@ public class BaseMenu : MonoBehaviour
         if (0.0f != _fadeAlpha)
         {
             GUI.color = new Color(_fadeAlpha, _fadeAlpha, _fadeAlpha, _fadeAlpha);
-            GUI.DrawTexture(new Rect(0.0f, 0.0f, Screen.width, Screen.height), _blackTexture as Texture);
+            GUI.DrawTexture(new Rect(0.0f, 0.0f, Screen.width, Screen.height), _blackTexture);
         }
 
         if (PuzzleModel.IsDebugging)
@@ -509,13 +509,13 @@ public class BaseMenu : MonoBehaviour
 
     protected void DrawMyScoreOnGUI(uint gold)
     {
-        float marginX = GetResolution(0.137f, 0.180f, 0.090f);
-        float marginY = GetResolution(0.465f, 0.470f, 0.445f);
-        float marginZ = GetResolution(0.770f, 0.740f, 0.785f);
+        float scoreX = GetResolution(0.137f, 0.180f, 0.090f);
+        float goldX = GetResolution(0.465f, 0.470f, 0.445f);
+        float rankingX = GetResolution(0.770f, 0.740f, 0.785f);
         float centerY = GetResolution(0.1255f, 0.1247f, 0.1246f);
-        _dialogFont.DrawLeftStringOnGUI(marginX, centerY, (_totalScore != 0) ? string.Format("{0:###,###,###,###,###,###,###}", (int)_totalScore) : "0", 0, true);
-        _dialogFont.DrawLeftStringOnGUI(marginY, centerY, (gold != 0) ? string.Format("{0:###,###,###,###,###,###,###}", gold) : "0", 0, true);
-        _dialogFont.DrawLeftStringOnGUI(marginZ, centerY, (null == _myRanking) ? "--" : string.Format("{0:###,###,###,###,###,###,###}", _myRanking.TotalRanking), 0, true);
+        _dialogFont.DrawLeftStringOnGUI(scoreX, centerY, (_totalScore != 0) ? string.Format("{0:###,###,###,###,###,###,###}", (int)_totalScore) : "0", 0, true);
+        _dialogFont.DrawLeftStringOnGUI(goldX, centerY, (gold != 0) ? string.Format("{0:###,###,###,###,###,###,###}", gold) : "0", 0, true);
+        _dialogFont.DrawLeftStringOnGUI(rankingX, centerY, (null == _myRanking) ? "--" : string.Format("{0:###,###,###,###,###,###,###}", _myRanking.TotalRanking), 0, true);
     }
 
     public void DummyMethod(string message)

@@ -50,16 +50,16 @@ public static class Utilities
     /// "x,y,z" 형식의 문자열을 Vector3로 변환 (FromVector3의 역)</summary>
     public static Vector3 ToVector3(string s)
     {
-        string[] l = s.Split(',');
-        IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
-        return new Vector3(Convert.ToSingle(l[0].Trim(), f), Convert.ToSingle(l[1].Trim(), f), Convert.ToSingle(l[2].Trim(), f));
+        string[] parts = s.Split(',');
+        IFormatProvider culture = System.Globalization.CultureInfo.InvariantCulture;
+        return new Vector3(Convert.ToSingle(parts[0].Trim(), culture), Convert.ToSingle(parts[1].Trim(), culture), Convert.ToSingle(parts[2].Trim(), culture));
     }
 
     /// <summary>
     /// Vector3를 "x,y,z" 형식의 문자열로 변환</summary>
     public static string FromVector3(Vector3 v)
     {
-        IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
-        return Convert.ToString(v.x, f) + "," + Convert.ToString(v.y, f) + "," + Convert.ToString(v.z, f);
+        IFormatProvider culture = System.Globalization.CultureInfo.InvariantCulture;
+        return Convert.ToString(v.x, culture) + "," + Convert.ToString(v.y, culture) + "," + Convert.ToString(v.z, culture);
     }
 }

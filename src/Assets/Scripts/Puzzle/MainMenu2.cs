@@ -104,11 +104,11 @@ public class MainMenu2 : BaseMenu {
 
     if (!_enterStartOnlyOne) {
 
-      Vector2 q = PuzzleModel.QuantizeResolution ();
-      int qw = System.Convert.ToInt32 (q.x);
-      int qh = System.Convert.ToInt32 (q.y);
+      Vector2 quantized = PuzzleModel.QuantizeResolution ();
+      int quantizedWidth = System.Convert.ToInt32 (quantized.x);
+      int quantizedHeight = System.Convert.ToInt32 (quantized.y);
       Debug.Log ("Save Path = " + PuzzleModel.Singleton.StoredFileName);
-      Debug.Log ("Screen Resolution =" + qw + "x" + qh + " (" + Screen.width + "x" + Screen.height + ")");
+      Debug.Log ("Screen Resolution =" + quantizedWidth + "x" + quantizedHeight + " (" + Screen.width + "x" + Screen.height + ")");
       Debug.Log ("Resolution Scale = " + PuzzleModel.GUIResolution.x + "x" + PuzzleModel.GUIResolution.y);
       Debug.Log ("Language = [" + PuzzleModel.Language () + "]");
 
@@ -153,7 +153,7 @@ public class MainMenu2 : BaseMenu {
 
   protected override void OnGUI() {
 
-    GUI.skin = SkinCustom as GUISkin;
+    GUI.skin = SkinCustom;
     GUILayout.BeginArea (new Rect (0, 0, Screen.width, Screen.height));
 
     if (!IsShowTermsOfUse) {

@@ -15,7 +15,7 @@ public class OptionsMenu : BaseMenu {
   Rect _rectBottomBackground;
 
   Rect _rectCreditsButton;
-  Texture[] _texOKButton = new Texture [2];
+  Texture[] _texCreditsButton = new Texture [2];
 
   Rect _rectCouponButton;
   Texture[] _texCouponButton = new Texture [2];
@@ -59,9 +59,9 @@ public class OptionsMenu : BaseMenu {
     _texBottomBackground = LoadTexture ("Common_BottomGears");
     _rectBottomBackground = StratchRect.BottomByFixedScale (0.5f, 1f, _texBottomBackground);
 
-    _texOKButton [0] = LoadTexture ("OptionMenu_OKButton0");
-    _texOKButton [1] = LoadTexture ("OptionMenu_OKButton1");
-    _rectCreditsButton = StratchRect.Center (0.5f, 0.555f, _texOKButton [0]);
+    _texCreditsButton [0] = LoadTexture ("OptionMenu_OKButton0");
+    _texCreditsButton [1] = LoadTexture ("OptionMenu_OKButton1");
+    _rectCreditsButton = StratchRect.Center (0.5f, 0.555f, _texCreditsButton [0]);
 
     _texVolumn[0] = LoadTexture("OptionMenu_VolumeSlider0");
     _texVolumn[1] = LoadTexture("OptionMenu_VolumeSlider1");
@@ -101,23 +101,23 @@ public class OptionsMenu : BaseMenu {
     base.Update();
 
     int fingerCount = GetTouchCount ();
-    Vector2 state = (fingerCount==1) ? GetTouchPosition (0) : Vector2.zero;
-    if (fingerCount==1 && (0.1f * Screen.height < state.y)) {
+    Vector2 touchPoint = (fingerCount==1) ? GetTouchPosition (0) : Vector2.zero;
+    if (fingerCount==1 && (0.1f * Screen.height < touchPoint.y)) {
       if (!_isPushed) {
-        if (_rectVolumn.Contains (new Vector2 (state.x, Screen.height - state.y))) {
+        if (_rectVolumn.Contains (new Vector2 (touchPoint.x, Screen.height - touchPoint.y))) {
           _isPushed = true;
         }
       } else {
-        if (!state.Equals (_touchMovePoint)) {
-          float startY = _regionVolumn[0] * Screen.width;
-          float endY   = _regionVolumn[1] * Screen.width;
-          float pos = state.x - (_regionVolumn[0] * Screen.width);
-          pos = pos / (endY - startY);
+        if (!touchPoint.Equals (_touchMovePoint)) {
+          float startX = _regionVolumn[0] * Screen.width;
+          float endX   = _regionVolumn[1] * Screen.width;
+          float pos = touchPoint.x - (_regionVolumn[0] * Screen.width);
+          pos = pos / (endX - startX);
           pos = Mathf.Max (0f, Mathf.Min (1f, pos));
 
           PuzzleModel.Singleton.Volumn    = pos;
           this._rectVolumn                = StratchRect.Center (this._volumnPosition(PuzzleModel.Singleton.Volumn), _texVolumn[0]);
-          this._touchMovePoint            = state;
+          this._touchMovePoint            = touchPoint;
           PuzzleModel.Singleton.SaveToFileForMenu ();
         }
         if (_isPushed) {
@@ -144,7 +144,7 @@ public class OptionsMenu : BaseMenu {
 
   protected override void OnGUI() {
 
-    GUI.skin = SkinCustom as GUISkin;
+    GUI.skin = SkinCustom;
     GUILayout.BeginArea(new Rect (0,0,Screen.width,Screen.height));
     
     DrawMyScoreOnGUI ();
@@ -173,7 +173,7 @@ public class OptionsMenu : BaseMenu {
 
     GUI.DrawTexture (_rectVolumn, _isPushed ? _texVolumn [1] : _texVolumn [0]);
 
-    if (StratchGUI.Button (_rectCreditsButton, _texOKButton [0], _texOKButton [1]) && !_isLoading) {
+    if (StratchGUI.Button (_rectCreditsButton, _texCreditsButton [0], _texCreditsButton [1]) && !_isLoading) {
       _isLoading = true;
       PushSceneHistory("OptionsMenu");
       CreditsMenu2.AutoReturnToMainMenu = false;
