@@ -5,15 +5,15 @@ public class RankingMenu2 : BaseMenu
 {
     public GUISkin SkinCustom;
 
-    private readonly uint _pageNum0 = 10;
-    private uint _offset0;
-    private static ClientTotalScoreList _rankings0;
+    private readonly uint _rankingPageNum = 10;
+    private uint _rankingOffset;
+    private static ClientTotalScoreList _rankings;
 
-    private readonly uint _pageNum1 = 13;
-    private uint _offset1;
-    private static ClientTotalScoreList _rankings1;
+    private readonly uint _hallOfFamePageNum = 13;
+    private uint _hallOfFameOffset;
+    private static ClientTotalScoreList _hallOfFameRankings;
 
-    private string _strLoadingFormServer = string.Empty;
+    private string _strLoadingFromServer = string.Empty;
     private string _strNoScore = string.Empty;
 
     private Texture[] _texChangeRanking = new Texture[2];
@@ -46,64 +46,64 @@ public class RankingMenu2 : BaseMenu
     // fetch rankings
     private void FetchRankings()
     {
-        _rankings0 = null;
+        _rankings = null;
         ClientTotalScoreList clientTotalScoreList = new ClientTotalScoreList();
-        clientTotalScoreList.Offset = _offset0;
-        clientTotalScoreList.PageNum = _pageNum0;
-        PuzzleObject.PostQueryProcess PostQuery = delegate(PuzzleObject thisObj)
+        clientTotalScoreList.Offset = _rankingOffset;
+        clientTotalScoreList.PageNum = _rankingPageNum;
+        PuzzleObject.PostQueryProcess postQuery = delegate(PuzzleObject thisObj)
         {
-            _rankings0 = thisObj as ClientTotalScoreList;
-            if (_rankings0 != null)
+            _rankings = thisObj as ClientTotalScoreList;
+            if (_rankings != null)
             {
-                Debug.Log("TOTALRANKING COUNT FROM SERVER = " + _rankings0.Count());
+                Debug.Log("TOTALRANKING COUNT FROM SERVER = " + _rankings.Count());
             }
         };
-        PuzzleObject.ErrorProcess ErrorOccured = delegate(PuzzleObject thisObj, string errorMessage)
+        PuzzleObject.ErrorProcess errorOccurred = delegate(PuzzleObject thisObj, string errorMessage)
         {
             Debug.Log(errorMessage);
-            _strLoadingFormServer = DialogManager.GetSentence("CHECK_CONNECTION");
+            _strLoadingFromServer = DialogManager.GetSentence("CHECK_CONNECTION");
         };
 
-        StartCoroutine(clientTotalScoreList.QueryToServer("LoadClientTotalScoreRankingList", "FETCH RECORDS FROM SERVER.", PostQuery, ErrorOccured));
+        StartCoroutine(clientTotalScoreList.QueryToServer("LoadClientTotalScoreRankingList", "FETCH RECORDS FROM SERVER.", postQuery, errorOccurred));
     }
 
     private void FetchHallOfFameRankings()
     {
-        _rankings1 = null;
+        _hallOfFameRankings = null;
         ClientTotalScoreList clientTotalScoreList = new ClientTotalScoreList();
-        clientTotalScoreList.Offset = _offset1;
-        clientTotalScoreList.PageNum = _pageNum1;
-        PuzzleObject.PostQueryProcess PostQuery = delegate(PuzzleObject thisObj)
+        clientTotalScoreList.Offset = _hallOfFameOffset;
+        clientTotalScoreList.PageNum = _hallOfFamePageNum;
+        PuzzleObject.PostQueryProcess postQuery = delegate(PuzzleObject thisObj)
         {
-            _rankings1 = thisObj as ClientTotalScoreList;
-            if (_rankings1 != null)
+            _hallOfFameRankings = thisObj as ClientTotalScoreList;
+            if (_hallOfFameRankings != null)
             {
-                Debug.Log("TOTALRANKING COUNT FROM SERVER = " + _rankings1.Count());
+                Debug.Log("TOTALRANKING COUNT FROM SERVER = " + _hallOfFameRankings.Count());
             }
         };
-        PuzzleObject.ErrorProcess ErrorOccured = delegate(PuzzleObject thisObj, string errorMessage)
+        PuzzleObject.ErrorProcess errorOccurred = delegate(PuzzleObject thisObj, string errorMessage)
         {
             Debug.Log(errorMessage);
-            _strLoadingFormServer = DialogManager.GetSentence("CHECK_CONNECTION");
+            _strLoadingFromServer = DialogManager.GetSentence("CHECK_CONNECTION");
         };
 
-        StartCoroutine(clientTotalScoreList.QueryToServer("LoadHallOfFameRankingList", "FETCH HALL OF FAME RECORDS FROM SERVER.", PostQuery, ErrorOccured));
+        StartCoroutine(clientTotalScoreList.QueryToServer("LoadHallOfFameRankingList", "FETCH HALL OF FAME RECORDS FROM SERVER.", postQuery, errorOccurred));
     }
 
    protected override void Awake()
     {
         base.Awake();
 
-        _offset0 = 0;
-        _offset1 = 0;
-        _rankings0 = null;
-        _rankings1 = null;
+        _rankingOffset = 0;
+        _hallOfFameOffset = 0;
+        _rankings = null;
+        _hallOfFameRankings = null;
 
         _strNoScore = DialogManager.GetSentence("NOSCORE");
 
         if (OS.IsConnectedNetwork())
         {
-            _strLoadingFormServer = DialogManager.GetSentence("LOADINGFROMSERVER");
+            _strLoadingFromServer = DialogManager.GetSentence("LOADINGFROMSERVER");
             if (_mode == 0)
                 FetchRankings();
             else
@@ -112,7 +112,7 @@ public class RankingMenu2 : BaseMenu
         }
         else
         {
-            _strLoadingFormServer = DialogManager.GetSentence("CHECK_CONNECTION");
+            _strLoadingFromServer = DialogManager.GetSentence("CHECK_CONNECTION");
         }
         OS.LogEvent("Ranking");
     }
@@ -177,14 +177,14 @@ public class RankingMenu2 : BaseMenu
 
         if (_mode == 0)
         {
-            if (_rankings0 == null || 0 < _rankings0.Offset)
+            if (_rankings == null || 0 < _rankings.Offset)
             {
                 if (StratchGUI.Button(_rectDialogPrevIcon, _texDialogPrevIcon))
                 {
-                    if (_rankings0 != null && 0 < _rankings0.Offset && !_isBacking)
+                    if (_rankings != null && 0 < _rankings.Offset && !_isBacking)
                     {
-                        _rankings0 = null;
-                        _offset0 -= _pageNum0;
+                        _rankings = null;
+                        _rankingOffset -= _rankingPageNum;
                         FetchRankings();
                         Camera.main.audio.clip = FadeOutClip;
                         Camera.main.audio.Play();
@@ -192,14 +192,14 @@ public class RankingMenu2 : BaseMenu
                 }
             }
 
-            if (_rankings0 == null || _rankings0.Offset + _rankings0.PageNum < _rankings0.TotalCount)
+            if (_rankings == null || _rankings.Offset + _rankings.PageNum < _rankings.TotalCount)
             {
                 if (StratchGUI.Button(_rectDialogNextIcon, _texDialogNextIcon))
                 {
-                    if (_rankings0 != null && _rankings0.Offset + _rankings0.PageNum < _rankings0.TotalCount && !_isBacking)
+                    if (_rankings != null && _rankings.Offset + _rankings.PageNum < _rankings.TotalCount && !_isBacking)
                     {
-                        _rankings0 = null;
-                        _offset0 += _pageNum0;
+                        _rankings = null;
+                        _rankingOffset += _rankingPageNum;
                         FetchRankings();
                         Camera.main.audio.clip = FadeOutClip;
                         Camera.main.audio.Play();
@@ -207,55 +207,54 @@ public class RankingMenu2 : BaseMenu
                 }
             }
 
-            float r1 = GetResolution<float>(0.15f, 0.185f, 0.13f);
-            float r2 = GetResolution<float>(0.26f, 0.285f, 0.245f);
-            float r3 = GetResolution<float>(0.88f, 0.83f, 0.9f);
-            float myr = GetResolution<float>(0.197f, 0.195f, 0.203f);
+            float rankX = GetResolution<float>(0.15f, 0.185f, 0.13f);
+            float idX = GetResolution<float>(0.26f, 0.285f, 0.245f);
+            float scoreX = GetResolution<float>(0.88f, 0.83f, 0.9f);
+            float myRowY = GetResolution<float>(0.197f, 0.195f, 0.203f);
 
             if (myCTS != null)
             {
-                _dialogFont.DrawCenterStringOnGUI(r1, myr, myCTS.TotalRanking.ToString());
-                _dialogFont.DrawLeftStringOnGUI(r2, myr, myCTS.ID);
-                _dialogFont.DrawRightStringOnGUI(r3, myr, string.Format("{0:###,###,###,###,###,###,###}", myCTS.Score));
+                _dialogFont.DrawCenterStringOnGUI(rankX, myRowY, myCTS.TotalRanking.ToString());
+                _dialogFont.DrawLeftStringOnGUI(idX, myRowY, myCTS.ID);
+                _dialogFont.DrawRightStringOnGUI(scoreX, myRowY, string.Format("{0:###,###,###,###,###,###,###}", myCTS.Score));
             }
 
-            if (_rankings0 != null)
+            if (_rankings != null)
             {
-                for (i = 0; i < _rankings0.Count(); ++i)
+                for (i = 0; i < _rankings.Count(); ++i)
                 {
-                    ClientTotalScore cts = _rankings0[i];
+                    ClientTotalScore cts = _rankings[i];
                     if (myCTS != null)
                     {
                         if (cts.ClientUserNo == myCTS.ClientUserNo)
                             cts.ID = myCTS.ID;
                     }
 
-                    float r = GetResolution<float>(0.324f + 0.05f * i, 0.323f + 0.0505f * i, 0.33f + 0.0505f * i);
+                    float rowY = GetResolution<float>(0.324f + 0.05f * i, 0.323f + 0.0505f * i, 0.33f + 0.0505f * i);
 
-                    _dialogFont.DrawCenterStringOnGUI(r1, r, cts.TotalRanking.ToString());
-                    _dialogFont.DrawLeftStringOnGUI(r2, r, cts.ID);
-                    _dialogFont.DrawRightStringOnGUI(r3, r, string.Format("{0:###,###,###,###,###,###,###}", cts.Score));
+                    _dialogFont.DrawCenterStringOnGUI(rankX, rowY, cts.TotalRanking.ToString());
+                    _dialogFont.DrawLeftStringOnGUI(idX, rowY, cts.ID);
+                    _dialogFont.DrawRightStringOnGUI(scoreX, rowY, string.Format("{0:###,###,###,###,###,###,###}", cts.Score));
                 }
             }
             else
             {
                 if ((int)_playTime % 2 == 0)
                 {
-                    string strLoadingFromServer = _strLoadingFormServer;
-                    _dialogFont.DrawCenterStringOnGUI(0.5f, 0.55f, strLoadingFromServer);
+                    _dialogFont.DrawCenterStringOnGUI(0.5f, 0.55f, _strLoadingFromServer);
                 }
             }
         }
         else
         {
-            if (_rankings1 == null || 0 < _rankings1.Offset)
+            if (_hallOfFameRankings == null || 0 < _hallOfFameRankings.Offset)
             {
                 if (StratchGUI.Button(_rectDialogPrevIcon, _texDialogPrevIcon))
                 {
-                    if (_rankings1 != null && 0 < _rankings1.Offset && !_isBacking)
+                    if (_hallOfFameRankings != null && 0 < _hallOfFameRankings.Offset && !_isBacking)
                     {
-                        _rankings1 = null;
-                        _offset1 -= _pageNum1;
+                        _hallOfFameRankings = null;
+                        _hallOfFameOffset -= _hallOfFamePageNum;
                         FetchHallOfFameRankings();
                         Camera.main.audio.clip = FadeOutClip;
                         Camera.main.audio.Play();
@@ -263,14 +262,14 @@ public class RankingMenu2 : BaseMenu
                 }
             }
 
-            if (_rankings1 == null || _rankings1.Offset + _rankings1.PageNum < _rankings1.TotalCount)
+            if (_hallOfFameRankings == null || _hallOfFameRankings.Offset + _hallOfFameRankings.PageNum < _hallOfFameRankings.TotalCount)
             {
                 if (StratchGUI.Button(_rectDialogNextIcon, _texDialogNextIcon))
                 {
-                    if (_rankings1 != null && _rankings1.Offset + _rankings1.PageNum < _rankings1.TotalCount && !_isBacking)
+                    if (_hallOfFameRankings != null && _hallOfFameRankings.Offset + _hallOfFameRankings.PageNum < _hallOfFameRankings.TotalCount && !_isBacking)
                     {
-                        _rankings1 = null;
-                        _offset1 += _pageNum1;
+                        _hallOfFameRankings = null;
+                        _hallOfFameOffset += _hallOfFamePageNum;
                         FetchHallOfFameRankings();
                         Camera.main.audio.clip = FadeOutClip;
                         Camera.main.audio.Play();
@@ -278,32 +277,31 @@ public class RankingMenu2 : BaseMenu
                 }
             }
 
-            if (_rankings1 != null)
+            if (_hallOfFameRankings != null)
             {
-                if (_rankings1.Count() <= 0)
+                if (_hallOfFameRankings.Count() <= 0)
                 {
-                    string strNoScore = _strNoScore;
-                    _dialogFont.DrawCenterStringOnGUI(0.5f, 0.5f, strNoScore);
+                    _dialogFont.DrawCenterStringOnGUI(0.5f, 0.5f, _strNoScore);
                 }
                 else
                 {
-                    for (i = 0; i < _rankings1.Count(); ++i)
+                    for (i = 0; i < _hallOfFameRankings.Count(); ++i)
                     {
-                        ClientTotalScore cts = _rankings1[i];
+                        ClientTotalScore cts = _hallOfFameRankings[i];
                         if (myCTS != null)
                         {
                             if (cts.ClientUserNo == myCTS.ClientUserNo)
                                 cts.ID = myCTS.ID;
                         }
 
-                        float r1 = GetResolution<float>(0.15f, 0.185f, 0.12f);
-                        float r2 = GetResolution<float>(0.26f, 0.285f, 0.23f);
-                        float r3 = GetResolution<float>(0.88f, 0.83f, 0.91f);
-                        float r = GetResolution<float>(0.192f + 0.0485f * i, 0.1949f + 0.0485f * i, 0.202f + 0.0485f * i);
+                        float rankX = GetResolution<float>(0.15f, 0.185f, 0.12f);
+                        float idX = GetResolution<float>(0.26f, 0.285f, 0.23f);
+                        float scoreX = GetResolution<float>(0.88f, 0.83f, 0.91f);
+                        float rowY = GetResolution<float>(0.192f + 0.0485f * i, 0.1949f + 0.0485f * i, 0.202f + 0.0485f * i);
 
-                        _dialogFont.DrawCenterStringOnGUI(r1, r, cts.TotalRanking.ToString());
-                        _dialogFont.DrawLeftStringOnGUI(r2, r, cts.ID);
-                        _dialogFont.DrawRightStringOnGUI(r3, r, string.Format("{0:###,###,###,###,###,###,###}", cts.Score));
+                        _dialogFont.DrawCenterStringOnGUI(rankX, rowY, cts.TotalRanking.ToString());
+                        _dialogFont.DrawLeftStringOnGUI(idX, rowY, cts.ID);
+                        _dialogFont.DrawRightStringOnGUI(scoreX, rowY, string.Format("{0:###,###,###,###,###,###,###}", cts.Score));
                     }
                 }
             }
@@ -311,8 +309,7 @@ public class RankingMenu2 : BaseMenu
             {
                 if ((int)_playTime % 2 == 0)
                 {
-                    string strLoadingFromServer = _strLoadingFormServer;
-                    _dialogFont.DrawCenterStringOnGUI(0.5f, 0.5f, strLoadingFromServer);
+                    _dialogFont.DrawCenterStringOnGUI(0.5f, 0.5f, _strLoadingFromServer);
                 }
             }
         }
@@ -322,9 +319,9 @@ public class RankingMenu2 : BaseMenu
             if (OS.IsConnectedNetwork())
             {
                 _mode = (_mode == 0) ? 1 : 0;
-                if (_mode == 0 && _rankings0 == null)
+                if (_mode == 0 && _rankings == null)
                     FetchRankings();
-                else if (_mode == 1 && _rankings1 == null)
+                else if (_mode == 1 && _hallOfFameRankings == null)
                     FetchHallOfFameRankings();
             }
             else
@@ -371,10 +368,10 @@ public class RankingMenu2 : BaseMenu
 
             _ID = changeID.ToString();
 
-            float r1 = GetResolution<float>(0.13f, 0.17f, 0.08f);
-            float r = GetResolution<float>(0.218f, 0.215f, 0.215f);
+            float idX = GetResolution<float>(0.13f, 0.17f, 0.08f);
+            float idY = GetResolution<float>(0.218f, 0.215f, 0.215f);
 
-            _dialogFont.DrawLeftStringOnGUI(r1, r, _ID);
+            _dialogFont.DrawLeftStringOnGUI(idX, idY, _ID);
 
             // press complete button
             if (_keyboard.done)
@@ -383,7 +380,7 @@ public class RankingMenu2 : BaseMenu
                 {
                     PuzzleModel.Singleton.ClientUser.ID = _ID;
 
-                    PuzzleObject.PostQueryProcess PostQuery = delegate(PuzzleObject thisObj)
+                    PuzzleObject.PostQueryProcess postQuery = delegate(PuzzleObject thisObj)
                     {
                         ClientUser clientUser = thisObj as ClientUser;
 
@@ -398,7 +395,7 @@ public class RankingMenu2 : BaseMenu
                         Debug.Log("NEW USER ID = " + PuzzleModel.Singleton.ClientUser.ID);
                     };
 
-                    StartCoroutine(PuzzleModel.Singleton.ClientUser.QueryToServer("SaveClientUser", "SAVE NEW CLIENT USER.", PostQuery));
+                    StartCoroutine(PuzzleModel.Singleton.ClientUser.QueryToServer("SaveClientUser", "SAVE NEW CLIENT USER.", postQuery));
                 }
                 _isIDBoard = false;
             }
