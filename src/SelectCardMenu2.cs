@@ -54,28 +54,28 @@ public class SelectCardMenu2 : BaseMenu {
 		_requiredGold = 0;
 		_myHighScore = 0;
 		_myHighRanking = 0;
-		ClientScore query = new ClientScore(); 
-		query.ClientUserNo = PuzzleModel.Singleton.ClientUser.ClientUserNo; 
-		query.SerialNo = SI.SerialNo;
-		query.SlotNo = 0;
-		PuzzleObject.PostQueryProcess proc = delegate(PuzzleObject thisObj) {
+		ClientScore scoreQuery = new ClientScore(); 
+		scoreQuery.ClientUserNo = PuzzleModel.Singleton.ClientUser.ClientUserNo; 
+		scoreQuery.SerialNo = SI.SerialNo;
+		scoreQuery.SlotNo = 0;
+		PuzzleObject.PostQueryProcess scoreLoaded = delegate(PuzzleObject thisObj) {
 			ClientScore ret = thisObj as ClientScore;
 			_myHighScore = ret.Score;
 			_myHighRanking = ret.Ranking;
 			Debug.Log("Stage Ranking = " + ret.Ranking + ", Stage Score = " + ret.Score);
 			Debug.Log("TotalScore(S) = " + ret.TotalScore + ", TotalScore(C) = " + PuzzleModel.Singleton.ClientData.GetTotalStageScore());
 		};
-		StartCoroutine(query.QueryToServer("LoadClientScore", "SEND TO SERVER.", proc, null));
+		StartCoroutine(scoreQuery.QueryToServer("LoadClientScore", "SEND TO SERVER.", scoreLoaded, null));
 		
 		_highScore = 0;
-		ClientHighScoreBySerialNo query2 = new ClientHighScoreBySerialNo(); 
-		query2.SerialNo = SI.SerialNo;
-		PuzzleObject.PostQueryProcess proc2 = delegate(PuzzleObject thisObj) { 
+		ClientHighScoreBySerialNo highScoreQuery = new ClientHighScoreBySerialNo(); 
+		highScoreQuery.SerialNo = SI.SerialNo;
+		PuzzleObject.PostQueryProcess highScoreLoaded = delegate(PuzzleObject thisObj) { 
 			ClientHighScoreBySerialNo ret = thisObj as ClientHighScoreBySerialNo; 
 			_highID = ret.ID;
 			_highScore = ret.Score; 
 		};
-		StartCoroutine(query2.QueryToServer("LoadClientHighScoreBySerialNo", "SEND TO SERVER.", proc2, null));
+		StartCoroutine(highScoreQuery.QueryToServer("LoadClientHighScoreBySerialNo", "SEND TO SERVER.", highScoreLoaded, null));
 	}
 	
 	protected override void Start() {

@@ -42,7 +42,7 @@ public class SelectFloorMenu : BaseMenu {
 	
 	private const float _returnDuration = 0.25f;
 	private float[] _returnPos = new float[2];
-	private float _returnCP = 0;
+	private float _returnElapsedTime = 0;
 	private bool _isPrevNextFloorButton = false;
 	
 	private bool _isLoadingOnGUI = false;
@@ -149,38 +149,38 @@ public class SelectFloorMenu : BaseMenu {
 		
 		// Convert mouse to finger touch
 		int touchCount = GetTouchCount();
-		Vector2 _touchPosition;
-		if(touchCount == 1) _touchPosition = GetTouchPosition(0);
-		else _touchPosition = Vector2.zero;
+		Vector2 touchPoint;
+		if(touchCount == 1) touchPoint = GetTouchPosition(0);
+		else touchPoint = Vector2.zero;
 
-		if(touchCount == 1 && Screen.height * 0.1f < _touchPosition.y) {
+		if(touchCount == 1 && Screen.height * 0.1f < touchPoint.y) {
 			// Moving //
 			if(_isPushed == false) { // First
-				this._touchPosition = _currentPos;
-				_touchFirstPoint = _touchPosition; 
-				_touchMovePoint = _touchPosition; // 좌표의 변화가 없을 경우를 대비해서
+				_touchPosition = _currentPos;
+				_touchFirstPoint = touchPoint; 
+				_touchMovePoint = touchPoint; // 좌표의 변화가 없을 경우를 대비해서
 				_isPushed = true;
 				_isDragged = false;
 			}
-			else if(_touchPosition.Equals(_touchMovePoint) == false) {
-				float dp = Screen.dpi == 0.0f ? 96.0f : Screen.dpi;
-				float fivemm = ((dp / 25.4f) * 2.5f);
+			else if(touchPoint.Equals(_touchMovePoint) == false) {
+				float dpi = Screen.dpi == 0.0f ? 96.0f : Screen.dpi;
+				float dragThreshold = ((dpi / 25.4f) * 2.5f);
 				
-				float canvasDist = (_touchPosition.x - _touchFirstPoint.x) / Screen.width * 2.0f;
-				_currentPos = this._touchPosition - canvasDist;
-				_touchMovePoint = _touchPosition;
+				float canvasDist = (touchPoint.x - _touchFirstPoint.x) / Screen.width * 2.0f;
+				_currentPos = _touchPosition - canvasDist;
+				_touchMovePoint = touchPoint;
 				
 				int currentFloor = Mathf.RoundToInt(_currentPos);
 				bool clickedCurrentFloor = false;
-				_touchPosition.y = Screen.height - _touchPosition.y;
+				touchPoint.y = Screen.height - touchPoint.y;
 				for(int i = 0; i < _texFloors.Length; ++i) {
 					if(currentFloor - 1 <= i && i <= currentFloor + 1) {
-						if(_rectFloors[i].Contains(_touchPosition)) { clickedCurrentFloor = true; break; }
+						if(_rectFloors[i].Contains(touchPoint)) { clickedCurrentFloor = true; break; }
 					}
 				}
 
 				if(clickedCurrentFloor) {
-					if(fivemm < Mathf.Abs(_touchPosition.x - _touchFirstPoint.x)) _isDragged = true;
+					if(dragThreshold < Mathf.Abs(touchPoint.x - _touchFirstPoint.x)) _isDragged = true;
 				} else {
 					_isDragged = true;
 				}
@@ -194,7 +194,7 @@ public class SelectFloorMenu : BaseMenu {
 				_isDragged = false;
 				_isPushed = false;
 				if(!_isPrevNextFloorButton) {
-					_returnCP = 0;
+					_returnElapsedTime = 0;
 					_returnPos[0] = _currentPos;
 					_returnPos[1] = Mathf.Min(9, Mathf.Max(0, Mathf.Round(_currentPos)));
 				} else {
@@ -202,9 +202,9 @@ public class SelectFloorMenu : BaseMenu {
 				}
 				SaveCurrentState();
 			}
-			if(_returnCP <= _returnDuration) {
-				_currentPos = EaseFloat.Out(_returnPos[0], _returnPos[1], _returnDuration, _returnCP);
-				_returnCP += Time.deltaTime;
+			if(_returnElapsedTime <= _returnDuration) {
+				_currentPos = EaseFloat.Out(_returnPos[0], _returnPos[1], _returnDuration, _returnElapsedTime);
+				_returnElapsedTime += Time.deltaTime;
 				CalcFloorPositionAndPercentageFloor(_currentPos);
 			}
 		}
@@ -244,14 +244,14 @@ public class SelectFloorMenu : BaseMenu {
 								gameObject, "DummyMethod");
 						} else if(FloorInfo.PriceOfFloor[i] <= PuzzleModel.Singleton.ClientData.Gold) {
                             _buyFloorNumber = i - 1;
-							uint _cost = FloorInfo.PriceOfFloor[i];
-							string msg = DialogManager.GetSentence("FLOOR_OPEN_DESC").Replace("AAA", _cost.ToString());
+							uint cost = FloorInfo.PriceOfFloor[i];
+							string msg = DialogManager.GetSentence("FLOOR_OPEN_DESC").Replace("AAA", cost.ToString());
 							OS.ShowDialog(DialogManager.GetSentence("FLOOR_OPEN_TITLE"), msg, 
 								DialogManager.GetSentence("DIA-YES"), DialogManager.GetSentence("DIA-NO"), 
 								gameObject, "OpenFloor");
 						} else {
-							uint _cost = FloorInfo.PriceOfFloor[i];
-							string msg = DialogManager.GetSentence("NEED_GOLD_FLOOR").Replace("AAA", _cost.ToString());
+							uint cost = FloorInfo.PriceOfFloor[i];
+							string msg = DialogManager.GetSentence("NEED_GOLD_FLOOR").Replace("AAA", cost.ToString());
 							OS.ShowDialog( // NEED GOLD
 								DialogManager.GetSentence("NEED_GOLD"), 
 								msg, 
@@ -260,7 +260,7 @@ public class SelectFloorMenu : BaseMenu {
 								gameObject, "GotoShop");
 						}
 					} else {
-						_returnCP = 0;
+						_returnElapsedTime = 0;
 						_returnPos[0] = _currentPos; // 종료된 지점
 						_returnPos[1] = Mathf.Min(9, Mathf.Max(0, i)); // 종료될 지점
 						_isPrevNextFloorButton = true;
@@ -273,13 +273,13 @@ public class SelectFloorMenu : BaseMenu {
 		
 		if(0 <= currentFloor && currentFloor <= 9 && PuzzleModel.Singleton.ClientData.GetFloorPermission(currentFloor - 1)) {
 			GUI.DrawTexture(_rectGaugeFrame, _texGaugeFrame);
-			Rect temp = _rectGaugeBar;
-			temp.width *= _floorPercentage[currentFloor] / 100.0f;
-			GUI.DrawTexture(temp, _floorPercentage[currentFloor] < FloorInfo.PercentageOfNextFloor[currentFloor] ? _texGaugeBarLightBlue : _texGaugeBarYellow);
+			Rect gaugeBarRect = _rectGaugeBar;
+			gaugeBarRect.width *= _floorPercentage[currentFloor] / 100.0f;
+			GUI.DrawTexture(gaugeBarRect, _floorPercentage[currentFloor] < FloorInfo.PercentageOfNextFloor[currentFloor] ? _texGaugeBarLightBlue : _texGaugeBarYellow);
 			if(1 <= currentFloor && currentFloor <= 8) {
-				Rect temp2 = _rectGaugeBar;
-				temp2.width *= FloorInfo.PercentageOfNextFloor[currentFloor] / 100.0f;
-				_rectGaugeNextFloor.center = new Vector2(temp2.xMax, _rectGaugeNextFloor.center.y);
+				Rect nextFloorBarRect = _rectGaugeBar;
+				nextFloorBarRect.width *= FloorInfo.PercentageOfNextFloor[currentFloor] / 100.0f;
+				_rectGaugeNextFloor.center = new Vector2(nextFloorBarRect.xMax, _rectGaugeNextFloor.center.y);
 				GUI.DrawTexture(_rectGaugeNextFloor, _texGaugeNextFloor);
 			}
 			_dialogFont.DrawCenterStringOnGUI(0.5f, _posPercentageFloor, _strPercentageFloor, 0, true);

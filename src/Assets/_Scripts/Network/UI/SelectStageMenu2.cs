@@ -54,7 +54,7 @@ public class SelectStageMenu2 : BaseMenu
 	private float _touchPosition;
 	private bool _isDragged;
 	private float _touchTime;
-	private float _returnCP;
+	private float _returnElapsedTime;
 	private float[] _returnPos = new float[2];
 
 	private float _playTime;
@@ -214,8 +214,8 @@ public class SelectStageMenu2 : BaseMenu
 			}
 			else if (!currentTouchPoint.Equals(_touchMovePoint))
 			{
-				var d = ((float)(currentTouchPoint.x - _touchFirstPoint.x) / Screen.width) * 1.5f;
-				_currentPos = _touchPosition - d;
+				var dragFloors = ((currentTouchPoint.x - _touchFirstPoint.x) / Screen.width) * 1.5f;
+				_currentPos = _touchPosition - dragFloors;
 				_touchMovePoint = currentTouchPoint;
 				if (!_isDragged)
 				{
@@ -223,16 +223,16 @@ public class SelectStageMenu2 : BaseMenu
 					//스테이지 조작?
 					bool isTouchStage = false;
 					currentTouchPoint.y = Screen.height - currentTouchPoint.y;
-					Vector2 drawTouchPoint1 = currentTouchPoint;
+					Vector2 guiTouchPoint = currentTouchPoint;
 					for (int i = 0; i < 5; i++)
 					{
 						for (int j = 0; j < 4; j++)
 						{
-							int nStage = 4 * i + j;
-							if (nStage < StageInfo.StageInfos[floor].Length)
+							int stageIndex = 4 * i + j;
+							if (stageIndex < StageInfo.StageInfos[floor].Length)
 							{
-								var s = StageInfo.StageInfos[floor][nStage];
-								if (s.ButtonPosition.Contains(drawTouchPoint1))
+								var stageInfo = StageInfo.StageInfos[floor][stageIndex];
+								if (stageInfo.ButtonPosition.Contains(guiTouchPoint))
 								{
 									isTouchStage = true;
 									break;
@@ -242,8 +242,8 @@ public class SelectStageMenu2 : BaseMenu
 					}
 
 					//이전 다음 버튼 READY!
-					if ((_minFloor < _currentPos && _rectPrevTouch.Contains(drawTouchPoint1))
-						|| (_currentPos < _maxFloor && _rectNextTouch.Contains(drawTouchPoint1)))
+					if ((_minFloor < _currentPos && _rectPrevTouch.Contains(guiTouchPoint))
+						|| (_currentPos < _maxFloor && _rectNextTouch.Contains(guiTouchPoint)))
 					{
 						isTouchStage = true;
 					}
@@ -282,27 +282,26 @@ public class SelectStageMenu2 : BaseMenu
 			lastTouchMovePoint.y = Screen.height - lastTouchMovePoint.y;
 			if (_minFloor < _currentPos && !_isDragged && _rectPrevTouch.Contains(lastTouchMovePoint))
 			{
-				_returnCP = 0;
+				_returnElapsedTime = 0;
 				_returnPos[0] = _currentPos;
 				_returnPos[1] = Mathf.Max(_minFloor, Mathf.Round(_currentPos - 1));
 				PlayFadeOutAudio();
 			}
 			else if (_currentPos < _maxFloor && !_isDragged && _rectNextTouch.Contains(lastTouchMovePoint))
 			{
-				_returnCP = 0;
+				_returnElapsedTime = 0;
 				_returnPos[0] = _currentPos;
 				_returnPos[1] = Mathf.Min(_maxFloor, Mathf.Round(_currentPos + 1));
 				PlayFadeOutAudio();
 			}
 			else
 			{
-				_returnCP = 0;
+				_returnElapsedTime = 0;
 				_returnPos[0] = _currentPos;
-				var touchTime = _touchTime;
 				var moveDistance = (_touchMovePoint.x - _touchFirstPoint.x);
-				if (touchTime < _returnDuration && 0.1f < Mathf.Abs(moveDistance / Screen.width))
+				if (_touchTime < _returnDuration && 0.1f < Mathf.Abs(moveDistance / Screen.width))
 				{
-					_returnPos[1] = (0 < moveDistance) ? Mathf.FloorToInt(_currentPos) : _returnPos[1] = Mathf.CeilToInt(_currentPos);
+					_returnPos[1] = (0 < moveDistance) ? Mathf.FloorToInt(_currentPos) : Mathf.CeilToInt(_currentPos);
 				}
 				else
 				{
@@ -318,10 +317,10 @@ public class SelectStageMenu2 : BaseMenu
 			SaveCurrentState();
 		}
 
-		if (_returnCP <= _returnDuration)
+		if (_returnElapsedTime <= _returnDuration)
 		{
-			_currentPos = EaseFloat.Out(_returnPos[0], _returnPos[1], _returnDuration, _returnCP);
-			_returnCP += Time.deltaTime;
+			_currentPos = EaseFloat.Out(_returnPos[0], _returnPos[1], _returnDuration, _returnElapsedTime);
+			_returnElapsedTime += Time.deltaTime;
 			CalcStagePositions(_currentPos);
 		}
 	}
@@ -336,7 +335,7 @@ public class SelectStageMenu2 : BaseMenu
 	{
 		for (int floor = _minFloor; floor <= _maxFloor; floor++)
 		{
-			int nStage = 0;
+			int stageIndex = 0;
 			float xOffset = 0;
 			float yOffset = 0;
 			var diff = floor - _currentPos;
@@ -348,35 +347,35 @@ public class SelectStageMenu2 : BaseMenu
 			{
 				for (int j = 0; j < 4; j++)
 				{
-					nStage = 4 * i + j;
-					if (nStage < StageInfo.StageInfos[floor].Length)
+					stageIndex = 4 * i + j;
+					if (stageIndex < StageInfo.StageInfos[floor].Length)
 					{
-						var s = StageInfo.StageInfos[floor][nStage];
+						var stageInfo = StageInfo.StageInfos[floor][stageIndex];
 
 						xOffset = GetResolution(0.2074f, 0.19f, 0.21518f);
 						yOffset = GetResolution(0.1385f, 0.1425f, 0.1295f);
 
-						s.ButtonPosition = GetResolution(
+						stageInfo.ButtonPosition = GetResolution(
 							StratchRect.Center(0.1865f + xOffset * j + diff, 0.2343f + yOffset * i, _texStagePressed),
 							StratchRect.Center(0.2155f + xOffset * j + diff, 0.225f + yOffset * i, _texStagePressed),
 							StratchRect.Center(0.177f + xOffset * j + diff, 0.25f + yOffset * i, _texStagePressed)
 							);
-						s.IconBeatAndTimePosition = GetResolution(
+						stageInfo.IconBeatAndTimePosition = GetResolution(
 							StratchRect.CenterByFixedScale(0.2405f + xOffset * j + diff, 0.2685f + yOffset * i, _texTimeIcon),
 							StratchRect.CenterByFixedScale(0.2620f + xOffset * j + diff, 0.2605f + yOffset * i, _texTimeIcon),
 							StratchRect.CenterByFixedScale(0.2315f + xOffset * j + diff, 0.2830f + yOffset * i, _texTimeIcon)
 							);
-						s.IconLockPosition = GetResolution(
+						stageInfo.IconLockPosition = GetResolution(
 							StratchRect.CenterByFixedScale(0.1862f + xOffset * j + diff, 0.2380f + yOffset * i, _texLock),
 							StratchRect.CenterByFixedScale(0.2150f + xOffset * j + diff, 0.2300f + yOffset * i, _texLock),
 							StratchRect.CenterByFixedScale(0.1750f + xOffset * j + diff, 0.2550f + yOffset * i, _texLock)
 							);
-						s.IconGearPosition = GetResolution(
+						stageInfo.IconGearPosition = GetResolution(
 							StratchRect.CenterByFixedScale(0.1862f + xOffset * j + diff, 0.2415f + yOffset * i, _texStageIcon[floor]),
 							StratchRect.CenterByFixedScale(0.2155f + xOffset * j + diff, 0.2310f + yOffset * i, _texStageIcon[floor]),
 							StratchRect.CenterByFixedScale(0.1760f + xOffset * j + diff, 0.2566f + yOffset * i, _texStageIcon[floor])
 							);
-						s.IconMedalPosition = GetResolution(
+						stageInfo.IconMedalPosition = GetResolution(
 							StratchRect.CenterByFixedScale(0.2300f + xOffset * j + diff, 0.2020f + yOffset * i, _texMedal[0]),
 							StratchRect.CenterByFixedScale(0.2540f + xOffset * j + diff, 0.1920f + yOffset * i, _texMedal[0]),
 							StratchRect.CenterByFixedScale(0.2230f + xOffset * j + diff, 0.2200f + yOffset * i, _texMedal[0])
@@ -393,7 +392,7 @@ public class SelectStageMenu2 : BaseMenu
 
 		if (Event.current.type == EventType.Repaint) _playTime += Time.deltaTime;
 
-		GUILayout.BeginArea(new Rect(0, 0, (float)Screen.width, (float)Screen.height));
+		GUILayout.BeginArea(new Rect(0, 0, Screen.width, Screen.height));
 
 		//타이틀
 		GUI.DrawTexture(_rectTitleBar, _texTitleBar);
@@ -415,22 +414,22 @@ public class SelectStageMenu2 : BaseMenu
 			}
 			GUI.DrawTexture(_rectStageTitle[floor], _texStageTitle[floor]);
 
-			int nStage = 0;
+			int stageIndex = 0;
 			for (int i = 0; i < 5; i++)
 			{
 				for (int j = 0; j < 4; j++)
 				{
-					nStage = 4 * i + j;
-					if (nStage < StageInfo.StageInfos[floor].Length)
+					stageIndex = 4 * i + j;
+					if (stageIndex < StageInfo.StageInfos[floor].Length)
 					{
-						var s = StageInfo.StageInfos[floor][nStage];
+						var stageInfo = StageInfo.StageInfos[floor][stageIndex];
 
-						if (StratchGUI.Button(s.ButtonPosition, null, _texStagePressed) && !_isPushedIconOnGUI)
+						if (StratchGUI.Button(stageInfo.ButtonPosition, null, _texStagePressed) && !_isPushedIconOnGUI)
 						{
-							if (PuzzleModel.Singleton.ClientData.IsPaidStage(s.SerialNo))
+							if (PuzzleModel.Singleton.ClientData.IsPaidStage(stageInfo.SerialNo))
 							{
 								_isPushedIconOnGUI = true;
-								SelectCardMenu2.SI = s;
+								SelectCardMenu2.SI = stageInfo;
 								PuzzleModel.Singleton.ClientData.CurrentFloorNumber = currentFloor - 1;
 								PuzzleModel.Singleton.SaveToFileForClientData();
 								PushSceneHistory(Application.loadedLevelName);
@@ -443,55 +442,53 @@ public class SelectStageMenu2 : BaseMenu
 							}
 							else
 							{
-								if (s.RequiredGold <= PuzzleModel.Singleton.ClientData.Gold)
+								if (stageInfo.RequiredGold <= PuzzleModel.Singleton.ClientData.Gold)
 								{
-									_openStageInfo = s;
-									var requiredGold = s.RequiredGold;
-									var message = DialogManager.GetSentence("STAGE_OPEN_DESC").Replace("AAA", requiredGold.ToString());
+									_openStageInfo = stageInfo;
+									var message = DialogManager.GetSentence("STAGE_OPEN_DESC").Replace("AAA", stageInfo.RequiredGold.ToString());
 									OS.ShowDialog(DialogManager.GetSentence("STAGE_OPEN_TITLE"), message, DialogManager.GetSentence("DIA-YES"), DialogManager.GetSentence("DIA-NO"), this.gameObject, "OpenStage");
 								}
 								else
 								{
-									var price = s.RequiredGold;
-									var message = DialogManager.GetSentence("NEED_GOLD_STAGE").Replace("AAA", price.ToString());
+									var message = DialogManager.GetSentence("NEED_GOLD_STAGE").Replace("AAA", stageInfo.RequiredGold.ToString());
 									OS.ShowDialog(DialogManager.GetSentence("NEED_GOLD"), message, DialogManager.GetSentence("DIA-YES"), DialogManager.GetSentence("DIA-NO"), this.gameObject, "GotoShop");
 								}
 							}
 						}
 
-						if (s.IsTimeAttack)
+						if (stageInfo.IsTimeAttack)
 						{
-							GUI.DrawTexture(s.IconBeatAndTimePosition, _texTimeIcon);
+							GUI.DrawTexture(stageInfo.IconBeatAndTimePosition, _texTimeIcon);
 						}
-						else if (s.IsBeatBox)
+						else if (stageInfo.IsBeatBox)
 						{
-							GUI.DrawTexture(s.IconBeatAndTimePosition, _texBeatIcon);
+							GUI.DrawTexture(stageInfo.IconBeatAndTimePosition, _texBeatIcon);
 						}
 				
-						if (PuzzleModel.Singleton.ClientData.IsPaidStage(s.SerialNo))
+						if (PuzzleModel.Singleton.ClientData.IsPaidStage(stageInfo.SerialNo))
 						{
-							if (s.FloorNumber == 0 && !PuzzleModel.Singleton.ClientData.HasStageScore(s.SerialNo))
+							if (stageInfo.FloorNumber == 0 && !PuzzleModel.Singleton.ClientData.HasStageScore(stageInfo.SerialNo))
 							{
 								//output tutorial logo with blink
 								if (((int)(_playTime / 0.85f) % 2) == 0)
 								{
-									GUI.DrawTexture(s.IconGearPosition, _texStageIcon[floor]);
+									GUI.DrawTexture(stageInfo.IconGearPosition, _texStageIcon[floor]);
 								}
 							}
 							else
 							{
-								GUI.DrawTexture(s.IconGearPosition, _texStageIcon[floor]);
+								GUI.DrawTexture(stageInfo.IconGearPosition, _texStageIcon[floor]);
 							}
 						}
 						else
 						{
-							GUI.DrawTexture(s.IconLockPosition, _texLock);
+							GUI.DrawTexture(stageInfo.IconLockPosition, _texLock);
 						}
 
 						uint highScore;
-						if (PuzzleModel.Singleton.ClientData.GetStageScore(s.SerialNo, out highScore))
+						if (PuzzleModel.Singleton.ClientData.GetStageScore(stageInfo.SerialNo, out highScore))
 						{
-							GUI.DrawTexture(s.IconMedalPosition, _texMedal[s.KindOfMedal(highScore) - 1]);
+							GUI.DrawTexture(stageInfo.IconMedalPosition, _texMedal[stageInfo.KindOfMedal(highScore) - 1]);
 						}
 					}
 				}
@@ -552,9 +549,9 @@ public class PriceTexture
 			float ret = 0f;
 			if (_textures != null)
 			{
-				foreach (var e in _textures)
+				foreach (var texture in _textures)
 				{
-					ret += e.width;
+					ret += texture.width;
 				}
 			}
 			return ret;
@@ -567,9 +564,9 @@ public class PriceTexture
 		_rects = new Rect[str.Length];
 		
 		int index = 0;
-		foreach (char e in str)
+		foreach (char letter in str)
 		{
-			_textures[index] = BaseMenu.LoadTexture("Common_StageNumber_" + e);
+			_textures[index] = BaseMenu.LoadTexture("Common_StageNumber_" + letter);
 			++index;
 		}
 	}
@@ -580,21 +577,21 @@ public class PriceTexture
 		{
 			float scale = BaseMenu.GetResolution(0.87f, 0.87f, 0.9f);
 			float fullPureWidth = 0;
-			foreach (var e in _textures)
+			foreach (var texture in _textures)
 			{
-				Rect rect = StratchRect.Center(value.x, value.y, e);
+				Rect rect = StratchRect.Center(value.x, value.y, texture);
 				fullPureWidth += rect.width * scale;
 			}
 			
-			float prepare = 0;
+			float advance = 0;
 			int index = 0;
-			foreach (var e in _textures)
+			foreach (var texture in _textures)
 			{
-				Rect rect = StratchRect.Center(value.x, value.y, e);
-				float offset = (fullPureWidth / 2) + prepare - (rect.width / 2);
+				Rect rect = StratchRect.Center(value.x, value.y, texture);
+				float offset = (fullPureWidth / 2) + advance - (rect.width / 2);
 				rect.xMin -= offset;
 				rect.xMax -= offset;
-				prepare -= rect.width * scale;
+				advance -= rect.width * scale;
 				_rects[index++] = rect;
 			}
 		}
