@@ -156,7 +156,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
     #endregion
 
     #region GiveUp
-    private int flagAnimatePullOutDirection = 1;
+    private int _pullOutDirection = 1;
 
     private int _typingOffset = 0;
 
@@ -325,7 +325,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
         for (int i = 1; i < _texPlayTime.Length; i++) {
             _playTimeLeft += _texPlayTime[i].width;
         }
-        // 포멧 형식에 사용된 텍스쳐 폭 길이để 0.9f 을 곱해서, 각 텍스쳐 폭에 0.1f 공백을 만든다.
+        // 포멧 형식에 사용된 텍스쳐 폭 길이에 0.9f 을 곱해서, 각 텍스쳐 폭에 0.1f 공백을 만든다.
         _playTimeLeft *= 0.9f; 
         // 그리고, (최대 길이 - 내 문자열 길이 / 2) / 최대 길이 하면 정 중앙에 나온다.
         _playTimeLeft = (PuzzleModel.GUIResolution.x - _playTimeLeft) * 0.5f / PuzzleModel.GUIResolution.x; 
@@ -461,9 +461,9 @@ public sealed class PuzzlePlayer : PuzzleBase {
                 target = obj;
                 continue;
             }
-            float aa = Vector3.Distance(insertObj.transform.localPosition, obj.transform.localPosition);
-            float bb = Vector3.Distance(insertObj.transform.localPosition, target.transform.localPosition);
-            if (aa < bb) target = obj;
+            float distanceToObj = Vector3.Distance(insertObj.transform.localPosition, obj.transform.localPosition);
+            float distanceToTarget = Vector3.Distance(insertObj.transform.localPosition, target.transform.localPosition);
+            if (distanceToObj < distanceToTarget) target = obj;
         }
         if (target) {
             if (insertObj.transform.localPosition.x < target.transform.localPosition.x) _scrollObjects.Insert(Mathf.Max(0, _scrollObjects.IndexOf(target)), insertObj);
@@ -597,7 +597,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                         #region Client Record
                         ClientScore client = new ClientScore();
                         bool existPreviousRecord = client.LoadFromFileBySerialNo(_stage.SerialNo, model.ClientSlotNo);
-                        _lastScore = (existPreviousRecord) ? client.Score : (uint)0;
+                        _lastScore = (existPreviousRecord) ? client.Score : 0u;
                         Debug.Log("이전기록 = " + _lastScore + ", 새기록=" + _score);
                         if (!existPreviousRecord || (existPreviousRecord && client.Score <= _score)) {
                             client.ClientUserNo = model.ClientUser.ClientUserNo;
@@ -634,26 +634,26 @@ public sealed class PuzzlePlayer : PuzzleBase {
                         if (0u < client.ClientUserNo) {
                             StartCoroutine(
                                 client.QueryToServer("SaveClientScore", "SEND RECORD TO SERVER.", delegate(PuzzleObject thisObj) {
-                                        ClientScore tempClient = thisObj as ClientScore;
-                                        _totalRanking = tempClient.TotalRanking;
-                                        _ranking = tempClient.Ranking;
-                                        Debug.Log("TotalRanking = " + tempClient.TotalRanking + ", TotalScore = " + tempClient.TotalScore + ", Ranking=" + tempClient.Ranking);
+                                        ClientScore savedClient = thisObj as ClientScore;
+                                        _totalRanking = savedClient.TotalRanking;
+                                        _ranking = savedClient.Ranking;
+                                        Debug.Log("TotalRanking = " + savedClient.TotalRanking + ", TotalScore = " + savedClient.TotalScore + ", Ranking=" + savedClient.Ranking);
                                     }, null)
                                 );
                         }
                         #endregion
                         #endregion
                         #region Floor Open
-                        int i = SI.FloorNumber;
-                        if (i == 0 && !SI.IsLastStage)
-                            PuzzleModel.Singleton.ClientData.SetPaidStage(StageInfo.StageInfos[i + 1][SI.Number + 1 - 1].SerialNo);
+                        int floor = SI.FloorNumber;
+                        if (floor == 0 && !SI.IsLastStage)
+                            PuzzleModel.Singleton.ClientData.SetPaidStage(StageInfo.StageInfos[floor + 1][SI.Number + 1 - 1].SerialNo);
 
-                        if (0 <= i && i <= 7 && 
-                            !model.ClientData.GetFloorPermission(i + 1) && model.ClientData.IsCompletedFloor(i)) {
-                            PuzzleModel.Singleton.ClientData.SetFloorPermission(i + 1, true);
-                            PuzzleModel.Singleton.ClientData.SetPaidStage(StageInfo.StageInfos[i + 1 + 1][0].SerialNo);
+                        if (0 <= floor && floor <= 7 && 
+                            !model.ClientData.GetFloorPermission(floor + 1) && model.ClientData.IsCompletedFloor(floor)) {
+                            PuzzleModel.Singleton.ClientData.SetFloorPermission(floor + 1, true);
+                            PuzzleModel.Singleton.ClientData.SetPaidStage(StageInfo.StageInfos[floor + 1 + 1][0].SerialNo);
                             if (!ReturnLevel.Equals("PuzzleManager")) ReturnLevel = "SelectStageMenu"; // openNewFloor!! (에디터의 Play는 에디터로 돌아간다)
-                            _openNewFloorNumber = i + 1;
+                            _openNewFloorNumber = floor + 1;
                         }
                         #endregion
 
@@ -747,36 +747,36 @@ public sealed class PuzzlePlayer : PuzzleBase {
                     if (v2 != _reservedTouchPoint) {
                         _reservedTouchPoint = v2;
                         
-                        Vector3 tempPoint = Camera.main.ScreenToWorldPoint(new Vector3(v2.x, v2.y, 6f));
-                        tempPoint.z += 0.5f;
-                        Vector3 screenPoint = Camera.main.WorldToScreenPoint(tempPoint);
+                        Vector3 worldPoint = Camera.main.ScreenToWorldPoint(new Vector3(v2.x, v2.y, 6f));
+                        worldPoint.z += 0.5f;
+                        Vector3 screenPoint = Camera.main.WorldToScreenPoint(worldPoint);
                         GameObject pivotObject = model.Player_GetPivotFromScreenPoint(screenPoint);
-                        Gear gears = _gripObject.GetComponent<Gear>();
+                        Gear gripGear = _gripObject.GetComponent<Gear>();
                         if (pivotObject) {
-                            Vector3[] insertV3 = model.Player_GetInsertableDepthFrom(pivotObject, _gripObject);
-                            if(0 < insertV3.Length) {
+                            Vector3[] insertPositions = model.Player_GetInsertableDepthFrom(pivotObject, _gripObject);
+                            if(0 < insertPositions.Length) {
                                 if (_gripPivot != pivotObject) {
                                     _gripedTouchPoint = v2;
-                                    gears.LocalPosition3D = insertV3[0];
-                                    gears.LocalRotation3D = Quaternion.identity;
-                                    gears.Rotation = gears.Rotation;
-                                    gears.LocalScale3D = Vector3.one;
+                                    gripGear.LocalPosition3D = insertPositions[0];
+                                    gripGear.LocalRotation3D = Quaternion.identity;
+                                    gripGear.Rotation = gripGear.Rotation;
+                                    gripGear.LocalScale3D = Vector3.one;
 
-                                    gears.Depth = Mathf.RoundToInt(insertV3[0].y / Part.DepthGap);
-                                    if (gears is BeatGear) {
-                                        (gears as BeatGear).InitialBeat();
+                                    gripGear.Depth = Mathf.RoundToInt(insertPositions[0].y / Part.DepthGap);
+                                    if (gripGear is BeatGear) {
+                                        (gripGear as BeatGear).InitialBeat();
                                     }
                                     if (_gripObject.audio) {
-                                        _gripObject.audio.clip = gears.AudioSources[0];
+                                        _gripObject.audio.clip = gripGear.AudioSources[0];
                                         _gripObject.audio.volume = 1f;
                                         _gripObject.audio.loop = false;
                                         _gripObject.audio.Play();
                                     }
 
-                                    Vector2 gripVector2 = new Vector2(insertV3[0].x, insertV3[0].z);
-                                    for (int j = 0; j < gears.GearParts.Length; j++) {
-                                        GearPart gearPart = gears.GearParts[j];
-                                        GearPart[] targetArrayGearParts = model.Player_GetGearPartsFromRadius(gripVector2, (int)gears.Depth + j, gearPart.RadiusOuter);
+                                    Vector2 gripVector2 = new Vector2(insertPositions[0].x, insertPositions[0].z);
+                                    for (int j = 0; j < gripGear.GearParts.Length; j++) {
+                                        GearPart gearPart = gripGear.GearParts[j];
+                                        GearPart[] targetArrayGearParts = model.Player_GetGearPartsFromRadius(gripVector2, (int)gripGear.Depth + j, gearPart.RadiusOuter);
                                         foreach (GearPart targetGearPart in targetArrayGearParts) {
                                             if (gearPart.IsFamily(targetGearPart)) {
                                                 model.Player_SetActivateRootSpring(targetGearPart.ParentGear.gameObject, false);
@@ -795,9 +795,9 @@ public sealed class PuzzlePlayer : PuzzleBase {
                             pivotObject = _gripPivot;
                         }
                         if (!pivotObject) {
-                            gears.LocalRotation3D = Quaternion.identity;
-                            gears.LocalPosition3D = tempPoint;
-                            gears.LocalScale3D = new Vector3(MoveScale, MoveScale, MoveScale);
+                            gripGear.LocalRotation3D = Quaternion.identity;
+                            gripGear.LocalPosition3D = worldPoint;
+                            gripGear.LocalScale3D = new Vector3(MoveScale, MoveScale, MoveScale);
                             #region Stop Bubble ticks
                             if (_gripPivot != pivotObject) model.Player_SetActivatAllSprings(true);
                             #endregion
@@ -819,8 +819,8 @@ public sealed class PuzzlePlayer : PuzzleBase {
                         model.Player_AddGameObject(_gripObject);
                         model.CalcRelationShipOfGears();
 
-                        Gear gears = _gripObject.GetComponent<Gear>();
-                        foreach (GearPart gearPart in gears.GearParts) {
+                        Gear gripGear = _gripObject.GetComponent<Gear>();
+                        foreach (GearPart gearPart in gripGear.GearParts) {
                             if (gearPart.Nexts.Count == 1) {
                                 Spring.TickCounter++;
                                 gearPart.FitTeethFromRecursively(gearPart.Nexts[0]);
@@ -832,8 +832,8 @@ public sealed class PuzzlePlayer : PuzzleBase {
                                 }
                             }
                         }
-                        GameObject bgObject = Resources.Load("Prefabs/Effect/BlessedGlyph", typeof(GameObject)) as GameObject;
-                        UnityEngine.Object.Instantiate(bgObject, gears.LocalPosition3D, Quaternion.identity);
+                        GameObject glyphPrefab = Resources.Load("Prefabs/Effect/BlessedGlyph", typeof(GameObject)) as GameObject;
+                        UnityEngine.Object.Instantiate(glyphPrefab, gripGear.LocalPosition3D, Quaternion.identity);
                         _gripObject = null;
 						_gripPivot = null;
 						_touchMode = TouchMode.Idle;
@@ -941,10 +941,10 @@ public sealed class PuzzlePlayer : PuzzleBase {
                                 if (gear is FigureGear) _pullObject = null;
 
                                 if(rootPivot) {
-                                    Pivot rootPivotPivot = rootPivot.GetComponent<Pivot>();
-                                    for (int ii = gear.Depth + gear.GearParts.Length; ii < (rootPivotPivot.Size + rootPivotPivot.Depth); ii++) {
-                                        GearPart[] gpa = model.Player_GetGearPartsFromRadius(rootPivotPivot.Position2D, ii, 0f);
-                                        if (0 < gpa.Length) {
+                                    Pivot rootPivotComponent = rootPivot.GetComponent<Pivot>();
+                                    for (int depth = gear.Depth + gear.GearParts.Length; depth < (rootPivotComponent.Size + rootPivotComponent.Depth); depth++) {
+                                        GearPart[] gearParts = model.Player_GetGearPartsFromRadius(rootPivotComponent.Position2D, depth, 0f);
+                                        if (0 < gearParts.Length) {
                                             _pullObject = null;
                                             break;
                                         }
@@ -1149,25 +1149,25 @@ public sealed class PuzzlePlayer : PuzzleBase {
             if (0.01f < Mathf.Abs(_cameraBox.transform.localPosition.x - _cameraBoxMovePositionSlerp.x) || 
                 0.01f < Mathf.Abs(_cameraBox.transform.localPosition.z - _cameraBoxMovePositionSlerp.z)) {
 
-                Rect tempRect = _stage.WorkArea;
-                tempRect.yMin -= 5f;
-                tempRect.yMax -= 5f;
-                Vector3 tempV = _cameraBox.transform.localPosition;
-                tempV = Vector3.Lerp(tempV, _cameraBoxMovePositionSlerp, Time.deltaTime * 4f);
+                Rect workArea = _stage.WorkArea;
+                workArea.yMin -= 5f;
+                workArea.yMax -= 5f;
+                Vector3 cameraPosition = _cameraBox.transform.localPosition;
+                cameraPosition = Vector3.Lerp(cameraPosition, _cameraBoxMovePositionSlerp, Time.deltaTime * 4f);
 
-                if (tempV.x < tempRect.xMin) {
-                    _cameraBoxMovePositionSlerp.x = tempRect.xMin - (tempRect.xMin - _cameraBoxMovePositionSlerp.x) / 2f;
+                if (cameraPosition.x < workArea.xMin) {
+                    _cameraBoxMovePositionSlerp.x = workArea.xMin - (workArea.xMin - _cameraBoxMovePositionSlerp.x) / 2f;
                 }
-                else if (tempRect.xMax < tempV.x) {
-                    _cameraBoxMovePositionSlerp.x = tempRect.xMax + (_cameraBoxMovePositionSlerp.x - tempRect.xMax) / 2f;
+                else if (workArea.xMax < cameraPosition.x) {
+                    _cameraBoxMovePositionSlerp.x = workArea.xMax + (_cameraBoxMovePositionSlerp.x - workArea.xMax) / 2f;
                 }
-                if (tempV.z < tempRect.yMin) {
-                    _cameraBoxMovePositionSlerp.z = tempRect.yMin - (tempRect.yMin - _cameraBoxMovePositionSlerp.z) / 2f;
+                if (cameraPosition.z < workArea.yMin) {
+                    _cameraBoxMovePositionSlerp.z = workArea.yMin - (workArea.yMin - _cameraBoxMovePositionSlerp.z) / 2f;
                 }
-                else if (tempRect.yMax < tempV.z) {
-                    _cameraBoxMovePositionSlerp.z = tempRect.yMax + (_cameraBoxMovePositionSlerp.z - tempRect.yMax) / 2f;
+                else if (workArea.yMax < cameraPosition.z) {
+                    _cameraBoxMovePositionSlerp.z = workArea.yMax + (_cameraBoxMovePositionSlerp.z - workArea.yMax) / 2f;
                 }
-                _cameraBox.transform.localPosition = tempV;
+                _cameraBox.transform.localPosition = cameraPosition;
             }
             #endregion
             return;
@@ -1178,11 +1178,11 @@ public sealed class PuzzlePlayer : PuzzleBase {
 
     #region GearFunctions
     private GameObject GetGearFromScreenPoint(Vector3 point) {
-        Vector3 vv3;
+        Vector3 position;
         GameObject gearObject;
         for (int i = Part.CountOfDepths - 1; 0 <= i; i--) {
-            vv3 = GetPositionFromScreenPoint(point, Part.DepthGap * i);
-            gearObject = PuzzleModel.Singleton.PickupGearObject(new Vector2(vv3.x, vv3.z), i);
+            position = GetPositionFromScreenPoint(point, Part.DepthGap * i);
+            gearObject = PuzzleModel.Singleton.PickupGearObject(new Vector2(position.x, position.z), i);
             if (gearObject) return gearObject;
         }
         return null;
@@ -1227,40 +1227,40 @@ public sealed class PuzzlePlayer : PuzzleBase {
 		}
 
 		float overAngle = 1.2f * halfAnglableRange;
-        if (inputEulerAngle.z < -halfAnglableRange) flagAnimatePullOutDirection = 1;
-        else if (halfAnglableRange < inputEulerAngle.z) flagAnimatePullOutDirection = -1;
-        if (flagAnimatePullOutDirection == 1) inputEulerAngle.z = overAngle;
-        else if (flagAnimatePullOutDirection == -1) inputEulerAngle.z = -overAngle;
-        Vector3 originV3 = obj.transform.localPosition;
-        originV3.y = (int)gear.Depth * Part.DepthGap + 0.8f;
+        if (inputEulerAngle.z < -halfAnglableRange) _pullOutDirection = 1;
+        else if (halfAnglableRange < inputEulerAngle.z) _pullOutDirection = -1;
+        if (_pullOutDirection == 1) inputEulerAngle.z = overAngle;
+        else if (_pullOutDirection == -1) inputEulerAngle.z = -overAngle;
+        Vector3 liftedPosition = obj.transform.localPosition;
+        liftedPosition.y = (int)gear.Depth * Part.DepthGap + 0.8f;
         obj.transform.localRotation = Quaternion.Lerp(obj.transform.localRotation, Quaternion.Euler(inputEulerAngle), slerpRatio);
-        obj.transform.localPosition = Vector3.Lerp(obj.transform.localPosition, originV3, slerpRatio / 6.5f);
+        obj.transform.localPosition = Vector3.Lerp(obj.transform.localPosition, liftedPosition, slerpRatio / 6.5f);
     }
     private void InitializePullObject(GameObject pullObject) {
         if (pullObject.audio && pullObject.audio.isPlaying) pullObject.audio.Stop();
         Vector3 localEulerAngles = pullObject.transform.localRotation.eulerAngles;
         localEulerAngles.z = 0f;
         pullObject.transform.localRotation = Quaternion.Euler(localEulerAngles);
-        Vector3 localV3 = pullObject.transform.localPosition;
-        localV3.y = pullObject.GetComponent<Gear>().Depth * Part.DepthGap;
-        pullObject.transform.localPosition = localV3;
+        Vector3 restingPosition = pullObject.transform.localPosition;
+        restingPosition.y = pullObject.GetComponent<Gear>().Depth * Part.DepthGap;
+        pullObject.transform.localPosition = restingPosition;
     }
     private void ChangeGoldMaterial(GameObject obj) {
-		Renderer r = obj.GetComponent<Renderer>();
-		if (r) r.materials = new Material[] { Resources.Load("Materials/Mobile/Gold", typeof(Material)) as Material };
+		Renderer objRenderer = obj.GetComponent<Renderer>();
+		if (objRenderer) objRenderer.materials = new Material[] { Resources.Load("Materials/Mobile/Gold", typeof(Material)) as Material };
 		for (int i = 0; i < obj.transform.childCount; i++) ChangeGoldMaterial(obj.transform.GetChild(i).gameObject);
     }
     #endregion
 
 	#region Shuffles
     private void ShuffleScrollObjects() {
-        List<GameObject> tempList = new List<GameObject>();
+        List<GameObject> shuffledObjects = new List<GameObject>();
         while(0 < _scrollObjects.Count) {
             int random = UnityEngine.Random.Range(0, _scrollObjects.Count);
-            tempList.Add(_scrollObjects[random]);
+            shuffledObjects.Add(_scrollObjects[random]);
             _scrollObjects.RemoveAt(random);
         }
-        _scrollObjects = tempList;
+        _scrollObjects = shuffledObjects;
     }
     #endregion
 
@@ -1416,7 +1416,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
             }
             if (_texTimeAttack) {
                 GUI.skin = SkinCustom;
-                GUILayout.BeginArea(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height));
+                GUILayout.BeginArea(new Rect(0f, 0f, Screen.width, Screen.height));
                 GUI.DrawTexture(_rectTimeAttack[3], _texTimeAttack);
                 GUILayout.EndArea();
             }
@@ -1424,7 +1424,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
         #endregion
         if (_doorL == null && _conversation != null && _dialogIndex < _conversation.Count) { // On InGame
             GUI.skin = SkinCustom;
-    		GUILayout.BeginArea(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height));
+    		GUILayout.BeginArea(new Rect(0f, 0f, Screen.width, Screen.height));
 			if (StratchGUI.Button(_dialogFrameRect, _dialogFrame)) {
 				if (_dialogFont.TypingIsCompleted(0)) {
 	                if (_dialogIndex < _conversation.Count) {
@@ -1453,7 +1453,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 		else {
 			if (_isThirdCompleted) { // On Clear Board
                 GUI.skin = SkinCustom;
-        		GUILayout.BeginArea(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height));
+        		GUILayout.BeginArea(new Rect(0f, 0f, Screen.width, Screen.height));
 				float startRatioY = (_openNewFloorNumber == -999) ? 0.22f : 0.12f;
 				if (!_texScoreBoard) {
 					_texClear = LoadTexture("StageClear_ClearText");
@@ -1504,11 +1504,11 @@ public sealed class PuzzlePlayer : PuzzleBase {
 				}
 
 				if (0u < _totalRanking && _scoreLines[3].Equals(string.Empty)) {
-					string r1 = DialogManager.GetSentence("STAGERANKING");
-					string r2;
-					if (!PuzzleModel.Language().Equals("English")) r2 = DialogManager.GetSentence("RANKINGLEVEL");
-					else r2 = EnglishRankingSurfix(_ranking);
-					_scoreLines[3] = string.Format(r1 + " {0:###,###,###,###,###,###,###}" + r2, _ranking);
+					string rankingLabel = DialogManager.GetSentence("STAGERANKING");
+					string rankingSuffix;
+					if (!PuzzleModel.Language().Equals("English")) rankingSuffix = DialogManager.GetSentence("RANKINGLEVEL");
+					else rankingSuffix = EnglishRankingSuffix(_ranking);
+					_scoreLines[3] = string.Format(rankingLabel + " {0:###,###,###,###,###,###,###}" + rankingSuffix, _ranking);
 				}
 
 				if (StratchGUI.Button(_texScoreBoardRect, _texScoreBoard) && !_isExitingOnBoard) {
@@ -1525,17 +1525,17 @@ public sealed class PuzzlePlayer : PuzzleBase {
 				default: GUI.DrawTexture(_rectMedal, _texMedal[2]); break;
 				}
 
-				float orginRatioX;
+				float originRatioX;
 				switch ((int)PuzzleModel.GUIResolution.x) {
 				case 320:
-				case 640: orginRatioX = 0.300f; break;
-				case 768: orginRatioX = 0.320f; break;
-				default: orginRatioX = 0.290f; break;
+				case 640: originRatioX = 0.300f; break;
+				case 768: originRatioX = 0.320f; break;
+				default: originRatioX = 0.290f; break;
 				}
-				BaseMenu._dialogFont.DrawLeftStringOnGUI(orginRatioX, startRatioY + 0.298f, _scoreLines[0]);
-				BaseMenu._dialogFont.DrawLeftStringOnGUI(orginRatioX, startRatioY + 0.349f, _scoreLines[1]);
-				BaseMenu._dialogFont.DrawLeftStringOnGUI(orginRatioX, startRatioY + 0.400f, _scoreLines[2]);
-				BaseMenu._dialogFont.DrawLeftStringOnGUI(orginRatioX, startRatioY + 0.451f, _scoreLines[3]);
+				BaseMenu._dialogFont.DrawLeftStringOnGUI(originRatioX, startRatioY + 0.298f, _scoreLines[0]);
+				BaseMenu._dialogFont.DrawLeftStringOnGUI(originRatioX, startRatioY + 0.349f, _scoreLines[1]);
+				BaseMenu._dialogFont.DrawLeftStringOnGUI(originRatioX, startRatioY + 0.400f, _scoreLines[2]);
+				BaseMenu._dialogFont.DrawLeftStringOnGUI(originRatioX, startRatioY + 0.451f, _scoreLines[3]);
 
 				if (_texOpenFloorAtClear && _texOpenAtClear) {
 					if ((int)(_purePlayTime / 0.425f % 2f) == 0) {
@@ -1558,7 +1558,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 		StartCoroutine(ExitToScene(0f));
 	}
 
-    private string EnglishRankingSurfix(uint rank) {
+    private string EnglishRankingSuffix(uint rank) {
         if (0 == rank) return string.Empty;
         if (1 == rank / 10 % 10) return "th"; // 11th, 12th, 13th
         switch (rank % 10) {
@@ -1571,7 +1571,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 
     private void ClosingDoorsOnGUI(bool isTimeOut = false) {
 		GUI.skin = SkinCustom;
-		GUILayout.BeginArea(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height));
+		GUILayout.BeginArea(new Rect(0f, 0f, Screen.width, Screen.height));
 
         bool nextStageAvailable = SI.FloorNumber != 0 && !SI.IsLastStage && _nextSI != null && _nextSI.RequiredGold <= PuzzleModel.Singleton.ClientData.Gold;
 
@@ -1654,9 +1654,8 @@ public sealed class PuzzlePlayer : PuzzleBase {
                     DialogManager.GetSentence("DIA-YES"), DialogManager.GetSentence("DIA-NO"), base.gameObject, "MoveNextStage");
             }
             else {
-                uint temp = _nextSI.RequiredGold;
-                string temp2 = DialogManager.GetSentence("NEXTSTAGE_SHOP_DESC").Replace("AAA", temp.ToString());
-                OS.ShowDialog(DialogManager.GetSentence("NEXTSTAGE_SHOP_TITLE"), temp2, 
+                string message = DialogManager.GetSentence("NEXTSTAGE_SHOP_DESC").Replace("AAA", _nextSI.RequiredGold.ToString());
+                OS.ShowDialog(DialogManager.GetSentence("NEXTSTAGE_SHOP_TITLE"), message, 
                     DialogManager.GetSentence("DIA-YES"), DialogManager.GetSentence("DIA-NO"), base.gameObject, "MoveNextStage");
             }
         }
@@ -1709,7 +1708,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 
     private void OpeningDoorsOnGUI() {
 		GUI.skin = SkinCustom;
-		GUILayout.BeginArea(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height));
+		GUILayout.BeginArea(new Rect(0f, 0f, Screen.width, Screen.height));
         SetAmbientLightOfScene(_stage.AmbientLight);
         SetMainLightOfScene(_stage.MainLightColor, _stage.MainLightIntensity);
         SetReflectedLightOfScene(_stage.ReflectedLightColor, _stage.ReflectedLightIntensity);
