@@ -298,7 +298,7 @@ public class SelectFloorMenu : BaseMenu {
                 PuzzleModel.Singleton.ClientData.SetPaidStage(StageInfo.StageInfos[_buyFloorNumber + 1][0].SerialNo);
                 PuzzleModel.Singleton.ClientData.Gold -= FloorInfo.PriceOfFloor[_buyFloorNumber + 1];
                 PuzzleModel.Singleton.SaveToFileForClientData();
-                PrefetchedProtectedGold();
+                PrefetchProtectedGold();
                 LoadFloorTextures();
 			}
 		}

@@ -59,23 +59,23 @@ public class PublisherLogo : BaseMenu
             PuzzleModel.GUIResolution = resolution[0];
         else
         {
-            Vector2 select = Vector2.zero;
-            foreach (Vector2 ele in resolution)
+            Vector2 selected = Vector2.zero;
+            foreach (Vector2 candidate in resolution)
             {
-                if (ele.x <= Screen.width && ele.y <= Screen.height)
+                if (candidate.x <= Screen.width && candidate.y <= Screen.height)
                 {
-                    select = ele;
+                    selected = candidate;
                     break;
                 }
             }
 
-            if (select.Equals(Vector2.zero))
+            if (selected.Equals(Vector2.zero))
             {
                 ShowFatalError();
                 return;
             }
             else
-                PuzzleModel.GUIResolution = select;
+                PuzzleModel.GUIResolution = selected;
         }
         base.Start ();
 

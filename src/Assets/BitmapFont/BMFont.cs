@@ -14,7 +14,7 @@ public class BMFont {
     
     private Hashtable _letters = new Hashtable();
     private Hashtable _textures = new Hashtable();
-    private List<BMChar> _tmpChars = new List<BMChar>();
+    private List<BMChar> _wordChars = new List<BMChar>();
 
     private GameObject _parent;
     private AudioSource _typingAudioSource;
@@ -300,17 +300,17 @@ public class BMFont {
                 for (int i = 0; i < words.Length; i++) {
                     string word = words[i];
                     int wordWidth = 0;
-                    _tmpChars.Clear();
+                    _wordChars.Clear();
                     foreach (char c in word) {
                         BMChar bmc = _letters[(uint)c] as BMChar;
                         if (null == bmc) {
                             bmc = _letters[(uint)'?'] as BMChar;
                         }
-                        if (0 < _tmpChars.Count) {
+                        if (0 < _wordChars.Count) {
                             wordWidth += Spacing;
                         }
                         wordWidth += bmc.xadvance;
-                        _tmpChars.Add(bmc);
+                        _wordChars.Add(bmc);
                     }
                     
                     if (0 < xoffset && rect.width < (xoffset + Spacing + wordWidth)) {
@@ -325,7 +325,7 @@ public class BMFont {
                         }
                     }
                     
-                    foreach (BMChar bmc in _tmpChars) {
+                    foreach (BMChar bmc in _wordChars) {
                         xoffset += bmc.xadvance + Spacing;
                     }
                     
@@ -398,17 +398,17 @@ public class BMFont {
                 for (int i = 0; i < words.Length; i++) {
                     string word = words[i];
                     int wordWidth = 0;
-                    _tmpChars.Clear();
+                    _wordChars.Clear();
                     foreach (char c in word) {
                         BMChar bmc = _letters[(uint)c] as BMChar;
                         if (null == bmc) {
                             bmc = _letters[(uint)'?'] as BMChar;
                         }
-                        if (0 < _tmpChars.Count) {
+                        if (0 < _wordChars.Count) {
                             wordWidth += Spacing;
                         }
                         wordWidth += bmc.xadvance;
-                        _tmpChars.Add(bmc);
+                        _wordChars.Add(bmc);
                     }
                     
                     if (isAutoReturn && 0 < xoffset && rect.width < (xoffset + Spacing + wordWidth)) {
@@ -416,7 +416,7 @@ public class BMFont {
                         yoffset += _common.lineHeight + Leading;
                     }
                     
-                    foreach (BMChar bmc in _tmpChars) {
+                    foreach (BMChar bmc in _wordChars) {
                         DrawCharOnGUI(new Vector2(rect.xMin + xoffset, rect.yMin + yoffset), bmc);
                         _typingAll++;
                         xoffset += bmc.xadvance + Spacing;
@@ -474,8 +474,8 @@ public class BMFont {
             }
         }
         
-        Vector2 guiRatio = PuzzleModel.GUIResolution;
-        DrawStringOnGUI(new Rect(guiRatio.x * x - (width / 2), guiRatio.y * y - (_common.lineHeight / 1.6f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
+        Vector2 guiResolution = PuzzleModel.GUIResolution;
+        DrawStringOnGUI(new Rect(guiResolution.x * x - (width / 2), guiResolution.y * y - (_common.lineHeight / 1.6f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
 
     public void DrawCenterStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
@@ -511,8 +511,8 @@ public class BMFont {
             }
         }
         
-        Vector2 guiRatio = PuzzleModel.GUIResolution;
-        DrawStringOnGUI(new Rect(guiRatio.x * x - width, guiRatio.y * y - (_common.lineHeight / 1.6f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
+        Vector2 guiResolution = PuzzleModel.GUIResolution;
+        DrawStringOnGUI(new Rect(guiResolution.x * x - width, guiResolution.y * y - (_common.lineHeight / 1.6f), width + 4, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
 
     public void DrawRightStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {
@@ -548,8 +548,8 @@ public class BMFont {
             }
         }
         
-        Vector2 guiRatio = PuzzleModel.GUIResolution;
-        DrawStringOnGUI(new Rect(guiRatio.x * x, guiRatio.y * y - (_common.lineHeight / 1.6f), width + 6f * Screen.width / PuzzleModel.GUIResolution.x, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
+        Vector2 guiResolution = PuzzleModel.GUIResolution;
+        DrawStringOnGUI(new Rect(guiResolution.x * x, guiResolution.y * y - (_common.lineHeight / 1.6f), width + 6f * Screen.width / PuzzleModel.GUIResolution.x, _common.lineHeight), sentence, offsetTypingToPosition, isAutoReturn);
     }
 
     public void DrawLeftStringOnGUI(Vector2 position, string sentence, int offsetTypingToPosition = 0, bool isAutoReturn = true) {

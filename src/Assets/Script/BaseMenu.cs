@@ -83,14 +83,14 @@ public class BaseMenu : MonoBehaviour
         }
     }
 
-    protected void PrefetchedProtectedGold()
+    protected void PrefetchProtectedGold()
     {
         _prefetchedProtectedGold = PuzzleModel.Singleton.ClientData.ProtectedGold;
     }
 
 	protected virtual void Awake()
 	{
-        PrefetchedProtectedGold();
+        PrefetchProtectedGold();
         PuzzleModel.Singleton.LoadFromFileForClientUser();
         if (0 == PuzzleModel.Singleton.ClientUser.ClientUserNo && !_enterNewClientUser)
         {

@@ -119,8 +119,8 @@ public sealed class PuzzlePlayer : PuzzleBase {
     private float _touchDuration = 0f;
     private Rect _touchBound = new Rect(0f, 0f, 0f, 0f);
     private GameObject _pullObject;
-    private Vector2 _reservedTouchPoint = Vector2.zero, _gripedTouchPoint = Vector2.zero;
-    private float _gripedTouchPointDelta = 20f;
+    private Vector2 _reservedTouchPoint = Vector2.zero, _grippedTouchPoint = Vector2.zero;
+    private float _grippedTouchPointDelta = 20f;
 
 	private readonly float _scrollAreaRatio = 0.22f;
 	
@@ -201,7 +201,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 		_isNextScene = false;
         _completeRatio = 0f;
         _playTime = _stage.TimeLimit;
-        _gripedTouchPointDelta = (Screen.dpi == 0f) ? 18.461538f : Screen.dpi / 25.4f * 5f; // 5mm 거리
+        _grippedTouchPointDelta = (Screen.dpi == 0f) ? 18.461538f : Screen.dpi / 25.4f * 5f; // 5mm 거리
 
         _medalCount = 3u;
 		_goldCount = 0u;
@@ -431,7 +431,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
             else gear.LocalPosition3DSlerp = new Vector3(gear.ScrollPosition - offset, -3.3f - curvedZ * 0.833f, 8f - curvedZ);
         }
     }
-    private void RearrageAllUserGears(bool isSlerp) {
+    private void RearrangeAllUserGears(bool isSlerp) {
         if (1 < _scrollObjects.Count) {
             float ratio;
             if (_scrollWidth == 0) {
@@ -756,7 +756,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                             Vector3[] insertPositions = model.Player_GetInsertableDepthFrom(pivotObject, _gripObject);
                             if(0 < insertPositions.Length) {
                                 if (_gripPivot != pivotObject) {
-                                    _gripedTouchPoint = v2;
+                                    _grippedTouchPoint = v2;
                                     gripGear.LocalPosition3D = insertPositions[0];
                                     gripGear.LocalRotation3D = Quaternion.identity;
                                     gripGear.Rotation = gripGear.Rotation;
@@ -791,7 +791,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                                 pivotObject = null; 
                             }
                         }
-                        if (!pivotObject && (_gripPivot && Vector2.Distance(v2, _gripedTouchPoint) <= _gripedTouchPointDelta)) {
+                        if (!pivotObject && (_gripPivot && Vector2.Distance(v2, _grippedTouchPoint) <= _grippedTouchPointDelta)) {
                             pivotObject = _gripPivot;
                         }
                         if (!pivotObject) {
@@ -810,7 +810,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                         model.ChangeShadow(_gripObject, false, model.ShowShadow);
                         _gripObject.transform.parent = this.transform;
                         this.InsertUserGearNearly(_gripObject);
-                        this.RearrageAllUserGears(true);
+                        this.RearrangeAllUserGears(true);
                         _gripObject = null;
 						_touchMode = TouchMode.LerpLock;
 					}
@@ -895,7 +895,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 	                        #region 밀어서 그립으로!!
                             if (_scrollMouseTouchGameObject && _scrollAreaRatio <= v2.y / Screen.height) {
 	                            _scrollObjects.Remove(_scrollMouseTouchGameObject);
-	                            this.RearrageAllUserGears(true);
+	                            this.RearrangeAllUserGears(true);
 
 	                            _gripObject = _scrollMouseTouchGameObject;
 	                            model.ChangeShadow(_gripObject, model.ShowShadow, model.ShowShadow);
@@ -991,7 +991,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                                 _pullObject.GetComponent<Gear>().Detach();
                                 _pullObject.transform.parent = this.transform;
                                 InsertUserGearNearly(_pullObject);
-                                RearrageAllUserGears(true);
+                                RearrangeAllUserGears(true);
                                 _gripObject = null;
                                 _pullObject = null;
                                 _touchMode = TouchMode.LerpLockNoTouch;

@@ -390,7 +390,7 @@ public class MainMenu2 : BaseMenu {
           PuzzleModel.Singleton.ClientUser.UsedInstallCoupon = true;
           PuzzleModel.Singleton.SaveToFileForClientUser();
 
-          this.PrefetchedProtectedGold ();
+          this.PrefetchProtectedGold ();
 
           {
             string bodyOfKakao = DialogManager.GetSentence ("KAKAOLINK_COUPON_REWARD_CONTENT").Replace ("AAA", queryObj.ReceivedGold.ToString ());

@@ -243,7 +243,7 @@ public class OptionsMenu : BaseMenu {
         PuzzleModel.Singleton.ClientUser.UsedInstallCoupon = true;
         PuzzleModel.Singleton.SaveToFileForClientUser();
 
-        this.PrefetchedProtectedGold ();
+        this.PrefetchProtectedGold ();
 
         {
           string bodyOfKakao = DialogManager.GetSentence ("KAKAOLINK_COUPON_REWARD_CONTENT").Replace ("AAA", queryObj.ReceivedGold.ToString ());

@@ -521,7 +521,7 @@ public class SelectStageMenu2 : BaseMenu
 				PuzzleModel.Singleton.ClientData.SetPaidStage(_openStageInfo.SerialNo);
 				PuzzleModel.Singleton.ClientData.Gold -= _openStageInfo.RequiredGold;
 				PuzzleModel.Singleton.SaveToFileForClientData();
-				PrefetchedProtectedGold();
+				PrefetchProtectedGold();
 			}
 		}
 	}
