@@ -203,12 +203,12 @@ public class BMFont {
             _textures.Add(bmc.textureName, tex);
         }
         
-        float w = (float)bmc.width / (float)tex.width;
-        float h = (float)bmc.height / (float)tex.height;
+        float w = (float)bmc.width / tex.width;
+        float h = (float)bmc.height / tex.height;
         GUI.DrawTextureWithTexCoords(
             new Rect((position.x + bmc.xoffset) * PuzzleModel.GUIScaleX, (position.y + bmc.yoffset + _languageOffset) * PuzzleModel.GUIScaleY, 
                 bmc.width * PuzzleModel.GUIScaleX, bmc.height * PuzzleModel.GUIScaleY),
-            tex, new Rect((float)bmc.x / (float)tex.width, 1.0f - (float)(bmc.y + bmc.height) / (float)tex.height, w, h), true
+            tex, new Rect((float)bmc.x / tex.width, 1.0f - (float)(bmc.y + bmc.height) / tex.height, w, h), true
         );
         _typingCurrentPosition++;
         

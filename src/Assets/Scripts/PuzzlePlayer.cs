@@ -776,7 +776,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                                     Vector2 gripVector2 = new Vector2(insertPositions[0].x, insertPositions[0].z);
                                     for (int j = 0; j < gripGear.GearParts.Length; j++) {
                                         GearPart gearPart = gripGear.GearParts[j];
-                                        GearPart[] targetArrayGearParts = model.Player_GetGearPartsFromRadius(gripVector2, (int)gripGear.Depth + j, gearPart.RadiusOuter);
+                                        GearPart[] targetArrayGearParts = model.Player_GetGearPartsFromRadius(gripVector2, gripGear.Depth + j, gearPart.RadiusOuter);
                                         foreach (GearPart targetGearPart in targetArrayGearParts) {
                                             if (gearPart.IsFamily(targetGearPart)) {
                                                 model.Player_SetActivateRootSpring(targetGearPart.ParentGear.gameObject, false);
@@ -1232,7 +1232,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
         if (_pullOutDirection == 1) inputEulerAngle.z = overAngle;
         else if (_pullOutDirection == -1) inputEulerAngle.z = -overAngle;
         Vector3 liftedPosition = obj.transform.localPosition;
-        liftedPosition.y = (int)gear.Depth * Part.DepthGap + 0.8f;
+        liftedPosition.y = gear.Depth * Part.DepthGap + 0.8f;
         obj.transform.localRotation = Quaternion.Lerp(obj.transform.localRotation, Quaternion.Euler(inputEulerAngle), slerpRatio);
         obj.transform.localPosition = Vector3.Lerp(obj.transform.localPosition, liftedPosition, slerpRatio / 6.5f);
     }

@@ -179,7 +179,7 @@ public class SelectStageMenu2 : BaseMenu
 				_maxFloor = Mathf.Max(_maxFloor, i);
 			}
 		}
-		_currentPos = (float)PuzzleModel.Singleton.ClientData.CurrentFloorNumber + 1;
+		_currentPos = PuzzleModel.Singleton.ClientData.CurrentFloorNumber + 1;
 		_returnPos[0] = _currentPos;
 		_returnPos[1] = _currentPos;
 
