@@ -59,25 +59,25 @@ public class _Delete
         if (this.Groups.Count() == 0) return;
         GUIContent[] content = new GUIContent[this.Groups.Count()];
         for (int i = 0; i < this.Groups.Count(); i++) content[i] = new GUIContent(this.Groups[i].Title);
-        float wid1 = 0f;
-        foreach (GUIContent cl in content) wid1 = Mathf.Max(wid1, GUI.skin.GetStyle("Box").CalcSize(cl).x);
-        wid1 += 6f;
-        Rect scr1 = new Rect(112, Top, wid1 + 16, Screen.height - Top - 10);
-        Rect pos1 = new Rect(0, 0, wid1, 24 * content.Length);
-        Rect box1 = new Rect(scr1.xMin, scr1.yMin, pos1.width + 1.0f, Mathf.Min(pos1.height, scr1.height) + 1.0f);
-        GUI.Box(box1, string.Empty);
-        _positionL0 = GUI.BeginScrollView(scr1, _positionL0, pos1);
-        int tmp1 = GUI.SelectionGrid(pos1, SelectedL0, content, 1, _style);
-        if (tmp1 != SelectedL0)
+        float maxWidth = 0f;
+        foreach (GUIContent gc in content) maxWidth = Mathf.Max(maxWidth, GUI.skin.GetStyle("Box").CalcSize(gc).x);
+        maxWidth += 6f;
+        Rect listRect = new Rect(112, Top, maxWidth + 16, Screen.height - Top - 10);
+        Rect viewRect = new Rect(0, 0, maxWidth, 24 * content.Length);
+        Rect boxRect = new Rect(listRect.xMin, listRect.yMin, viewRect.width + 1.0f, Mathf.Min(viewRect.height, listRect.height) + 1.0f);
+        GUI.Box(boxRect, string.Empty);
+        _positionL0 = GUI.BeginScrollView(listRect, _positionL0, viewRect);
+        int selected = GUI.SelectionGrid(viewRect, SelectedL0, content, 1, _style);
+        if (selected != SelectedL0)
         {
-            PuzzleGroup group1 = this.Groups[tmp1];
-            if (group1 != null)
+            PuzzleGroup group = this.Groups[selected];
+            if (group != null)
             {
-                this.SelectedL0 = tmp1;
-                group1.Stages.Clear();
-                _L1Left = new Vector2(scr1.xMax - 13, scr1.yMin + 24 * tmp1);
-                PuzzleModel.Singleton.Message = "[" + group1.Title + "] 그룹의 스테이지 목록을 요청합니다.";
-                PuzzleBase.Singleton.StartCoroutine(group1.Stages.QueryToServer("LoadPuzzleStageList", null, null, null));
+                this.SelectedL0 = selected;
+                group.Stages.Clear();
+                _L1Left = new Vector2(listRect.xMax - 13, listRect.yMin + 24 * selected);
+                PuzzleModel.Singleton.Message = "[" + group.Title + "] 그룹의 스테이지 목록을 요청합니다.";
+                PuzzleBase.Singleton.StartCoroutine(group.Stages.QueryToServer("LoadPuzzleStageList", null, null, null));
                 this.SelectedL1 = -1;
                 this.IsShowL1 = true;
             }
@@ -86,8 +86,8 @@ public class _Delete
         if (IsShowL1) this.DrawL1();
         else
         {
-            int id1 = GUIUtility.GetControlID(FocusType.Passive);
-            switch (Event.current.GetTypeForControl(id1))
+            int controlID = GUIUtility.GetControlID(FocusType.Passive);
+            switch (Event.current.GetTypeForControl(controlID))
             {
                 case EventType.MouseUp:
                 case EventType.KeyUp:
@@ -99,34 +99,34 @@ public class _Delete
     /// <summary>'레벨 1'의 메뉴를 그립니다.</summary>
     void DrawL1()
     {
-        PuzzleGroup group1 = this.Groups[SelectedL0];
-        if (group1 != null && group1.Stages.Count() == 0) return;
-        GUIContent[] content = new GUIContent[group1.Stages.Count()];
-        for (int i = 0; i < group1.Stages.Count(); i++) content[i] = new GUIContent(group1.Stages[i].Title);
-        float wid1 = 0f;
-        foreach (GUIContent cl in content) wid1 = Mathf.Max(wid1, GUI.skin.GetStyle("Box").CalcSize(cl).x);
-        wid1 += 6f;
-        Rect scr1 = new Rect(_L1Left.x, _L1Left.y, wid1 + 16, Screen.height - _L1Left.y - 10);
-        Rect pos1 = new Rect(0, 0, wid1, 24 * content.Length);
-        Rect box1 = new Rect(scr1.xMin, scr1.yMin, pos1.width + 1, Mathf.Min(pos1.height, scr1.height) + 1);
-        GUI.Box(box1, string.Empty);
-        _positionL1 = GUI.BeginScrollView(scr1, _positionL1, pos1);
-        int tmp1 = GUI.SelectionGrid(pos1, SelectedL1, content, 1, _style);
-        if (tmp1 != SelectedL1)
+        PuzzleGroup group = this.Groups[SelectedL0];
+        if (group != null && group.Stages.Count() == 0) return;
+        GUIContent[] content = new GUIContent[group.Stages.Count()];
+        for (int i = 0; i < group.Stages.Count(); i++) content[i] = new GUIContent(group.Stages[i].Title);
+        float maxWidth = 0f;
+        foreach (GUIContent gc in content) maxWidth = Mathf.Max(maxWidth, GUI.skin.GetStyle("Box").CalcSize(gc).x);
+        maxWidth += 6f;
+        Rect listRect = new Rect(_L1Left.x, _L1Left.y, maxWidth + 16, Screen.height - _L1Left.y - 10);
+        Rect viewRect = new Rect(0, 0, maxWidth, 24 * content.Length);
+        Rect boxRect = new Rect(listRect.xMin, listRect.yMin, viewRect.width + 1, Mathf.Min(viewRect.height, listRect.height) + 1);
+        GUI.Box(boxRect, string.Empty);
+        _positionL1 = GUI.BeginScrollView(listRect, _positionL1, viewRect);
+        int selected = GUI.SelectionGrid(viewRect, SelectedL1, content, 1, _style);
+        if (selected != SelectedL1)
         {
-            this.SelectedL1 = tmp1;
-            _L2Left = new Vector2(scr1.xMax - 13, scr1.yMin + 24 * tmp1);
-            _puzzleGroupNo = group1.Stages[tmp1].PuzzleGroupNo;
-            _puzzleStageNo = group1.Stages[tmp1].PuzzleStageNo;
-            _puzzleTitle = group1.Stages[tmp1].Title;
+            this.SelectedL1 = selected;
+            _L2Left = new Vector2(listRect.xMax - 13, listRect.yMin + 24 * selected);
+            _puzzleGroupNo = group.Stages[selected].PuzzleGroupNo;
+            _puzzleStageNo = group.Stages[selected].PuzzleStageNo;
+            _puzzleTitle = group.Stages[selected].Title;
             this.IsShowL2 = true;
         }
         GUI.EndScrollView();
         if (IsShowL2) this.DrawL2();
         else
         {
-            int id1 = GUIUtility.GetControlID(FocusType.Passive);
-            switch (Event.current.GetTypeForControl(id1))
+            int controlID = GUIUtility.GetControlID(FocusType.Passive);
+            switch (Event.current.GetTypeForControl(controlID))
             {
                 case EventType.MouseUp:
                 case EventType.KeyUp:
@@ -139,20 +139,20 @@ public class _Delete
     void DrawL2()
     {
         if (_puzzleStageNo == 0) return;
-        Rect pos1 = new Rect(_L2Left.x, _L2Left.y - 20, 300, 18);
-        Rect pos2 = new Rect(_L2Left.x, pos1.yMax + 2f, 50, 25);
-        Rect pos3 = new Rect(pos2.xMax + 2, pos1.yMax + 2f, 50, 25);
-        GUI.Label(pos1, "Delete this stage title?");
-        if (GUI.Button(pos2, "OK"))
+        Rect labelRect = new Rect(_L2Left.x, _L2Left.y - 20, 300, 18);
+        Rect okRect = new Rect(_L2Left.x, labelRect.yMax + 2f, 50, 25);
+        Rect cancelRect = new Rect(okRect.xMax + 2, labelRect.yMax + 2f, 50, 25);
+        GUI.Label(labelRect, "Delete this stage title?");
+        if (GUI.Button(okRect, "OK"))
         {
-            PuzzleStage stage1 = new PuzzleStage();
-            stage1.PuzzleGroupNo = _puzzleGroupNo;
-            stage1.PuzzleStageNo = _puzzleStageNo;
-            stage1.Title = _puzzleTitle;
-            PuzzleBase.Singleton.StartCoroutine(stage1.QueryToServer("DeletePuzzleStage", "[" + stage1.Title + "] 스테이지를 서버에 삭제하였습니다.", null, null));
+            PuzzleStage stage = new PuzzleStage();
+            stage.PuzzleGroupNo = _puzzleGroupNo;
+            stage.PuzzleStageNo = _puzzleStageNo;
+            stage.Title = _puzzleTitle;
+            PuzzleBase.Singleton.StartCoroutine(stage.QueryToServer("DeletePuzzleStage", "[" + stage.Title + "] 스테이지를 서버에 삭제하였습니다.", null, null));
             this.Inactivate();
         }
-        if (GUI.Button(pos3, "Cancel")) this.Inactivate();
+        if (GUI.Button(cancelRect, "Cancel")) this.Inactivate();
     }
 }
 /// <summary>퍼즐을 실행할 때 사용할 화면해상도 선택 메뉴입니다.</summary>
@@ -215,33 +215,33 @@ public class _Play
         if (!this.IsShowL0) return;
         GUIContent[] content = new GUIContent[_resolutions.Length];
         for (int i = 0; i < _resolutions.Length; i++) content[i] = new GUIContent(_resolutions[i]);
-        float wid1 = 0f;
-        foreach (GUIContent cl in content) wid1 = Mathf.Max(wid1, GUI.skin.GetStyle("Box").CalcSize(cl).x);
-        wid1 += 6f;
-        Rect scr1 = new Rect(112, Top, wid1 + 16, Screen.height - Top - 10);
-        Rect pos1 = new Rect(0, 0, wid1, 24 * content.Length);
-        Rect box1 = new Rect(scr1.xMin, scr1.yMin, pos1.width + 1.0f, Mathf.Min(pos1.height, scr1.height) + 1.0f);
-        GUI.Box(box1, string.Empty);
-        _positionL0 = GUI.BeginScrollView(scr1, _positionL0, pos1);
-        int tmp1 = GUI.SelectionGrid(pos1, SelectedL0, content, 1, _style);
-        if (tmp1 != SelectedL0)
+        float maxWidth = 0f;
+        foreach (GUIContent gc in content) maxWidth = Mathf.Max(maxWidth, GUI.skin.GetStyle("Box").CalcSize(gc).x);
+        maxWidth += 6f;
+        Rect listRect = new Rect(112, Top, maxWidth + 16, Screen.height - Top - 10);
+        Rect viewRect = new Rect(0, 0, maxWidth, 24 * content.Length);
+        Rect boxRect = new Rect(listRect.xMin, listRect.yMin, viewRect.width + 1.0f, Mathf.Min(viewRect.height, listRect.height) + 1.0f);
+        GUI.Box(boxRect, string.Empty);
+        _positionL0 = GUI.BeginScrollView(listRect, _positionL0, viewRect);
+        int selected = GUI.SelectionGrid(viewRect, SelectedL0, content, 1, _style);
+        if (selected != SelectedL0)
         {
             PuzzleModel model = PuzzleModel.Singleton;
-            this.SelectedL0 = tmp1;
+            this.SelectedL0 = selected;
             Vector2 resolution = this.Resolution(this.SelectedL0);
             if (resolution.x == 0 || resolution.y == 0)
                 model.Message = "가로" + Screen.width + " x 세로" + Screen.height + " 해상도로 실행합니다.";
             else
                 model.Message = "가로" + resolution.x + " x 세로" + resolution.y + " 해상도로 실행합니다.";
             this.Inactivate();
-            Debug.Log("SCREEN RATIO = " + ((float)Screen.height / (float)Screen.width));
+            Debug.Log("SCREEN RATIO = " + ((float)Screen.height / Screen.width));
             model.PlayResolutionFromManager = resolution;
             model.PushUndo();
             model.CurrentStage.Contents = model.GetJsonOfObjects();
             model.RemoveAllObjects();
             PuzzleBase.Singleton.SetRefereesFromModelObjects();
-            PuzzlePlayer.EasyCardLevel = (uint)((3 > tmp1) ? tmp1 : 0);
-            PuzzlePlayer.QuickCard = (3 == tmp1) ? true : false;
+            PuzzlePlayer.EasyCardLevel = (uint)((3 > selected) ? selected : 0);
+            PuzzlePlayer.QuickCard = 3 == selected;
             PuzzlePlayer.Stage = null;
             PuzzlePlayer.JsonOfScrolls = string.Empty;
             PuzzlePlayer.DoSendDebugRecord = true;
@@ -306,18 +306,18 @@ public class _Result
                 : this.Results[i].CreatedTime.ToString() + " - " + this.Results[i].UserID + ", " + min + "m " + string.Format("{0:F2}", sec) + "s";
             content[i] = new GUIContent(msg);
         }
-        float wid1 = 0f;
-        foreach (GUIContent cl in content) wid1 = Mathf.Max(wid1, GUI.skin.GetStyle("Box").CalcSize(cl).x);
-        wid1 += 6f;
-        Rect scr1 = new Rect(112, Top, wid1 + 16, Screen.height - Top - 10);
-        Rect pos1 = new Rect(0, 0, wid1, 24 * content.Length);
-        Rect box1 = new Rect(scr1.xMin, scr1.yMin, pos1.width + 1.0f, Mathf.Min(pos1.height, scr1.height) + 1.0f);
-        GUI.Box(box1, string.Empty);
-        _positionL0 = GUI.BeginScrollView(scr1, _positionL0, pos1);
-        int tmp1 = GUI.SelectionGrid(pos1, SelectedL0, content, 1, _style);
-        if (tmp1 != SelectedL0)
+        float maxWidth = 0f;
+        foreach (GUIContent gc in content) maxWidth = Mathf.Max(maxWidth, GUI.skin.GetStyle("Box").CalcSize(gc).x);
+        maxWidth += 6f;
+        Rect listRect = new Rect(112, Top, maxWidth + 16, Screen.height - Top - 10);
+        Rect viewRect = new Rect(0, 0, maxWidth, 24 * content.Length);
+        Rect boxRect = new Rect(listRect.xMin, listRect.yMin, viewRect.width + 1.0f, Mathf.Min(viewRect.height, listRect.height) + 1.0f);
+        GUI.Box(boxRect, string.Empty);
+        _positionL0 = GUI.BeginScrollView(listRect, _positionL0, viewRect);
+        int selected = GUI.SelectionGrid(viewRect, SelectedL0, content, 1, _style);
+        if (selected != SelectedL0)
         {
-            this._result = this.Results[tmp1];
+            this._result = this.Results[selected];
             if (this._result != null)
             {
                 PuzzleModel.Singleton.Message = "스테이지의 결과를 요청합니다.";
@@ -382,13 +382,13 @@ public class _Rename
     public void DrawL0()
     {
         if (PuzzleModel.Singleton.CurrentStage.PuzzleStageNo == 0) return;
-        Rect pos1 = new Rect(112, Top - 20, 300, 18);
-        Rect pos2 = new Rect(112, pos1.yMax + 2f, 200, 25);
-        Rect pos3 = new Rect(pos2.xMax + 2, pos1.yMax + 2f, 50, 25);
-        Rect pos4 = new Rect(pos3.xMax + 2, pos1.yMax + 2f, 50, 25);
-        GUI.Label(pos1, "Input this stage title for rename.");
-        this.Title = GUI.TextField(pos2, this.Title, 100);
-        if (GUI.Button(pos3, "OK"))
+        Rect labelRect = new Rect(112, Top - 20, 300, 18);
+        Rect textRect = new Rect(112, labelRect.yMax + 2f, 200, 25);
+        Rect okRect = new Rect(textRect.xMax + 2, labelRect.yMax + 2f, 50, 25);
+        Rect cancelRect = new Rect(okRect.xMax + 2, labelRect.yMax + 2f, 50, 25);
+        GUI.Label(labelRect, "Input this stage title for rename.");
+        this.Title = GUI.TextField(textRect, this.Title, 100);
+        if (GUI.Button(okRect, "OK"))
         {
             PuzzleModel model = PuzzleModel.Singleton;
             model.CurrentStage.Contents = model.GetJsonOfObjects();
@@ -398,7 +398,7 @@ public class _Rename
                 "[" + model.CurrentStage.Title + "] 스테이지를 서버에 새 이름으로 저장하였습니다.", null, null));
             this.Inactivate();
         }
-        if (GUI.Button(pos4, "Cancel")) this.Inactivate();
+        if (GUI.Button(cancelRect, "Cancel")) this.Inactivate();
     }
 }
 public class _Lighting
