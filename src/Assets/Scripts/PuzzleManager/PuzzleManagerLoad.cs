@@ -38,15 +38,15 @@ public class _Load {
 
 		_style.normal.textColor	= Color.white;
 
-		Texture2D bic				= new Texture2D(2,2);
+		Texture2D hoverTexture				= new Texture2D(2,2);
 		Color[] cols				= new Color[4];
 		for (int i=0; i<cols.Length; i++) cols[i] = new Color(0.3059f,0.3059f,0.3059f);
-		bic.SetPixels(cols);
-		bic.Apply();
+		hoverTexture.SetPixels(cols);
+		hoverTexture.Apply();
 
 		_style.onHover.background	=
 		_style.onNormal.background	=
-		_style.hover.background		= bic;
+		_style.hover.background		= hoverTexture;
 
 		_style.padding.left			=
 		_style.padding.right		=
@@ -85,13 +85,11 @@ public class _Load {
 		return;
 
 	GUIContent[] groupTitles		= new GUIContent[Groups.Count()];
-	for (int i=0; i<Groups.Count(); i++) groupTitles[i] = new GUIContent(Groups[i].Title + " - " + System.Convert.ToSingle(Groups[i].CountOfGroupNo));
+	for (int i=0; i<Groups.Count(); i++) groupTitles[i] = new GUIContent(Groups[i].Title + " - " + Groups[i].CountOfGroupNo);
 
 	float max						= 0f;
 	foreach (GUIContent gc in groupTitles) {
-		Vector2	vec					= GUI.skin.GetStyle("Box").CalcSize(gc);
-		float	w					= vec.x;
-		max							= Mathf.Max(max,w);
+		max							= Mathf.Max(max,GUI.skin.GetStyle("Box").CalcSize(gc).x);
 	}
 	// +6f for Button's style:Padding
 	// +16f for ScrollView's scrollbar
@@ -160,9 +158,7 @@ public class _Load {
 
 	float max						= 0f;
 	foreach (GUIContent gc in stageTitles) {
-		Vector2	vec					= GUI.skin.GetStyle("Box").CalcSize(gc);
-		float	w					= vec.x;
-		max							= Mathf.Max(max,w);
+		max							= Mathf.Max(max,GUI.skin.GetStyle("Box").CalcSize(gc).x);
 	}
 	// +6f for Button's style:Padding
 	// +16f for ScrollView's scrollbar
@@ -245,15 +241,15 @@ public class _Load {
 	if (_stage.PuzzleGroupNo == 0) yield break;
 
 	IsQueryContents				= false;
-	PuzzleModel cm				= PuzzleModel.Singleton;
+	PuzzleModel model				= PuzzleModel.Singleton;
 
-	cm.New();
-	cm.InitializeUndo();
+	model.New();
+	model.InitializeUndo();
 
-	cm.CurrentGroupTitle		= Groups[SelectedL0].Title;
-	cm.CurrentStage.AssignFrom(_stage);
-	cm.SetJsonOfObjects(_stage.Contents);
-	cm.ShowDepth				= cm.ShowDepth0 | cm.ShowDepth1 | cm.ShowDepth2 | cm.ShowDepth3 | cm.ShowDepth4 | cm.ShowDepth5;
+	model.CurrentGroupTitle		= Groups[SelectedL0].Title;
+	model.CurrentStage.AssignFrom(_stage);
+	model.SetJsonOfObjects(_stage.Contents);
+	model.ShowDepth				= model.ShowDepth0 | model.ShowDepth1 | model.ShowDepth2 | model.ShowDepth3 | model.ShowDepth4 | model.ShowDepth5;
 
 	PuzzleBase.Singleton.InitializeCamera(_stage.CameraAngle);
 	PuzzleBase.Singleton.SetBackground(_stage.Background);
@@ -268,11 +264,11 @@ public class _Load {
 	PuzzleBase.Singleton.CameraBoxMoveAngle	= _stage.CameraAngle;
 	PuzzleBase.Singleton.PostprocessAfterLoading();
 
-	if (Application.isEditor && cm.IsSyncToHD) {
-		string				fileName= cm.CurrentStage.GetDiskFileName();
+	if (Application.isEditor && model.IsSyncToHD) {
+		string				fileName= model.CurrentStage.GetDiskFileName();
 		if (!fileName.Trim().Equals(".bytes")) {
-			cm.CurrentStage.SaveToFile(Application.dataPath + "/Resources/Stages/" + fileName);
-			cm.Message				= "[" + cm.CurrentStage.Title + "] 스테이지가 HARDDISK와 싱크되었습니다.";
+			model.CurrentStage.SaveToFile(Application.dataPath + "/Resources/Stages/" + fileName);
+			model.Message				= "[" + model.CurrentStage.Title + "] 스테이지가 HARDDISK와 싱크되었습니다.";
 		}
 	}
 

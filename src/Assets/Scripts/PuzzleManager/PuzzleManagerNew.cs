@@ -12,15 +12,15 @@ public class _New {
 	public _New() {
 		_style.normal.textColor	= Color.white;
 
-		Texture2D bic				= new Texture2D(2,2);
+		Texture2D hoverTexture				= new Texture2D(2,2);
 		Color[] cols				= new Color[4];
 		for (int i=0; i<cols.Length; i++) cols[i] = new Color(0.3059f,0.3059f,0.3059f);
-		bic.SetPixels(cols);
-		bic.Apply();
+		hoverTexture.SetPixels(cols);
+		hoverTexture.Apply();
 
 		_style.onHover.background	=
 		_style.onNormal.background	=
-		_style.hover.background		= bic;
+		_style.hover.background		= hoverTexture;
 
 		_style.padding.left			=
 		_style.padding.right		=
@@ -54,22 +54,22 @@ public class _New {
 		Rect	cancelNew		= new Rect(okNew.xMax + 2,Top,50,25);
 
 		if (GUI.Button(okNew,"OK")) {
-			PuzzleModel			cm		= PuzzleModel.Singleton;
+			PuzzleModel			model		= PuzzleModel.Singleton;
 
-			cm.New();
-			cm.InitializeUndo();
+			model.New();
+			model.InitializeUndo();
 
-			PuzzleBase.Singleton.InitializeCamera(cm.CurrentStage.CameraAngle);
-			cm.Message					= "새로운 스테이지를 열었습니다.";
+			PuzzleBase.Singleton.InitializeCamera(model.CurrentStage.CameraAngle);
+			model.Message					= "새로운 스테이지를 열었습니다.";
 
-			PuzzleBase.Singleton.SetAmbientLightOfScene(cm.CurrentStage.AmbientLight);
-			PuzzleBase.Singleton.SetBackgroundColorOfScene(cm.CurrentStage.BackgroundColor);
-			PuzzleBase.Singleton.SetMainLightOfScene(cm.CurrentStage.MainLightColor,cm.CurrentStage.MainLightIntensity);
-			PuzzleBase.Singleton.SetReflectedLightOfScene(cm.CurrentStage.ReflectedLightColor,cm.CurrentStage.ReflectedLightIntensity);
-			cm.ShowDepth			= cm.ShowDepth0 | cm.ShowDepth1 | cm.ShowDepth2 | cm.ShowDepth3 | cm.ShowDepth4 | cm.ShowDepth5;
+			PuzzleBase.Singleton.SetAmbientLightOfScene(model.CurrentStage.AmbientLight);
+			PuzzleBase.Singleton.SetBackgroundColorOfScene(model.CurrentStage.BackgroundColor);
+			PuzzleBase.Singleton.SetMainLightOfScene(model.CurrentStage.MainLightColor,model.CurrentStage.MainLightIntensity);
+			PuzzleBase.Singleton.SetReflectedLightOfScene(model.CurrentStage.ReflectedLightColor,model.CurrentStage.ReflectedLightIntensity);
+			model.ShowDepth			= model.ShowDepth0 | model.ShowDepth1 | model.ShowDepth2 | model.ShowDepth3 | model.ShowDepth4 | model.ShowDepth5;
 
 			PuzzleBase.Singleton.SetRefereesFromModelObjects();
-			PuzzleBase.Singleton.SetBackground(cm.CurrentStage.Background);
+			PuzzleBase.Singleton.SetBackground(model.CurrentStage.Background);
 			PuzzleBase.Singleton.PostprocessAfterLoading();
 
 			Inactivate();

@@ -44,15 +44,15 @@ public class _SaveAs {
 
 		_style.normal.textColor	= Color.white;
 
-		Texture2D bic				= new Texture2D(2,2);
+		Texture2D hoverTexture				= new Texture2D(2,2);
 		Color[] cols				= new Color[4];
 		for (int i=0; i<cols.Length; i++) cols[i] = new Color(0.3059f,0.3059f,0.3059f);
-		bic.SetPixels(cols);
-		bic.Apply();
+		hoverTexture.SetPixels(cols);
+		hoverTexture.Apply();
 
 		_style.onHover.background	=
 		_style.onNormal.background	=
-		_style.hover.background		= bic;
+		_style.hover.background		= hoverTexture;
 
 		_style.padding.left			=
 		_style.padding.right		=
@@ -98,9 +98,7 @@ public class _SaveAs {
 
 	float max						= 0f;
 	foreach (GUIContent gc in groupTitles) {
-		Vector2	vec					= GUI.skin.GetStyle("Box").CalcSize(gc);
-		float	w					= vec.x;
-		max							= Mathf.Max(max,w);
+		max							= Mathf.Max(max,GUI.skin.GetStyle("Box").CalcSize(gc).x);
 	}
 	// +6f for Button's style:Padding
 	// +16f for ScrollView's scrollbar
@@ -156,30 +154,30 @@ public class _SaveAs {
 	if (group == null)
 		return;
 
-	Rect	okNew					= new Rect(_L1Left.x,_L1Left.y - 20,200,18);
-	Rect	textNew					= new Rect(_L1Left.x,okNew.yMax + 2,200,25);
-	Rect	okOverwrite				= new Rect(textNew.xMax + 2,okNew.yMax + 2,50,25);
-	Rect	cancelOverwrite			= new Rect(okOverwrite.xMax + 2,okNew.yMax + 2,50,25);
+	Rect	labelNew					= new Rect(_L1Left.x,_L1Left.y - 20,200,18);
+	Rect	textNew					= new Rect(_L1Left.x,labelNew.yMax + 2,200,25);
+	Rect	okNew				= new Rect(textNew.xMax + 2,labelNew.yMax + 2,50,25);
+	Rect	cancelNew			= new Rect(okNew.xMax + 2,labelNew.yMax + 2,50,25);
 
 	if (!IsShowL2) {
-		GUI.Label(okNew,"Input this stage title.");
+		GUI.Label(labelNew,"Input this stage title.");
 		_title					= GUI.TextField(textNew,_title,100);
-		if (GUI.Button(okOverwrite,"OK")) {
-			PuzzleModel			cm		= PuzzleModel.Singleton;
+		if (GUI.Button(okNew,"OK")) {
+			PuzzleModel			model		= PuzzleModel.Singleton;
 
-			cm.CurrentGroupTitle= group.Title;
-			cm.CurrentStage.Contents		= cm.GetJsonOfObjects();
-			cm.CurrentStage.ModifiedTime	= DateTime.Now;
-			cm.CurrentStage.Title			= _title;
-			cm.CurrentStage.PuzzleStageNo	= 0;
-			cm.CurrentStage.PuzzleGroupNo	= group.PuzzleGroupNo;
+			model.CurrentGroupTitle= group.Title;
+			model.CurrentStage.Contents		= model.GetJsonOfObjects();
+			model.CurrentStage.ModifiedTime	= DateTime.Now;
+			model.CurrentStage.Title			= _title;
+			model.CurrentStage.PuzzleStageNo	= 0;
+			model.CurrentStage.PuzzleGroupNo	= group.PuzzleGroupNo;
 
-			cm.CurrentStage.CameraAngle		= PuzzleBase.Singleton.CameraBoxMoveAngle;
+			model.CurrentStage.CameraAngle		= PuzzleBase.Singleton.CameraBoxMoveAngle;
 
-			PuzzleBase.Singleton.StartCoroutine(cm.CurrentStage.QueryToServer("SavePuzzleStage","[" + cm.CurrentStage.Title + "] 스테이지를 서버에 저장하였습니다."));
+			PuzzleBase.Singleton.StartCoroutine(model.CurrentStage.QueryToServer("SavePuzzleStage","[" + model.CurrentStage.Title + "] 스테이지를 서버에 저장하였습니다."));
 			Inactivate();
 		}
-		if (GUI.Button(cancelOverwrite,"Cancel")) {
+		if (GUI.Button(cancelNew,"Cancel")) {
 			Inactivate();
 		}
 	}
@@ -192,9 +190,7 @@ public class _SaveAs {
 
 	float max						= 0f;
 	foreach (GUIContent gc in stageTitles) {
-		Vector2	vec					= GUI.skin.GetStyle("Box").CalcSize(gc);
-		float	w					= vec.x;
-		max							= Mathf.Max(max,w);
+		max							= Mathf.Max(max,GUI.skin.GetStyle("Box").CalcSize(gc).x);
 	}
 	// +6f for Button's style:Padding
 	// +16f for ScrollView's scrollbar
@@ -249,33 +245,33 @@ public class _SaveAs {
 	if (subStage == null)
 		return;
 
-	Rect	overwrite				= new Rect(_L2Left.x,_L2Left.y - 20,300,18);
-	Rect	textOverwrite			= new Rect(_L2Left.x,overwrite.yMax + 2,200,25);
-	Rect	okOverwrite				= new Rect(textOverwrite.xMax + 2,overwrite.yMax + 2,50,25);
-	Rect	cancelOverwrite			= new Rect(okOverwrite.xMax + 2,overwrite.yMax + 2,50,25);
+	Rect	labelOverwrite				= new Rect(_L2Left.x,_L2Left.y - 20,300,18);
+	Rect	textOverwrite			= new Rect(_L2Left.x,labelOverwrite.yMax + 2,200,25);
+	Rect	okOverwrite				= new Rect(textOverwrite.xMax + 2,labelOverwrite.yMax + 2,50,25);
+	Rect	cancelOverwrite			= new Rect(okOverwrite.xMax + 2,labelOverwrite.yMax + 2,50,25);
 
-	GUI.Label(overwrite,"Input this stage title for overwrite.");
+	GUI.Label(labelOverwrite,"Input this stage title for overwrite.");
 	_title2						= GUI.TextField(textOverwrite,_title2,100);
 	if (GUI.Button(okOverwrite,"OK")) {
-		PuzzleModel			cm		= PuzzleModel.Singleton;
+		PuzzleModel			model		= PuzzleModel.Singleton;
 
-		cm.CurrentGroupTitle= group.Title;
-		cm.CurrentStage.Contents		= cm.GetJsonOfObjects();
-		cm.CurrentStage.ModifiedTime	= DateTime.Now;
-		cm.CurrentStage.Title			= _title2;
-		cm.CurrentStage.PuzzleStageNo	= subStage.PuzzleStageNo;
-		cm.CurrentStage.PuzzleGroupNo	= subStage.PuzzleGroupNo;
+		model.CurrentGroupTitle= group.Title;
+		model.CurrentStage.Contents		= model.GetJsonOfObjects();
+		model.CurrentStage.ModifiedTime	= DateTime.Now;
+		model.CurrentStage.Title			= _title2;
+		model.CurrentStage.PuzzleStageNo	= subStage.PuzzleStageNo;
+		model.CurrentStage.PuzzleGroupNo	= subStage.PuzzleGroupNo;
 
-		cm.CurrentStage.CameraAngle		= PuzzleBase.Singleton.CameraBoxMoveAngle;
+		model.CurrentStage.CameraAngle		= PuzzleBase.Singleton.CameraBoxMoveAngle;
 
-		PuzzleBase.Singleton.StartCoroutine(cm.CurrentStage.QueryToServer("SavePuzzleStage","[" + cm.CurrentStage.Title + "] 스테이지를 서버에 저장하였습니다."));
+		PuzzleBase.Singleton.StartCoroutine(model.CurrentStage.QueryToServer("SavePuzzleStage","[" + model.CurrentStage.Title + "] 스테이지를 서버에 저장하였습니다."));
 		Inactivate();
 
-		if (Application.isEditor && cm.IsSyncToHD) {
-			string				fileName= cm.CurrentStage.GetDiskFileName();
+		if (Application.isEditor && model.IsSyncToHD) {
+			string				fileName= model.CurrentStage.GetDiskFileName();
 			if (!fileName.Trim().Equals(".bytes")) {
-				cm.CurrentStage.SaveToFile(Application.dataPath + "/Resources/Stages/" + fileName);
-				cm.Message				= "[" + cm.CurrentStage.Title + "] 스테이지가 HARDDISK와 싱크되었습니다.";
+				model.CurrentStage.SaveToFile(Application.dataPath + "/Resources/Stages/" + fileName);
+				model.Message				= "[" + model.CurrentStage.Title + "] 스테이지가 HARDDISK와 싱크되었습니다.";
 			}
 		}
 	}
