@@ -46,129 +46,129 @@ public class _GenerateResources
 		Rect rectOK = new Rect(Screen.width - 112 - 50 - rectCancel.width - 2, Top, 50, 25);
 		if (GUI.Button(rectOK, "OK"))
 		{
-			string RealDataPath = Application.dataPath;
-			string fullPath = Path.Combine(RealDataPath, "Resources");
-			DirectoryInfo resourcesDI = new DirectoryInfo(fullPath);
+			string dataPath = Application.dataPath;
+			string resourcesPath = Path.Combine(dataPath, "Resources");
+			DirectoryInfo resourcesDI = new DirectoryInfo(resourcesPath);
 
 			int resolutionIndex = 0;
 			foreach (string res in _resolutions)
 			{
-				string resourcesAnotherPath = Path.Combine(RealDataPath, ".." + Path.DirectorySeparatorChar + "Resources_" + res);
-				Directory.CreateDirectory(resourcesAnotherPath);
+				string resourcesCopyPath = Path.Combine(dataPath, ".." + Path.DirectorySeparatorChar + "Resources_" + res);
+				Directory.CreateDirectory(resourcesCopyPath);
 
 				foreach (DirectoryInfo subDI in resourcesDI.GetDirectories("*", SearchOption.AllDirectories))
 				{
-					string newSubDirectory = Path.Combine(resourcesAnotherPath, subDI.FullName.Replace(resourcesDI.FullName + Path.DirectorySeparatorChar, string.Empty));
+					string newSubDirectory = Path.Combine(resourcesCopyPath, subDI.FullName.Replace(resourcesDI.FullName + Path.DirectorySeparatorChar, string.Empty));
 					if (!Directory.Exists(newSubDirectory))
 						Directory.CreateDirectory(newSubDirectory);
 				}
 
-				Directory.CreateDirectory(Path.Combine(resourcesAnotherPath, "_" + res));
+				Directory.CreateDirectory(Path.Combine(resourcesCopyPath, "_" + res));
 
 				string[] files;
 
-				files = Directory.GetFiles(Path.Combine(fullPath, "Background"));
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Background"));
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 
-				string checkCaptionDirectory = Path.Combine(resourcesAnotherPath, "Captions");
+				string checkCaptionDirectory = Path.Combine(resourcesCopyPath, "Captions");
 				if (Directory.Exists(checkCaptionDirectory))
 					Directory.Delete(checkCaptionDirectory, true);
 
-				files = Directory.GetFiles(Path.Combine(fullPath, "Dialogs"), "*", SearchOption.AllDirectories);
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Dialogs"), "*", SearchOption.AllDirectories);
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 				
-				files = Directory.GetFiles(Path.Combine(fullPath, "Fonts"), _fontHeight[resolutionIndex] + "*.*", SearchOption.AllDirectories);
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Fonts"), _fontHeight[resolutionIndex] + "*.*", SearchOption.AllDirectories);
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 
-				files = Directory.GetFiles(Path.Combine(fullPath, "Gradations"));
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Gradations"));
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 
-				files = Directory.GetFiles(Path.Combine(Path.Combine(fullPath, "GUI"), res));
+				files = Directory.GetFiles(Path.Combine(Path.Combine(resourcesPath, "GUI"), res));
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 				foreach (string otherres in _resolutions)
 					if (!otherres.Equals(res))
 					{
-						string guiOtherResPath = Path.Combine(Path.Combine(resourcesAnotherPath, "GUI"), otherres);
+						string guiOtherResPath = Path.Combine(Path.Combine(resourcesCopyPath, "GUI"), otherres);
 						if (Directory.Exists(guiOtherResPath))
 							Directory.Delete(guiOtherResPath, true);
 					}
-				File.Copy(Path.Combine(Path.Combine(fullPath, "GUI"), "black.psd"), Path.Combine(Path.Combine(resourcesAnotherPath, "GUI"), "black.psd"), true);
+				File.Copy(Path.Combine(Path.Combine(resourcesPath, "GUI"), "black.psd"), Path.Combine(Path.Combine(resourcesCopyPath, "GUI"), "black.psd"), true);
 			
-				files = Directory.GetFiles(Path.Combine(fullPath, "Materials"), "*", SearchOption.AllDirectories);
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Materials"), "*", SearchOption.AllDirectories);
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta") && from.Contains("Mobile"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 
-				string checkPCDirectory = Path.Combine(Path.Combine(resourcesAnotherPath, "Materials"), "PC");
+				string checkPCDirectory = Path.Combine(Path.Combine(resourcesCopyPath, "Materials"), "PC");
 				if (Directory.Exists(checkPCDirectory))
 					Directory.Delete(checkPCDirectory, true);
 
-				files = Directory.GetFiles(Path.Combine(fullPath, "Prefabs"), "*", SearchOption.AllDirectories);
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Prefabs"), "*", SearchOption.AllDirectories);
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 
-				files = Directory.GetFiles(Path.Combine(fullPath, "Sounds"), "*", SearchOption.AllDirectories);
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Sounds"), "*", SearchOption.AllDirectories);
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}
 
-				files = Directory.GetFiles(Path.Combine(fullPath, "Stages"), "*", SearchOption.AllDirectories);
+				files = Directory.GetFiles(Path.Combine(resourcesPath, "Stages"), "*", SearchOption.AllDirectories);
 				foreach (string from in files)
 				{
 					if (!from.Contains(".meta"))
 					{
-						string to = from.Replace(fullPath, resourcesAnotherPath);
+						string to = from.Replace(resourcesPath, resourcesCopyPath);
 						File.Copy(from, to, true);
 					}
 				}

@@ -75,17 +75,17 @@ public class _LoadFromDisk
 		float maxWidth = 0;
 		foreach (GUIContent con in fileList)
 		{
-			Vector2 realsize = GUI.skin.GetStyle("Box").CalcSize(con);
-			maxWidth = Mathf.Max(maxWidth, realsize.x);
+			Vector2 size = GUI.skin.GetStyle("Box").CalcSize(con);
+			maxWidth = Mathf.Max(maxWidth, size.x);
 		}
 		maxWidth += 6;
 
 		Rect listRect = new Rect(112, Top, maxWidth + 16, Screen.height - Top - 10);
 		Rect viewRect = new Rect(0, 0, maxWidth, 24 * fileList.Length);
-		Rect BoxRect = new Rect(listRect.xMin, listRect.yMin,
+		Rect boxRect = new Rect(listRect.xMin, listRect.yMin,
 				viewRect.width + 1, Mathf.Min(viewRect.height, listRect.height) + 1);
 
-		GUI.Box(BoxRect, string.Empty);
+		GUI.Box(boxRect, string.Empty);
 		_positionL0 = GUI.BeginScrollView(listRect, _positionL0, viewRect);
 		int selected = GUI.SelectionGrid(viewRect, SelectedL0, fileList, 1, _style);
 		if (selected != SelectedL0)
@@ -107,18 +107,18 @@ public class _LoadFromDisk
 		}
 	}
 
-	void _LoadStage(string SerialNo)
+	void _LoadStage(string serialNo)
 	{
 		PuzzleModel model = PuzzleModel.Singleton;
 		model.New();
 		model.InitializeUndo();
 
 		model.CurrentGroupTitle = "HARDDISK";
-		Hashtable hashForEffect = null;
-		model.CurrentStage.LoadFromFileBySerialNo(SerialNo, out hashForEffect);
-		if(hashForEffect != null)
+		Hashtable objects = null;
+		model.CurrentStage.LoadFromFileBySerialNo(serialNo, out objects);
+		if(objects != null)
 		{
-			model.SetHashtableOfObjects(hashForEffect);
+			model.SetHashtableOfObjects(objects);
 		}
 		model.ShowDepth = model.ShowDepth0 | model.ShowDepth1 | model.ShowDepth2 | model.ShowDepth3 | model.ShowDepth4 | model.ShowDepth5;
 
