@@ -38,7 +38,7 @@ public abstract class PuzzleBase : BaseMenu
 
     protected  List<IReferee>   _refereeObjects = new List<IReferee>();
 
-    private  GameObject	_currentPrefabBody;
+    private  GameObject	_backgroundBody;
 
     protected  GameObject	_cameraBox { get { return this.transform.parent.gameObject; } }
 
@@ -75,7 +75,7 @@ public abstract class PuzzleBase : BaseMenu
     protected  float	_beatOffset = 0.0f;
     protected  float	_beatCount = 4.0f;
 
-    int _stateOfAlertLight = 0;	// 0 : noraml, 1 :  key down, 2 : toggle, 3 : key up
+    int _stateOfAlertLight = 0;	// 0 : normal, 1 :  key down, 2 : toggle, 3 : key up
 
     Color _alertAmbLightColor;
     Color _alertMainLightColor;
@@ -271,7 +271,7 @@ public abstract class PuzzleBase : BaseMenu
 
     public void SetZoomRatio(float zoomRatio, bool minMax = true)
     {
-        float cameraAngle = Camera.main.transform.transform.localRotation.eulerAngles.x;
+        float cameraAngle = Camera.main.transform.localRotation.eulerAngles.x;
         this._zoomRatio = zoomRatio;
 
         if (minMax)
@@ -341,57 +341,57 @@ public abstract class PuzzleBase : BaseMenu
 
     protected GameObject GetGameObjectFromScreenPoint(Vector3 point, int depth = -1)
     {
-        GameObject OnPoint = null;
+        GameObject hitObject = null;
 
         Ray ray = Camera.main.ScreenPointToRay(point);
         RaycastHit hit;
         hit = new RaycastHit();
         if (Physics.Raycast(ray, out hit))
         {
-            OnPoint = hit.collider.gameObject;
-            while (OnPoint.transform.parent)
+            hitObject = hit.collider.gameObject;
+            while (hitObject.transform.parent)
             {
-                OnPoint = OnPoint.transform.parent.gameObject;
+                hitObject = hitObject.transform.parent.gameObject;
             }
 
-            if (OnPoint && 0 <= depth && OnPoint.GetComponent<Part>().Depth != depth)
+            if (hitObject && 0 <= depth && hitObject.GetComponent<Part>().Depth != depth)
             {
-                OnPoint = null;
+                hitObject = null;
             }
         }
 
-        GameObject OnObject = null;
-        Vector3 Pt;
-        int tageretD = 0;
+        GameObject gearObject = null;
+        Vector3 planePoint;
+        int targetDepth = 0;
         for (int i = Part.CountOfDepths - 1; i >= 0; --i)
         {
-            tageretD = i;
-            Pt = this.GetPositionFromScreenPoint(point, Part.DepthGap * i);
+            targetDepth = i;
+            planePoint = this.GetPositionFromScreenPoint(point, Part.DepthGap * i);
 
-            GameObject parentObject = PuzzleModel.Singleton.PickupGearObject(new Vector2(Pt.x, Pt.z), i);
-            if (parentObject && parentObject.active)
+            GameObject pickedGear = PuzzleModel.Singleton.PickupGearObject(new Vector2(planePoint.x, planePoint.z), i);
+            if (pickedGear && pickedGear.active)
             {
                 if (depth == -1 || depth == i)
                 {
-                    OnObject = parentObject;
+                    gearObject = pickedGear;
                     break;
                 }
             }
         }
 
-        if (OnObject && 0 <= depth && OnObject.GetComponent<Part>().Depth != depth)
+        if (gearObject && 0 <= depth && gearObject.GetComponent<Part>().Depth != depth)
         {
-            OnObject = null;
+            gearObject = null;
         }
 
-        if (OnPoint && OnObject)
+        if (hitObject && gearObject)
         {
-            return (tageretD * Part.DepthGap > hit.point.y) ? OnObject : OnPoint;
+            return (targetDepth * Part.DepthGap > hit.point.y) ? gearObject : hitObject;
         }
 
-        if (OnPoint || OnObject)
+        if (hitObject || gearObject)
         {
-            return OnPoint ? OnPoint : OnObject;
+            return hitObject ? hitObject : gearObject;
         }
 
         return null;
@@ -402,10 +402,10 @@ public abstract class PuzzleBase : BaseMenu
     {
         Background.guiTexture.texture = null;
 
-        if (_currentPrefabBody)
+        if (_backgroundBody)
         {
-            DestroyObject(_currentPrefabBody);
-            _currentPrefabBody = null;
+            DestroyObject(_backgroundBody);
+            _backgroundBody = null;
         }
 
         if (backgroundPrefabName != "no background")
@@ -424,7 +424,7 @@ public abstract class PuzzleBase : BaseMenu
                 Background.guiTexture.texture = null;
 
                 string resourcePath = "Background/" + backgroundPrefabName;
-                _currentPrefabBody = (GameObject)Instantiate(Resources.Load(resourcePath, typeof(GameObject)));
+                _backgroundBody = (GameObject)Instantiate(Resources.Load(resourcePath, typeof(GameObject)));
             }
         }
     }

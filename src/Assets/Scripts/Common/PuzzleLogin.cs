@@ -5,11 +5,11 @@ public sealed class PuzzleLogin : MonoBehaviour
 {
     public	GUISkin			SkinCustom;
 
-    bool					_justOne = true;
+    bool					_isFirstDraw = true;
 
     LoginUser				_login      = new LoginUser();
 
-    string strPasswordMask;
+    string _passwordMask;
 
     bool _doLogin = false;
 
@@ -71,9 +71,9 @@ public sealed class PuzzleLogin : MonoBehaviour
         GUILayout.Label("Password", GUILayout.Width(150));
         PuzzleModel.Singleton.User.Password = this.PasswordField(PuzzleModel.Singleton.User.Password, "*", 150, 25);
 
-        if (_justOne)
+        if (_isFirstDraw)
         {
-            _justOne = false;
+            _isFirstDraw = false;
             if (PuzzleModel.Singleton.User.ID.Equals(string.Empty))
             {
                 GUI.FocusControl("ID");
@@ -111,10 +111,10 @@ public sealed class PuzzleLogin : MonoBehaviour
     {
         if (Event.current.type == EventType.Repaint || Event.current.type == EventType.Layout)
         {
-            strPasswordMask = string.Empty;
+            _passwordMask = string.Empty;
             for (int i = 0; i < password.Length; i++)
             {
-                strPasswordMask += maskChar;
+                _passwordMask += maskChar;
             }
         }
         else if (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyDown && !_doLogin)
@@ -125,14 +125,14 @@ public sealed class PuzzleLogin : MonoBehaviour
         }
         else
         {
-            strPasswordMask = password;
+            _passwordMask = password;
         }
 
         GUI.changed = false;
-        strPasswordMask = GUILayout.TextField(strPasswordMask, GUILayout.Width(width), GUILayout.Height(height));
+        _passwordMask = GUILayout.TextField(_passwordMask, GUILayout.Width(width), GUILayout.Height(height));
         if (GUI.changed)
         {
-            password = strPasswordMask;
+            password = _passwordMask;
         }
 
         return password;
