@@ -66,7 +66,7 @@ public sealed class PuzzleManager : PuzzleBase
 	private static int _tabIndex = 0;
 	private static int _fitFactor = 0;
 
-	private string __currentPrefabName
+	private string _lastUsedPrefabName
 	{
 		get {
 			return PuzzleModel.Singleton.LastUsedPrefabName;
@@ -79,11 +79,11 @@ public sealed class PuzzleManager : PuzzleBase
 	private string _currentPrefabName
 	{
 		get {
-			return __currentPrefabName;
+			return _lastUsedPrefabName;
 		}
 		set {
 			_tabIndex = Mathf.Max(0, PuzzleManagerCaptions.FindTabIndexFromCaption(value));
-			__currentPrefabName = value;
+			_lastUsedPrefabName = value;
 		}
 	}
 
@@ -129,7 +129,7 @@ public sealed class PuzzleManager : PuzzleBase
 		_MODEL.ShowDepth = _MODEL.ShowDepth0 | _MODEL.ShowDepth1 | _MODEL.ShowDepth2 | _MODEL.ShowDepth3 | _MODEL.ShowDepth4 | _MODEL.ShowDepth5;
 
 		// CurrentPrefabName의 Tab Index계산
-		_tabIndex = Mathf.Max(0, PuzzleManagerCaptions.FindTabIndexFromCaption(__currentPrefabName));
+		_tabIndex = Mathf.Max(0, PuzzleManagerCaptions.FindTabIndexFromCaption(_lastUsedPrefabName));
 	}
 
 	/// <summary>
@@ -226,10 +226,10 @@ public sealed class PuzzleManager : PuzzleBase
 				SetCameraAngle(_ARC_TOTAL);
 				_cameraBox.transform.localRotation = Quaternion.Euler(0f, 0f, _ARC_X_DELTA);
 			} else if (Input.GetMouseButton(2) && _isCameraBoxMove) {
-				Vector3 _POSITION_A = _cameraBoxMovePosition;
-				_POSITION_A.x += (_mouseMovePosition.x - Input.mousePosition.x) / 35f;
-				_POSITION_A.z += ((_mouseMovePosition.y - Input.mousePosition.y) / 35f);
-				_cameraBox.transform.localPosition = _POSITION_A;
+				Vector3 _CAMERA_BOX_POSITION = _cameraBoxMovePosition;
+				_CAMERA_BOX_POSITION.x += (_mouseMovePosition.x - Input.mousePosition.x) / 35f;
+				_CAMERA_BOX_POSITION.z += ((_mouseMovePosition.y - Input.mousePosition.y) / 35f);
+				_cameraBox.transform.localPosition = _CAMERA_BOX_POSITION;
 			} else if (_showMenuIndex == 0 && !ComboBox.IsFocusBlock && !this.AreDialogsOpened()) {
 				if (Input.GetMouseButtonDown(0)) {
 					Vector3 _POSITION_CLICK = GetPositionFromScreenPoint(Input.mousePosition, Part.DepthGap * _MODEL.CurrentDepth);
@@ -238,17 +238,17 @@ public sealed class PuzzleManager : PuzzleBase
 					Instantiate(_EFFECT, _POSITION_CLICK, Quaternion.identity);
 
 					if (Input.GetKey(KeyCode.LeftAlt)) {
-						var _POSITION_B = GetPositionFromScreenPoint(Input.mousePosition, Part.DepthGap * _MODEL.CurrentDepth);
+						var _PLACE_POSITION = GetPositionFromScreenPoint(Input.mousePosition, Part.DepthGap * _MODEL.CurrentDepth);
 
 						// 스냅을 사용한다면
 						if (_MODEL.UseSnap) {
 							var _STEP = _MODEL.CurrentStage.GridAndSnap;
-							_POSITION_B.x = Mathf.Round(_POSITION_B.x / _STEP) * _STEP;
-							_POSITION_B.z = Mathf.Round(_POSITION_B.z / _STEP) * _STEP;
+							_PLACE_POSITION.x = Mathf.Round(_PLACE_POSITION.x / _STEP) * _STEP;
+							_PLACE_POSITION.z = Mathf.Round(_PLACE_POSITION.z / _STEP) * _STEP;
 						}
 
 						GameObject _SELOBJ = null;
-						_SELOBJ = _MODEL.AddObject(__currentPrefabName, new Vector2(_POSITION_B.x, _POSITION_B.z), _MODEL.CurrentDepth, true);
+						_SELOBJ = _MODEL.AddObject(_lastUsedPrefabName, new Vector2(_PLACE_POSITION.x, _PLACE_POSITION.z), _MODEL.CurrentDepth, true);
 						if (_SELOBJ) {
 							Part _SELOBJ_PART = _SELOBJ.GetComponent<Part>();
 
@@ -319,11 +319,11 @@ public sealed class PuzzleManager : PuzzleBase
 				if (!_mouseMoveScreenPositionDelay || 4f < Vector3.Distance(_mouseMoveScreenPositionInitially, Input.mousePosition)) {
 					_mouseMoveScreenPositionDelay = false;
 
-					Vector3 _HOW_ABOUT_MOVE = GetPositionFromScreenPoint(Input.mousePosition, _MODEL.CurrentDepth * Part.DepthGap);
-					Vector3 _POS_DIFF = _HOW_ABOUT_MOVE - _mouseMovePosition;
+					Vector3 _MOVED_POSITION = GetPositionFromScreenPoint(Input.mousePosition, _MODEL.CurrentDepth * Part.DepthGap);
+					Vector3 _POS_DIFF = _MOVED_POSITION - _mouseMovePosition;
 					_MODEL.MoveSelectedObjects(new Vector2(_POS_DIFF.x, _POS_DIFF.z));
 
-					_mouseMovePosition = _HOW_ABOUT_MOVE;
+					_mouseMovePosition = _MOVED_POSITION;
 				}
 			} else if (Input.GetMouseButtonUp(0) && _isMoveObject) {
 				if (_mouseMovePositionInitially.Equals(_mouseMovePosition)) {
@@ -558,8 +558,8 @@ public sealed class PuzzleManager : PuzzleBase
 			}
 		}
 
-		var _FLAG = "[ " + _MODEL.CurrentGroupTitle + " ] - " + _MODEL.CurrentStage.Title;
-		GUI.Label(new Rect(0, 3, Screen.width, 20), _FLAG, SkinCustom.customStyles[1]);
+		var _TITLE = "[ " + _MODEL.CurrentGroupTitle + " ] - " + _MODEL.CurrentStage.Title;
+		GUI.Label(new Rect(0, 3, Screen.width, 20), _TITLE, SkinCustom.customStyles[1]);
 		if (1 == _viewLevel) {
 			GUI.Label(new Rect(0, 23, Screen.width, 20), "-- no card --", SkinCustom.customStyles[1]);
 		} else if (2 == _viewLevel) {
@@ -866,7 +866,7 @@ public sealed class PuzzleManager : PuzzleBase
 		GUI.Label(new Rect(10, _LBL_Y, 100, 20), "Select Object");
 		_LBL_Y += 19;
 
-		var _SELECTED_PARTS_IMAGE = Resources.Load("Captions/" + PuzzleManagerCaptions.GetCaptionName(__currentPrefabName)) as Texture;
+		var _SELECTED_PARTS_IMAGE = Resources.Load("Captions/" + PuzzleManagerCaptions.GetCaptionName(_lastUsedPrefabName)) as Texture;
 		if (GUI.Button(new Rect(10, _LBL_Y, 100, 85), _SELECTED_PARTS_IMAGE)) {
 			_showMenuIndex = 1;
 		}
@@ -1305,22 +1305,22 @@ public sealed class PuzzleManager : PuzzleBase
 		GUI.Label(new Rect(_LBL_X, _LBL_Y, 80, 20), "Sibling");
 		_LBL_Y += 20;
 
-		var _SIBLING_TEMP = 0;
+		var _SIBLING_SHIFT = 0;
 		if (0 < this._countOfSelectedObject) {
 			if (GUI.Button(new Rect(_LBL_X, _LBL_Y, 48, 20), "[")) {
-				_SIBLING_TEMP = -1;
+				_SIBLING_SHIFT = -1;
 			}
 
 			if (GUI.Button(new Rect(_LBL_X + 52, _LBL_Y, 48, 20), "]")) {
-				_SIBLING_TEMP = 1;
+				_SIBLING_SHIFT = 1;
 			}
 		} else {
 			GUI.Box(new Rect(_LBL_X, _LBL_Y, 48, 20), "[", SkinCustom.customStyles[4]);
 			GUI.Box(new Rect(_LBL_X + 52, _LBL_Y, 48, 20), "]", SkinCustom.customStyles[4]);
 		}
 
-		if (_SIBLING_TEMP != 0 && 0 < this._countOfSelectedObject) {
-			this.ShiftPart(_SIBLING_TEMP);
+		if (_SIBLING_SHIFT != 0 && 0 < this._countOfSelectedObject) {
+			this.ShiftPart(_SIBLING_SHIFT);
 		}
 
 		_LBL_Y += 25;
@@ -1629,7 +1629,7 @@ public sealed class PuzzleManager : PuzzleBase
 						Debug.Log(_EX.Message);
 					}
 				} else {
-					_strBeats[i] = Convert.ToString(_BEAT_GEAR.GetOffset(i) + "-" + _BEAT_GEAR.GetCycle(i) + "-" + _BEAT_GEAR.GetVolume(i));
+					_strBeats[i] = _BEAT_GEAR.GetOffset(i) + "-" + _BEAT_GEAR.GetCycle(i) + "-" + _BEAT_GEAR.GetVolume(i);
 				}
 
 				GUI.SetNextControlName("Beats" + i);
@@ -1841,10 +1841,10 @@ public sealed class PuzzleManager : PuzzleBase
 
 		var _LBL_X = 10f;
 		var _LBL_Y = 25f;
-		for (int temp = 0; temp < PuzzleManagerCaptions.Captions.Length; temp++) {
-			GUIStyle _STYLE = (temp != _tabIndex) ? SkinCustom.button : SkinCustom.customStyles[2];
-			if (GUI.Button(new Rect(_LBL_X + temp * 108, _LBL_Y, 103, 20), PuzzleManagerCaptions.Captions[temp][0][0], _STYLE)) {
-				_tabIndex = temp;
+		for (int tab = 0; tab < PuzzleManagerCaptions.Captions.Length; tab++) {
+			GUIStyle _STYLE = (tab != _tabIndex) ? SkinCustom.button : SkinCustom.customStyles[2];
+			if (GUI.Button(new Rect(_LBL_X + tab * 108, _LBL_Y, 103, 20), PuzzleManagerCaptions.Captions[tab][0][0], _STYLE)) {
+				_tabIndex = tab;
 			}
 		}
 
@@ -1875,7 +1875,7 @@ public sealed class PuzzleManager : PuzzleBase
 		var _LOAD_PARTS_RECT = new Rect(0, 0, Screen.width - 20, _LBL_Y);
 		_loadPartPositions[_tabIndex] = GUI.BeginScrollView(_SCREEN_FULL_RECT, _loadPartPositions[_tabIndex], _LOAD_PARTS_RECT);
 
-		var _CURRENT_PREFAB_NAME = PuzzleManagerCaptions.GetCaptionName(this.__currentPrefabName);
+		var _CURRENT_PREFAB_NAME = PuzzleManagerCaptions.GetCaptionName(this._lastUsedPrefabName);
 
 		_LBL_X = 10;
 		_LBL_Y = 25;
@@ -2158,8 +2158,8 @@ public sealed class PuzzleManager : PuzzleBase
 			}
 		} else if (_PART is Arrow || _PART is Jewelry || _PART is Jumper) {
 			// 방향표시판, 보석, 점퍼는 Pivot에 맞추기
-			for (int temp = _PART.Depth - 1; 0 <= temp; temp--) {
-				GameObject _DROP_PIVOT = _MODEL.PickupPivotObjectWithRadius(_PART.Position2D, temp, 2.25f);
+			for (int depth = _PART.Depth - 1; 0 <= depth; depth--) {
+				GameObject _DROP_PIVOT = _MODEL.PickupPivotObjectWithRadius(_PART.Position2D, depth, 2.25f);
 				if (_DROP_PIVOT) {
 					Part _DROP_PIVOT_PART = _DROP_PIVOT.GetComponent<Part>();
 					_MODEL.PushUndo();
@@ -2171,8 +2171,8 @@ public sealed class PuzzleManager : PuzzleBase
 		} else if (_PART is Pivot) {
 			// Pivot, Spring 혹은 Pivot인데 회전 피드백을 수용하는 Pivot이면 회전에 맞추기
 			Pivot _PIVOT = selObj.GetComponent<Pivot>();
-			for (int temp = _PIVOT.Depth; temp < _PIVOT.Depth + _PIVOT.Size; temp++) {
-				GameObject _DROP_GEAR = _MODEL.PickupGearObject(_PART.Position2D, temp);
+			for (int depth = _PIVOT.Depth; depth < _PIVOT.Depth + _PIVOT.Size; depth++) {
+				GameObject _DROP_GEAR = _MODEL.PickupGearObject(_PART.Position2D, depth);
 				if (_DROP_GEAR) {
 					Part _DROP_GEAR_PART = _DROP_GEAR.GetComponent<Part>();
 					_MODEL.PushUndo();
