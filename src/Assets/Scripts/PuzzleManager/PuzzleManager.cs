@@ -1872,8 +1872,8 @@ public sealed class PuzzleManager : PuzzleBase
 		}
 
 		var _SCREEN_FULL_RECT = new Rect(0, 48, Screen.width, Screen.height - 48);
-		var _LOAD_PARTS_RECT = new Rect(0, 0, Screen.width - 20, _LBL_Y);
-		_loadPartPositions[_tabIndex] = GUI.BeginScrollView(_SCREEN_FULL_RECT, _loadPartPositions[_tabIndex], _LOAD_PARTS_RECT);
+		var _VIEW_RECT = new Rect(0, 0, Screen.width - 20, _LBL_Y);
+		_loadPartPositions[_tabIndex] = GUI.BeginScrollView(_SCREEN_FULL_RECT, _loadPartPositions[_tabIndex], _VIEW_RECT);
 
 		var _CURRENT_PREFAB_NAME = PuzzleManagerCaptions.GetCaptionName(this._lastUsedPrefabName);
 
@@ -1943,8 +1943,8 @@ public sealed class PuzzleManager : PuzzleBase
 		_LBL_X = 10;
 
 		var _SCREEN_FULL_RECT = new Rect(0, 24, Screen.width, Screen.height - 24);
-		var _LOAD_PARTS_RECT = new Rect(0, 0, Screen.width - 20, _LBL_Y);
-		_positionMaterialList = GUI.BeginScrollView(_SCREEN_FULL_RECT, _positionMaterialList, _LOAD_PARTS_RECT);
+		var _VIEW_RECT = new Rect(0, 0, Screen.width - 20, _LBL_Y);
+		_positionMaterialList = GUI.BeginScrollView(_SCREEN_FULL_RECT, _positionMaterialList, _VIEW_RECT);
 
 		_LBL_X = 10;
 		_LBL_Y = 25;
@@ -2020,8 +2020,8 @@ public sealed class PuzzleManager : PuzzleBase
 		_LBL_X = 10;
 
 		var _SCREEN_FULL_RECT = new Rect(0, 24, Screen.width, Screen.height - 24);
-		var _LOAD_PARTS_RECT = new Rect(0, 0, Screen.width - 20, _LBL_Y);
-		_positionBackgroundList = GUI.BeginScrollView(_SCREEN_FULL_RECT, _positionBackgroundList, _LOAD_PARTS_RECT);
+		var _VIEW_RECT = new Rect(0, 0, Screen.width - 20, _LBL_Y);
+		_positionBackgroundList = GUI.BeginScrollView(_SCREEN_FULL_RECT, _positionBackgroundList, _VIEW_RECT);
 
 		_LBL_X = 10;
 		_LBL_Y = 25;
@@ -2110,8 +2110,8 @@ public sealed class PuzzleManager : PuzzleBase
 				}
 			} else if (2 <= _NEXT_GEAR_PART.Length) {
 				// 3이면 다른 기어중 둘의 옆에 놓여진 것 ===> 한쪽에 끼워맞추기 + 선택기어 이동
-				var _TEMP_FACTOR = _NEXT_GEAR_PART.Length + _fitFactor++;
-				int _INDEX_0 = _TEMP_FACTOR % _NEXT_GEAR_PART.Length;
+				var _FIT_COUNTER = _NEXT_GEAR_PART.Length + _fitFactor++;
+				int _INDEX_0 = _FIT_COUNTER % _NEXT_GEAR_PART.Length;
 				int _INDEX_1 = _INDEX_0 + 1;
 				if (_NEXT_GEAR_PART.Length <= _INDEX_1) {
 					_INDEX_1 = 0;
