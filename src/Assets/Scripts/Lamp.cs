@@ -44,7 +44,7 @@ public class Lamp : Part, IAnimation {
 
     set {
       _startPosition = value;
-      __startPosition = new Vector3(_startPosition.x, _startPosition.z* Part.DepthGap, _startPosition.y);
+      _startWorldPosition = new Vector3(_startPosition.x, _startPosition.z* Part.DepthGap, _startPosition.y);
     }
   }
 
@@ -55,7 +55,7 @@ public class Lamp : Part, IAnimation {
 
     set {
       _endPosition = value;
-      __endPosition = new Vector3(_endPosition.x, _endPosition.z * Part.DepthGap, _endPosition.y);
+      _endWorldPosition = new Vector3(_endPosition.x, _endPosition.z * Part.DepthGap, _endPosition.y);
     }
   }
 
@@ -69,10 +69,10 @@ public class Lamp : Part, IAnimation {
     }
   }
 
-  private Vector3 __startPosition = Vector3.zero;
-  private Vector3 __endPosition = Vector3.zero;
+  private Vector3 _startWorldPosition = Vector3.zero;
+  private Vector3 _endWorldPosition = Vector3.zero;
 
-  private float _deltaTime;
+  private float _elapsedTime;
   private int _tick;
 
   public bool IsClient {
@@ -147,16 +147,16 @@ public class Lamp : Part, IAnimation {
 
   protected override void Update() {
     if (_isMoved && 0 < _duration && !_isPausedAnimation) {
-      if (_duration <= _deltaTime) {
-        _deltaTime = 0;
+      if (_duration <= _elapsedTime) {
+        _elapsedTime = 0;
         _tick++;
       }
       if (_tick % 2 == 0) {
-        transform.position = EaseVector3.InOut(__startPosition, __endPosition, _duration, _deltaTime);
+        transform.position = EaseVector3.InOut(_startWorldPosition, _endWorldPosition, _duration, _elapsedTime);
       } else {
-        transform.position = EaseVector3.InOut(__endPosition, __startPosition, _duration, _deltaTime);
+        transform.position = EaseVector3.InOut(_endWorldPosition, _startWorldPosition, _duration, _elapsedTime);
       }
-      _deltaTime += Time.deltaTime;
+      _elapsedTime += Time.deltaTime;
     }
   }
 }

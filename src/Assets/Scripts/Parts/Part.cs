@@ -130,7 +130,7 @@ public abstract class Part : MonoBehaviour
     /// Make this component near by screen
     /// This function can prevent distant this component from screen.
     /// </summary>
-    public void touchDelth()
+    public void PlaceAtDepth()
     {
         Vector3 pos = transform.position;
         pos.y = DepthGap * _depth;
