@@ -44,9 +44,9 @@ public class PuzzleGroupList : PuzzleObject
 		_List.Capacity = count;
 		for (int i=0; i<count; i++)
 		{
-			PuzzleGroup puzzleManual = new PuzzleGroup();
-			puzzleManual.DecodeFrom(ht["L"+i] as Hashtable);
-			_List.Add(puzzleManual);
+			PuzzleGroup puzzleGroup = new PuzzleGroup();
+			puzzleGroup.DecodeFrom(ht["L"+i] as Hashtable);
+			_List.Add(puzzleGroup);
 		}
 	}
 
@@ -76,9 +76,9 @@ public class PuzzleGroupList : PuzzleObject
 			_CurrentIndex = -1;
 	}
 
-	public bool Remove(PuzzleGroup c)
+	public bool Remove(PuzzleGroup group)
 	{
-		int index = _List.IndexOf(c);
+		int index = _List.IndexOf(group);
 		if (0 <= index)
 			RemoveAt(index);
 		return (0 <= index);

@@ -75,9 +75,9 @@ public class PuzzleResultList : PuzzleObject
 		_List.RemoveAt(index);
 	}
 
-	public bool Remove(PuzzleResult c)
+	public bool Remove(PuzzleResult result)
 	{
-		return _List.Remove(c);
+		return _List.Remove(result);
 	}
 
 	public int Count()

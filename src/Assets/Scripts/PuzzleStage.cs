@@ -333,12 +333,12 @@ public class PuzzleStage : PuzzleObject
 	}
 
 	/// <summary> 바이너리 형식의 배치파일을 읽어들인다. </summary>
-	public void LoadFromFileBySerialNo(string SerialNo, out Hashtable htContents)
+	public void LoadFromFileBySerialNo(string serialNo, out Hashtable htContents)
 	{
-		TextAsset textAsset = Resources.Load("Stages/" + SerialNo, typeof(TextAsset)) as TextAsset;
+		TextAsset textAsset = Resources.Load("Stages/" + serialNo, typeof(TextAsset)) as TextAsset;
 		if (null == textAsset)
 		{
-			Debug.Log("NOT FOUND STAGE = " + SerialNo);
+			Debug.Log("NOT FOUND STAGE = " + serialNo);
 			htContents = null;
 			return;
 		}

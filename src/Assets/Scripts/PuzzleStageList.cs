@@ -79,9 +79,9 @@ public class PuzzleStageList : PuzzleObject
 		_List.RemoveAt(index);
 	}
 
-	public bool Remove(PuzzleStage c)
+	public bool Remove(PuzzleStage stage)
 	{
-		return _List.Remove(c);
+		return _List.Remove(stage);
 	}
 
 	public int Count()
