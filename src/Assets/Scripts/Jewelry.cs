@@ -29,14 +29,14 @@ public class Jewelry : Part, IReferee, IAnimation {
   private static readonly float _lossAngle = 25f;
 
   public GameObject _PickupGearObject(List<GameObject> objects, Vector2 v, int depth) {
-    var t = new List<GameObject>();
+    var found = new List<GameObject>();
     foreach (var o in objects) {
       var g = o.GetComponent<Gear>();
       if (g && g.IsIncluded(v, depth)) {
-        t.Add(o);
+        found.Add(o);
       }
     }
-    return (0 < t.Count) ? t[0] : null;
+    return (0 < found.Count) ? found[0] : null;
   }
 
   public void AllocateGearPart(List<GameObject> objects) {
@@ -144,7 +144,7 @@ public class Jewelry : Part, IReferee, IAnimation {
       if (null == _gearParts) {
         return;
       }
-      int num = 0;
+      int movingGears = 0;
       float minAngle = 0;
       for (int i = 0; i < _gearParts.Length; i++) {
         var gp = _gearParts[i];
@@ -164,7 +164,7 @@ public class Jewelry : Part, IReferee, IAnimation {
           return;
         }
         if (0 != gp.ParentGear.LastDeltaDegreeAngle) {
-          if (0 < num) {
+          if (0 < movingGears) {
             minAngle = Mathf.Min(minAngle, Mathf.Abs(gp.ParentGear.LastDeltaDegreeAngle));
           } else {
             minAngle = Mathf.Abs(gp.ParentGear.LastDeltaDegreeAngle);
@@ -174,7 +174,7 @@ public class Jewelry : Part, IReferee, IAnimation {
           _completedAngle = Mathf.Max(0, _completedAngle - _lossAngle * Time.deltaTime);
           return;
         }
-        num++;
+        movingGears++;
       }
       if (_oldCompletedAngle != _completedAngle || _completedMaxAngle == _completedAngle) {
         _RotateJewelry(45 * Time.deltaTime);

@@ -120,9 +120,9 @@ public class Lamp : Part, IAnimation {
   public override void DecodeFrom(Hashtable ht) {
     base.DecodeFrom(ht);
     string s = System.Convert.ToString(ht["Color"]);
-    string[] l = s.Split(',');
+    string[] rgb = s.Split(',');
     System.IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
-    Color = new Color(System.Convert.ToSingle(l[0], f), System.Convert.ToSingle(l[1], f), System.Convert.ToSingle(l[2], f));
+    Color = new Color(System.Convert.ToSingle(rgb[0], f), System.Convert.ToSingle(rgb[1], f), System.Convert.ToSingle(rgb[2], f));
     Range = System.Convert.ToSingle(ht["Range"]);
     Intensity = System.Convert.ToSingle(ht["Intensity"]);
     _isMoved = ht.ContainsKey("IsMoved") ? System.Convert.ToBoolean(ht["IsMoved"]) : false;

@@ -108,8 +108,8 @@ public class Arrow : Part, IReferee, IAnimation
 		{
 	        int sum = 0;
                 
-	        foreach (int CW in _CWofGearParts)
-	            if (CW == this.CW)
+	        foreach (int cw in _CWofGearParts)
+	            if (cw == CW)
 	                sum++;
                 
 			return (sum == _gearParts.Length);

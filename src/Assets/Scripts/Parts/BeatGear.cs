@@ -164,12 +164,12 @@ public class BeatGear : Gear
 
                 int i = 0;
 
-                foreach (float value2 in _cycles)
+                foreach (float cycle in _cycles)
                 {
-                    if (0 < value2)
+                    if (0 < cycle)
                     {
                         float offset = _offsets[i];
-                        int count = Math.Max(0, (int)((PuzzleBase.Singleton.BeatCount - offset) / value2));
+                        int count = Math.Max(0, (int)((PuzzleBase.Singleton.BeatCount - offset) / cycle));
 
                         if (_counters[i] == count - 1 && audio && clip)
                             PlayBeat(_volumes[i]);

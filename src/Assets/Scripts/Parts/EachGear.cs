@@ -50,13 +50,13 @@ public class EachGear : Gear
 	
 	public override void RandomRotate()
 	{
-		Transform transform = base.transform.Find("nochangematerial");
+		Transform nochangeMaterial = transform.Find("nochangematerial");
 		
-		if (transform)
+		if (nochangeMaterial)
 		{
-			Vector3 euler = transform.localRotation.eulerAngles;
+			Vector3 euler = nochangeMaterial.localRotation.eulerAngles;
 			euler.y = UnityEngine.Random.Range(0f, 360f);
-			transform.localRotation = Quaternion.Euler(euler);
+			nochangeMaterial.localRotation = Quaternion.Euler(euler);
 		}
 	}
 	
