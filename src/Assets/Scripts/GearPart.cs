@@ -769,12 +769,11 @@ public abstract class GearPart
 		float error = Mathf.Abs (Mathf.Round (deviation) - deviation);
 	
 		//位置判定
-		float r_Distance = Vector2.Distance (Position2D, to.Position2D) - Radius - to.Radius;
-		float r_Rotation = r_Distance / ((RadiusTolerance + to.RadiusTolerance) * 0.5f) * 0.05f + 0.05f;
-		bool flag = (Mathf.Abs (error) < r_Rotation)
-			&& (0.0f <= (r_Distance + 0.00001f))
-			&& (r_Distance <= (RadiusTolerance + to.RadiusTolerance) * 0.5f);
-		return flag;
+		float gap = Vector2.Distance (Position2D, to.Position2D) - Radius - to.Radius;
+		float allowedError = gap / ((RadiusTolerance + to.RadiusTolerance) * 0.5f) * 0.05f + 0.05f;
+		return (Mathf.Abs (error) < allowedError)
+			&& (0.0f <= (gap + 0.00001f))
+			&& (gap <= (RadiusTolerance + to.RadiusTolerance) * 0.5f);
 	}
 	/// <summary>
 	/// GearPart が覆われているか

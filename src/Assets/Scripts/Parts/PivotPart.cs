@@ -114,13 +114,11 @@ public class Pivot : Part
     {
         // 깊이 체크(이 피벗이 가지는 슬롯 중 하나라도 포함되면 true
         // 지금까지는 특별하게 정의하지 않았으므로 모든 슬롯을 해당으로 체크한다.
-        bool t1 = Depth <= depth && depth < Depth + Size;
-        if (t1 == false)
+        if (!(Depth <= depth && depth < Depth + Size))
             return false;
 
         // 접근반경 체크
-        bool t2 = Vector2.Distance(v, Position2D) < 0.65f;
-        return t2;
+        return Vector2.Distance(v, Position2D) < 0.65f;
     }
 
     /// <summary>
