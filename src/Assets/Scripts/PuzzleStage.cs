@@ -313,11 +313,11 @@ public class PuzzleStage : PuzzleObject
 
 		FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write);
 
-		byte[] buf = Crypto3DES.Encrypt3DES (buffer);
+		byte[] encrypted = Crypto3DES.Encrypt3DES (buffer);
 		
         try
         {
-            fs.Write(buf, 0, buf.Length);
+            fs.Write(encrypted, 0, encrypted.Length);
             fs.Flush();
 		}
         catch (Exception ex)
