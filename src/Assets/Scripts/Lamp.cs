@@ -44,7 +44,7 @@ public class Lamp : Part, IAnimation {
 
     set {
       _startPosition = value;
-      __startPosition = new Vector3(_startPosition.x, _startPosition.z* Part.DepthGap, _startPosition.y);
+      _startWorldPosition = new Vector3(_startPosition.x, _startPosition.z* Part.DepthGap, _startPosition.y);
     }
   }
 
@@ -55,7 +55,7 @@ public class Lamp : Part, IAnimation {
 
     set {
       _endPosition = value;
-      __endPosition = new Vector3(_endPosition.x, _endPosition.z * Part.DepthGap, _endPosition.y);
+      _endWorldPosition = new Vector3(_endPosition.x, _endPosition.z * Part.DepthGap, _endPosition.y);
     }
   }
 
@@ -69,10 +69,10 @@ public class Lamp : Part, IAnimation {
     }
   }
 
-  private Vector3 __startPosition = Vector3.zero;
-  private Vector3 __endPosition = Vector3.zero;
+  private Vector3 _startWorldPosition = Vector3.zero;
+  private Vector3 _endWorldPosition = Vector3.zero;
 
-  private float _deltaTime;
+  private float _elapsedTime;
   private int _tick;
 
   public bool IsClient {
@@ -120,9 +120,9 @@ public class Lamp : Part, IAnimation {
   public override void DecodeFrom(Hashtable ht) {
     base.DecodeFrom(ht);
     string s = System.Convert.ToString(ht["Color"]);
-    string[] l = s.Split(',');
+    string[] rgb = s.Split(',');
     System.IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
-    Color = new Color(System.Convert.ToSingle(l[0], f), System.Convert.ToSingle(l[1], f), System.Convert.ToSingle(l[2], f));
+    Color = new Color(System.Convert.ToSingle(rgb[0], f), System.Convert.ToSingle(rgb[1], f), System.Convert.ToSingle(rgb[2], f));
     Range = System.Convert.ToSingle(ht["Range"]);
     Intensity = System.Convert.ToSingle(ht["Intensity"]);
     _isMoved = ht.ContainsKey("IsMoved") ? System.Convert.ToBoolean(ht["IsMoved"]) : false;
@@ -147,16 +147,16 @@ public class Lamp : Part, IAnimation {
 
   protected override void Update() {
     if (_isMoved && 0 < _duration && !_isPausedAnimation) {
-      if (_duration <= _deltaTime) {
-        _deltaTime = 0;
+      if (_duration <= _elapsedTime) {
+        _elapsedTime = 0;
         _tick++;
       }
       if (_tick % 2 == 0) {
-        transform.position = EaseVector3.InOut(__startPosition, __endPosition, _duration, _deltaTime);
+        transform.position = EaseVector3.InOut(_startWorldPosition, _endWorldPosition, _duration, _elapsedTime);
       } else {
-        transform.position = EaseVector3.InOut(__endPosition, __startPosition, _duration, _deltaTime);
+        transform.position = EaseVector3.InOut(_endWorldPosition, _startWorldPosition, _duration, _elapsedTime);
       }
-      _deltaTime += Time.deltaTime;
+      _elapsedTime += Time.deltaTime;
     }
   }
 }
