@@ -38,7 +38,7 @@ public class KakaoLink
             Hashtable os = new Hashtable();
             os.Add("os", "android");
             os.Add("installurl", _installUrlAndroid);
-            os.Add("executeurl", "watchmender://");
+            os.Add("executeurl", _executeUrlAndroid);
             Hashtable ios = new Hashtable();
             ios.Add("os", "ios");
             ios.Add("installurl", _installUrlIOS);
@@ -53,7 +53,7 @@ public class KakaoLink
         string appVer = OS.GetVersion();
         string appName = DialogManager.GetSentence("TITLE");
         string encodingMetaInfo = ChangeMetaInfoArrayToJson(metaInfoArray);
-        string Kakao_Link_Parameter = "url=" + WWW.EscapeURL(linkUrl)
+        string kakaoLinkParameter = "url=" + WWW.EscapeURL(linkUrl)
             + "&msg=" + WWW.EscapeURL(message)
             + "&apiver=" + WWW.EscapeURL(_kakaoLinkApiVersion)
             + "&appid=" + WWW.EscapeURL(appId)
@@ -61,7 +61,7 @@ public class KakaoLink
             + "&appname=" + WWW.EscapeURL(appName)
             + "&type=app&metainfo=" + encodingMetaInfo;
 
-        string kakaoLinkUrl = "kakaolink://sendurl?" + Kakao_Link_Parameter;
+        string kakaoLinkUrl = _kakaoLinkURLBaseString + "?" + kakaoLinkParameter;
         Debug.Log(kakaoLinkUrl);
 
         OS.SendKakaoLink(kakaoLinkUrl);
