@@ -108,7 +108,7 @@ public abstract class ClientObject : PuzzleObject
                 if (ht.ContainsKey("Count") && 0 == System.Convert.ToUInt32(ht["Count"]))
                     Debug.Log("요청한 결과가 없습니다.");
 
-                DecodeFrom((Hashtable)ht);                // decode
+                DecodeFrom(ht);                // decode
                 if (successMessage != null)
                     Debug.Log(successMessage);
                 if (postProcess != null)

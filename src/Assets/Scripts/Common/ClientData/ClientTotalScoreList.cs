@@ -11,7 +11,7 @@ public class ClientTotalScoreList : ClientObject
         {
             if (0 <= index && index < this._List.Count)
             {
-                return this._List[index] as ClientTotalScore;
+                return this._List[index];
             }
             else
             {
