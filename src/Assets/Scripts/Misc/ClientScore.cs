@@ -139,8 +139,7 @@ public class ClientScore : ClientObject
         FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
         try
         {
-            long length = fi.Length;
-            byte[] encBinary = new byte[length];
+            byte[] encBinary = new byte[fi.Length];
             fs.Read(encBinary, 0, encBinary.Length);
             byte[] binary = Crypto3DES.Decrypt3DES(encBinary);
             Hashtable ht = PuzzleModel.BinaryToHashtable(binary);
