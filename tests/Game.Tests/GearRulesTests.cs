@@ -44,18 +44,18 @@ public class GearRulesTests
         var pb = b.GearParts[0];
 
         b.Rotation = 0;                        // tooth against tooth
-        Assert.False(pa.IsFitedTeethTo(pb));
+        Assert.False(pa.IsFittedTeethTo(pb));
         pb.FitTeethFrom(pa);                   // turns b into mesh with a
-        Assert.True(pa.IsFitedTeethTo(pb));
-        Assert.True(pb.IsFitedTeethTo(pa));
-        Assert.False(pa.IsFitedTeethTo(pa));
+        Assert.True(pa.IsFittedTeethTo(pb));
+        Assert.True(pb.IsFittedTeethTo(pa));
+        Assert.False(pa.IsFittedTeethTo(pa));
 
         b.Position2D = new Vector2(SmallPitch + 0.5f, 0);   // too far apart
         pb.FitTeethFrom(pa);
-        Assert.False(pa.IsFitedTeethTo(pb));
+        Assert.False(pa.IsFittedTeethTo(pb));
         b.Position2D = new Vector2(SmallPitch - 0.2f, 0);   // overlapping
         pb.FitTeethFrom(pa);
-        Assert.False(pa.IsFitedTeethTo(pb));
+        Assert.False(pa.IsFittedTeethTo(pb));
     }
 
     [Fact]
@@ -67,11 +67,11 @@ public class GearRulesTests
         var pb = b.GearParts[0];
 
         pb.FitTeethFrom(ph);
-        Assert.True(ph.IsFitedTeethTo(pb));
+        Assert.True(ph.IsFittedTeethTo(pb));
         half.Rotation = 90;                    // bare arc turned towards b
         pb.FitTeethFrom(ph);
-        Assert.False(ph.IsFitedTeethTo(pb));
-        Assert.False(pb.IsFitedTeethTo(ph));
+        Assert.False(ph.IsFittedTeethTo(pb));
+        Assert.False(pb.IsFittedTeethTo(ph));
     }
 
     [Fact]
@@ -102,8 +102,8 @@ public class GearRulesTests
         Assert.Equal(1, r0.CW);                // the meshing part turns the other way
         Assert.Equal(-1, r1.CW);               // the reverse gear's other depth turns back again
         Assert.Equal(1, e0.CW);
-        Assert.True(pa.IsFitedTeethTo(r0));    // the turn keeps every pair in mesh
-        Assert.True(r1.IsFitedTeethTo(e0));
+        Assert.True(pa.IsFittedTeethTo(r0));    // the turn keeps every pair in mesh
+        Assert.True(r1.IsFittedTeethTo(e0));
         Assert.Equal(e1Teeth, e1.AccumulatedTeeth);   // an each-gear turns only the part that was driven
         Assert.Equal(cRotation, c.Rotation);
         Assert.True(r0.IsCirculationTo(null, pa));

@@ -523,7 +523,7 @@ public abstract class GearPart
 			pTo.x = part.Position2D.x;
 			pTo.y = part.Depth * Part.DepthGap + 0.6f;
 			pTo.z = part.Position2D.y;
-			Color color = IsFitedTeethTo (part) ? Color.green : Color.red;
+			Color color = IsFittedTeethTo (part) ? Color.green : Color.red;
 			Utilities.Draw3DLine (pFrom, pTo, color);
 			Draw3DBoxLineWithX (pFrom, 0.2f, color);
 		}
@@ -784,7 +784,7 @@ public abstract class GearPart
 	/// <param name='to'>
 	/// 第一引数のGearPartにとっての子供のGearPart
 	/// </param>
-	public bool IsFitedTeethTo (GearPart to)
+	public bool IsFittedTeethTo (GearPart to)
 	{
 		if (this == to) {
 			return false;

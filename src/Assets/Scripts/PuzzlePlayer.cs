@@ -506,7 +506,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
     private void PushPause() {
         PuzzleModel model = PuzzleModel.Singleton;
         _touchMode = TouchMode.ClosingAtPause;
-        model.Player_SetActivatAllSprings(false);
+        model.Player_SetActivateAllSprings(false);
         model.Player_SetActivateAllReferees(false);
         model.Player_SetActivateAllAnimations(false);
     }
@@ -767,7 +767,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                                         (gripGear as BeatGear).InitialBeat();
                                     }
                                     if (_gripObject.audio) {
-                                        _gripObject.audio.clip = gripGear.AudioSources[0];
+                                        _gripObject.audio.clip = gripGear.AudioClips[0];
                                         _gripObject.audio.volume = 1f;
                                         _gripObject.audio.loop = false;
                                         _gripObject.audio.Play();
@@ -799,7 +799,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                             gripGear.LocalPosition3D = worldPoint;
                             gripGear.LocalScale3D = new Vector3(MoveScale, MoveScale, MoveScale);
                             #region Stop Bubble ticks
-                            if (_gripPivot != pivotObject) model.Player_SetActivatAllSprings(true);
+                            if (_gripPivot != pivotObject) model.Player_SetActivateAllSprings(true);
                             #endregion
                         }
                         _gripPivot = pivotObject;
@@ -815,7 +815,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
 						_touchMode = TouchMode.LerpLock;
 					}
                     else { 
-                        model.Player_SetActivatAllSprings(true);
+                        model.Player_SetActivateAllSprings(true);
                         model.Player_AddGameObject(_gripObject);
                         model.CalcRelationShipOfGears();
 
@@ -1004,7 +1004,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                             else if (lowBound < _touchDuration && _touchDuration <= highBound) {
                                 if (_pullObject.audio && !_pullObject.audio.isPlaying) {
                                     Gear gear = _pullObject.GetComponent<Gear>();
-                                    _pullObject.audio.clip = gear.AudioSources[1];
+                                    _pullObject.audio.clip = gear.AudioClips[1];
                                     _pullObject.audio.volume = 0.5f;
                                     _pullObject.audio.loop = true;
                                     _pullObject.audio.Play();
@@ -1022,7 +1022,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
                 else if (touchCount == 2 && _isFinishedConversation) {
                     if (_pullObject) {
                         InitializePullObject(_pullObject);
-                        model.Player_SetActivatAllSprings(true);
+                        model.Player_SetActivateAllSprings(true);
                         _pullObject = null;
                     }
                     _cameraBoxMovePositionSlerp = _cameraBox.transform.localPosition;
@@ -1661,7 +1661,7 @@ public sealed class PuzzlePlayer : PuzzleBase {
         }
 		if (_texDoorResume && !isTimeOut && StratchGUI.Button(_rectDoorResume[2], _texDoorResume)) {
             PuzzleModel model = PuzzleModel.Singleton;
-            model.Player_SetActivatAllSprings(true);
+            model.Player_SetActivateAllSprings(true);
             model.Player_SetActivateAllReferees(true);
             model.Player_SetActivateAllAnimations(true);
             _doorPosition = 0f;

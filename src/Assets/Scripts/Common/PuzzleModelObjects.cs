@@ -515,7 +515,7 @@ public partial class PuzzleModel
 
     /// <summary>
     /// 보이는 기어들의 관계를 다시 계산: 같은 깊이에서 톱니가 닿는(바깥 반지름이 겹치는) 같은 계열의 기어 조각끼리 잇는다.
-    /// 잇기만 하고 맞물림(IsFitedTeethTo)은 그리기에서 색으로 보인다. 레퍼리도 다시 할당
+    /// 잇기만 하고 맞물림(IsFittedTeethTo)은 그리기에서 색으로 보인다. 레퍼리도 다시 할당
     /// </summary>
     public void CalcRelationShipOfGears()
     {
@@ -765,7 +765,7 @@ public partial class PuzzleModel
         return result.ToArray();
     }
 
-    public void Player_SetActivatAllSprings(bool active)
+    public void Player_SetActivateAllSprings(bool active)
     {
         this.SetAllSpringActivate(active);
     }

@@ -1,5 +1,5 @@
 public class Gear : Part {
-	private UnityEngine.AudioClip[] _audioSources;
+	private UnityEngine.AudioClip[] _audioClips;
 	
 	private uint _easyLevel;
 
@@ -7,13 +7,13 @@ public class Gear : Part {
 	
 	private float _scrollPosition;
 
-	private void _LoadAudioSources( string sizeName ) {
-		_audioSources[0] = UnityEngine.Resources.Load("Sounds/Effect/gear_in_" + sizeName) as UnityEngine.AudioClip;
-		_audioSources[1] = UnityEngine.Resources.Load("Sounds/Effect/gear_out_" + sizeName) as UnityEngine.AudioClip;
+	private void _LoadAudioClips( string sizeName ) {
+		_audioClips[0] = UnityEngine.Resources.Load("Sounds/Effect/gear_in_" + sizeName) as UnityEngine.AudioClip;
+		_audioClips[1] = UnityEngine.Resources.Load("Sounds/Effect/gear_out_" + sizeName) as UnityEngine.AudioClip;
 	}
 
-	public UnityEngine.AudioClip[] AudioSources {
-		get { return _audioSources; }
+	public UnityEngine.AudioClip[] AudioClips {
+		get { return _audioClips; }
 	}
 
 	public uint EasyLevel {
@@ -92,13 +92,13 @@ public class Gear : Part {
 		// "_"と"+"で分割
 		var separatedIdentifierNameList = identifierName.Split(new char[]{'_', '+'});
 		
-		_audioSources = new UnityEngine.AudioClip[2];
+		_audioClips = new UnityEngine.AudioClip[2];
 		
 		// part の配列を初期化
 		_gearParts = new GearPart[separatedIdentifierNameList.Length - 3];
 
 		if ( 4 < separatedIdentifierNameList.Length ) {
-			_LoadAudioSources( "multi" );
+			_LoadAudioClips( "multi" );
 		}
 
 		var isSinglePart = separatedIdentifierNameList.Length == 4;
@@ -110,77 +110,77 @@ public class Gear : Part {
 			// サイズ判定
 			switch ( separatedIdentifierNameList[partTypeIndex] ) {
 			case "FineHuge" : _gearParts[partTypeIndex - 1] = new GearPart_FineHuge( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "huge" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "huge" ); }
 				break;
 			case "FineLarge" :
 				_gearParts[partTypeIndex - 1] = new GearPart_FineLarge( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "large" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "large" ); }
 				break;
 			case "FineMedium" :
 				_gearParts[partTypeIndex - 1] = new GearPart_FineMedium( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "medium" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "medium" ); }
 				break;
 			case "FineSmall" :
 				_gearParts[partTypeIndex - 1] = new GearPart_FineSmall( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "small" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "small" ); }
 				break;
 			case "NormalHuge" :
 				_gearParts[partTypeIndex - 1] = new GearPart_NormalHuge( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "huge" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "huge" ); }
 				break;
 			case "NormalLarge" :
 				_gearParts[partTypeIndex - 1] = new GearPart_NormalLarge( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "large" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "large" ); }
 				break;
 			case "NormalMedium" :
 				_gearParts[partTypeIndex - 1] = new GearPart_NormalMedium( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "medium" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "medium" ); }
 				break;
 			case "NormalSmall" :
 				_gearParts[partTypeIndex - 1] = new GearPart_NormalSmall( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "small" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "small" ); }
 				break;
 			case "UselessHuge" :
 				_gearParts[partTypeIndex - 1] = new GearPart_UselessHuge( this, partTypeIndex - 1 );
-				if ( isFirst ) { _LoadAudioSources( "huge" ); }
+				if ( isFirst ) { _LoadAudioClips( "huge" ); }
 				break;
 			case "UselessLarge" :
 				_gearParts[partTypeIndex - 1] = new GearPart_UselessLarge( this, partTypeIndex - 1 );
-				if ( isFirst ) { _LoadAudioSources( "large" ); }
+				if ( isFirst ) { _LoadAudioClips( "large" ); }
 				break;
 			case "UselessMedium" :
 				_gearParts[partTypeIndex - 1] = new GearPart_UselessMedium( this, partTypeIndex - 1 );
-				if ( isFirst ) { _LoadAudioSources( "medium" ); }
+				if ( isFirst ) { _LoadAudioClips( "medium" ); }
 				break;
 			case "UselessSmall" :
 				_gearParts[partTypeIndex - 1] = new GearPart_UselessSmall( this, partTypeIndex - 1 );
-				if ( isFirst ) { _LoadAudioSources( "small" ); }
+				if ( isFirst ) { _LoadAudioClips( "small" ); }
 				break;
 			case "UselessTiny" :
 				_gearParts[partTypeIndex - 1] = new GearPart_UselessTiny( this, partTypeIndex - 1 );
-				if ( isFirst ) { _LoadAudioSources( "tiny" ); }
+				if ( isFirst ) { _LoadAudioClips( "tiny" ); }
 				break;
 			case "Void" :
 				_gearParts[partTypeIndex - 1] = new GearPart_Void( this, partTypeIndex - 1 );
 				if ( isFirst ) {
-					_audioSources[0] = null;
-					_audioSources[1] = null;
+					_audioClips[0] = null;
+					_audioClips[1] = null;
 				}
 				break;
 			case "FineSmallHalf" : _gearParts[partTypeIndex - 1] = new GearPart_FineSmallHalf( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "small" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "small" ); }
 				break;
 			case "FineMediumHalf" :
 				_gearParts[partTypeIndex - 1] = new GearPart_FineMediumHalf( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "medium" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "medium" ); }
 				break;
 			case "NormalSmallHalf" :
 				_gearParts[partTypeIndex - 1] = new GearPart_NormalSmallHalf( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "small" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "small" ); }
 				break;
 			case "NormalMediumHalf" :
 				_gearParts[partTypeIndex - 1] = new GearPart_NormalMediumHalf( this, partTypeIndex - 1 );
-				if ( isFirst && isSinglePart ) { _LoadAudioSources( "medium" ); }
+				if ( isFirst && isSinglePart ) { _LoadAudioClips( "medium" ); }
 				break;
 			} // switch 
 		} // for
