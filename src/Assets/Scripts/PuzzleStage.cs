@@ -121,8 +121,7 @@ public class PuzzleStage : PuzzleObject
 	public string StringOfInitCameraPosition
 	{
 		get {
-			IFormatProvider f = System.Globalization.CultureInfo.InvariantCulture;
-			return Convert.ToString(InitCameraPosition.x, f) + "," + Convert.ToString(InitCameraPosition.y, f) + "," + Convert.ToString(InitCameraPosition.z, f);
+			return Utilities.FromVector3(InitCameraPosition);
 		}
 
 		set {
